@@ -1,0 +1,980 @@
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Windows;
+using JalraRia.QuariTo.CameraEditor;
+using JalraRia.QuariTo.GraphEditor;
+using JalraRia.SybeRel.SoundBankMiner;
+
+internal partial class Module1
+{
+    // Methods
+    internal static unsafe wxWindow* GetAnimNotifyMainWindow(WxNTAnimNotifyHostWindow* e)
+    {
+        // The AnimNotify host window keeps three pointers side by side: main window at 0x1b0, host
+        // panel at 0x1b4 and side window at 0x1b8. They sit 4 bytes apart, so this layout assumes
+        // 4-byte pointers.
+        return *((wxWindow**) ((byte*) e + 0x1b0));
+    }
+
+    internal static unsafe WxNTHostPanel* GetAnimNotifyHostPanel(WxNTAnimNotifyHostWindow* e)
+    {
+        return *((WxNTHostPanel**) ((byte*) e + 0x1b4));
+    }
+
+    internal static unsafe wxWindow* GetAnimNotifySideWindow(WxNTAnimNotifyHostWindow* e)
+    {
+        // 440 is 0x1b8, the slot right after the host panel pointer.
+        return *((wxWindow**) ((byte*) e + 440));
+    }
+
+    internal static unsafe void DestroyExportObjectInnerContext(FExportObjectInnerContext* e)
+    {
+        DestroyExportObjectState(((ExportObjectState*) e));
+    }
+
+    internal static void CreateCameraEditor()
+    {
+        NTCameraEditorFactory.CreateInstance();
+    }
+
+    internal static void DestroyCameraEditor()
+    {
+        NTCameraEditorFactory.DestroyInstance();
+    }
+
+    internal static void NotifyCameraSelectionChanged()
+    {
+        NTCameraEditorFactory.OnCameraSelectionChangedExternally();
+    }
+
+    internal static void NotifyControlPointsChanged()
+    {
+        NTCameraEditorFactory.OnControlPointsChangedExternally();
+    }
+
+    internal static void NotifyControlPointSelectionChanged()
+    {
+        NTCameraEditorFactory.OnControlPointSelectionChangedExternally();
+    }
+
+    internal static void NotifyScrubProgressChanged()
+    {
+        NTCameraEditorFactory.OnScrubProgressChangedExternally();
+    }
+
+    internal static void OnHostPanelResizedCallbackCameraEditor(int newX, int newY, int newWidth, int newHeight, int editorId)
+    {
+        NTCameraEditor instance = NTCameraEditorFactory.Instance;
+        // The single camera editor may already be destroyed when a late resize arrives, so a null
+        // instance is skipped.
+        if (instance != null)
+        {
+            instance.OnHostPanelResized(newX, newY, newWidth, newHeight);
+        }
+    }
+
+    /// <summary>
+    /// There is only one camera editor instance, so editorId is ignored and that instance is
+    /// destroyed.
+    /// </summary>
+    internal static void OnHostWindowDestroyedCallbackCameraEditor(int editorId)
+    {
+        NTCameraEditorFactory.DestroyInstance();
+    }
+
+    /// <summary>
+    /// U1 marshals the flag as one byte, with 0 meaning false and any other value meaning true.
+    /// </summary>
+    internal static void OnHostWindowActivatedCallbackCameraEditor(int editorId, [MarshalAs(UnmanagedType.U1)] bool active)
+    {
+        NTCameraEditor instance = NTCameraEditorFactory.Instance;
+        if (instance == null)
+        {
+            return;
+        }
+        if (active)
+        {
+            instance.OnHostWindowActivated();
+        }
+        else
+        {
+            instance.OnHostWindowDeactivated();
+        }
+    }
+
+    /// <summary>
+    /// Unlike the graph editor, any event reaches the camera editor, whatever its type or object.
+    /// </summary>
+    internal static unsafe void OnCameraEditorCallback(CameraEditorCallbackHandler* e, ECallbackEventType editorEvent, UObject* inObject)
+    {
+        NTCameraEditor instance = NTCameraEditorFactory.Instance;
+        if (instance != null)
+        {
+            instance.OnDataChangedExternally(false);
+        }
+    }
+
+    internal static unsafe wxWindow* GetCameraEditorWindow(WxNTCameraEditorHostWindow* e)
+    {
+        // The camera editor host window is itself the wxWindow, so the pointer is returned as is
+        // with no field read.
+        return (wxWindow*) e;
+    }
+
+    internal static unsafe WxNTHostPanel* GetCameraEditorHostPanel(WxNTCameraEditorHostWindow* e)
+    {
+        // The camera host stores its panel pointer at 0x1ac, which is 4 bytes past the host window
+        // id that GetHostWindowId reads at 0x1a8.
+        return *((WxNTHostPanel**) ((byte*) e + 0x1ac));
+    }
+
+    internal static unsafe int GetCallbackHandlerEditorId(NTExternalCallbackHandler* e)
+    {
+        // The editor id sits at offset 4 of every external callback handler. OnGraphEditorCallback
+        // reads the same slot, so keep the two in step.
+        return *((int*) ((byte*) e + 4));
+    }
+
+    internal static unsafe int GetHostWindowId(WxNTHostWindow* e)
+    {
+        return *((int*) ((byte*) e + 0x1a8));
+    }
+
+    internal static unsafe void SetPropertyWindowObjectArray(WxPropertyWindowHost* propertyWindow, ObjectSelection* actualObjectSelection)
+    {
+        SetPropertyWindowObjects(propertyWindow, actualObjectSelection, 1u);
+    }
+
+    internal static unsafe void OnGraphEditorCallback(NTGraphEditorCallbackHandler* e, ECallbackEventType editorEvent, UObject* inObject)
+    {
+        // Only property changes are forwarded to graph editors. Every other event type is ignored.
+        if (editorEvent == ECallbackEventType.CALLBACK_ObjectPropertyChanged)
+        {
+            // Offset 4 holds the editor id, which is used to find which graph editor instance the
+            // event belongs to. If that editor has already been destroyed, the event is dropped.
+            Editor editor = EditorFactory.FindInstance(*((int*) ((byte*) e + 4)));
+            if (editor != null)
+            {
+                editor.OnDataChangedExternally(inObject);
+            }
+        }
+    }
+
+    internal static unsafe void DestroyObjectDuplicationParameters(FObjectDuplicationParameters* e)
+    {
+        // The duplication state begins 40 bytes into the parameters block. Only that part is torn
+        // down here.
+        DestroyDuplicationState(((DuplicationState*) ((byte*) e + 40)));
+    }
+
+    internal static void OnHostPanelResizedCallbackGraphEditor(int newX, int newY, int newWidth, int newHeight, int editorId)
+    {
+        Editor editor = EditorFactory.FindInstance(editorId);
+        if (editor != null)
+        {
+            editor.OnHostPanelResized(newX, newY, newWidth, newHeight);
+        }
+    }
+
+    internal static void OnHostWindowDestroyedCallbackGraphEditor(int editorId)
+    {
+        // Destroying the host window removes only the graph editor whose id matches. Other graph
+        // editors are left alone.
+        EditorFactory.DestroyInstance(editorId);
+    }
+
+    internal static void OnHostWindowActivatedCallbackGraphEditor(int editorId, [MarshalAs(UnmanagedType.U1)] bool active)
+    {
+        Editor editor = EditorFactory.FindInstance(editorId);
+        // A window event can arrive after its editor has been destroyed. When no editor matches
+        // the id, the event is dropped.
+        if (editor == null)
+        {
+            return;
+        }
+        if (active)
+        {
+            editor.OnHostWindowActivated();
+        }
+        else
+        {
+            editor.OnHostWindowDeactivated();
+        }
+    }
+
+    internal static unsafe void* DeleteSelectionElement(ObjectSelectionSet.FElement* e, uint r)
+    {
+        DestroyObjectSelection((ObjectSelection*) ((byte*) e + 4));
+        // The low bit of r asks for the storage to be freed as well. When it is clear, the object
+        // is only torn down in place and its memory belongs to the caller. e is returned either
+        // way.
+        if ((r & 1) != 0)
+        {
+            delete(e);
+        }
+        return e;
+    }
+
+    [SpecialName]
+    internal static unsafe FNTLeaderboardResult* AssignLeaderboardResult(FNTLeaderboardResult* e, FNTLeaderboardResult* r)
+    {
+        *((int*) e) = (*((int*) r));
+        *((byte*) e + 4) = (*((byte*) r + 4));
+        *((int*) ((byte*) e + 8)) = (*((int*) ((byte*) r + 8)));
+        *((int*) ((byte*) e + 12)) = (*((int*) ((byte*) r + 12)));
+        *((int*) ((byte*) e + 0x10)) = (*((int*) ((byte*) r + 0x10)));
+        // Entries at offset 20 go through CopyLeaderboardEntries instead of a raw copy, so that
+        // the entry list is copied by its own helper rather than duplicated byte by byte. e is
+        // returned to allow chained assignment.
+        CopyLeaderboardEntries((LeaderboardEntries*) ((byte*) e + 20), (LeaderboardEntries*) ((byte*) r + 20));
+        return e;
+    }
+
+    internal static void InitVectorZero()
+    {
+        // These constants are filled once at startup. Anything that reads them before its init
+        // method has run sees default values.
+        VectorZero = MakeVectorRegister(0f, 0f, 0f, 0f);
+    }
+
+    internal static void InitVectorOne()
+    {
+        VectorOne = MakeVectorRegister(1f, 1f, 1f, 1f);
+    }
+
+    internal static void InitVector0001()
+    {
+        Vector0001 = MakeVectorRegister(0f, 0f, 0f, 1f);
+    }
+
+    internal static void InitVectorTinyThreshold()
+    {
+        // 1e-8 is a tighter bound than VectorSmallNumber at 1e-5. Choose the one that matches the
+        // tolerance the comparison needs.
+        VectorTinyThreshold = MakeVectorRegister(1E-08f, 1E-08f, 1E-08f, 1E-08f);
+    }
+
+    internal static void InitVectorHundredth()
+    {
+        VectorHundredth = MakeVectorRegister(0.01f, 0.01f, 0.01f, 0.01f);
+    }
+
+    internal static void InitVectorNegateW()
+    {
+        // Multiplying by this mask flips only the sign of w. For example, (2, 3, 4, 5) becomes (2,
+        // 3, 4, -5).
+        VectorNegateW = MakeVectorRegister(1f, 1f, 1f, -1f);
+    }
+
+    internal static void InitVectorHalf()
+    {
+        VectorHalf = MakeVectorRegister(0.5f, 0.5f, 0.5f, 0.5f);
+    }
+
+    internal static void InitVectorNegateXyz()
+    {
+        // This mask flips x, y and z and keeps w. For example, (2, 3, 4, 5) becomes (-2, -3, -4,
+        // 5).
+        VectorNegateXyz = MakeVectorRegister(-1f, -1f, -1f, 1f);
+    }
+
+    internal static void InitVectorNegateYw()
+    {
+        // This mask flips y and w. For example, (2, 3, 4, 5) becomes (2, -3, 4, -5).
+        VectorNegateYw = MakeVectorRegister(1f, -1f, 1f, -1f);
+    }
+
+    internal static void InitVectorNegateZw()
+    {
+        VectorNegateZw = MakeVectorRegister(1f, 1f, -1f, -1f);
+    }
+
+    internal static void InitVectorNegateXw()
+    {
+        VectorNegateXw = MakeVectorRegister(-1f, 1f, 1f, -1f);
+    }
+
+    internal static void InitVectorSmallNumber()
+    {
+        VectorSmallNumber = MakeVectorRegister(1E-05f, 1E-05f, 1E-05f, 1E-05f);
+    }
+
+    internal static void InitVectorOnes()
+    {
+        // This holds the same values as VectorOne. Both exist, and changing one does not change
+        // the other.
+        VectorOnes = MakeVectorRegister(1f, 1f, 1f, 1f);
+    }
+
+    internal static void InitSdkVersion2_3_3_1()
+    {
+        SdkVersion2_3_3_1 = MakeVersion(2, 3, 3, 1);
+    }
+
+    internal static void InitSdkVersion2_3_3_0()
+    {
+        SdkVersion2_3_3_0 = MakeVersion(2, 3, 3, 0);
+    }
+
+    internal static void InitSdkVersion2_2_0_0()
+    {
+        SdkVersion2_2_0_0 = MakeVersion(2, 2, 0, 0);
+    }
+
+    internal static void InitClientVersion2_3_3_1()
+    {
+        // The client version matches SdkVersion2_3_3_1 in value but is kept as a separate
+        // constant.
+        ClientVersion2_3_3_1 = MakeVersion(2, 3, 3, 1);
+    }
+
+    internal static void InitSdkVersion2_3_0_0()
+    {
+        SdkVersion2_3_0_0 = MakeVersion(2, 3, 0, 0);
+    }
+
+    internal static void InitSdkVersion2_3_1_32()
+    {
+        // 0x20 is the 32 in the name.
+        SdkVersion2_3_1_32 = MakeVersion(2, 3, 1, 0x20);
+    }
+
+    internal static void InitSdkVersion2_3_2_32()
+    {
+        SdkVersion2_3_2_32 = MakeVersion(2, 3, 2, 0x20);
+    }
+
+    /// <summary>
+    /// Matching uses reference identity, not Equals, so an equal but different Node instance is not
+    /// found. If a node appears more than once, the first index is returned, and -1 means it is
+    /// absent. A null list throws.
+    /// </summary>
+    internal static int IndexOfNode(List<Node> list, Node searchItem)
+    {
+        int num = 0;
+        using (List<Node>.Enumerator enumerator = list.GetEnumerator())
+        {
+            while (enumerator.MoveNext())
+            {
+                if (ReferenceEquals(enumerator.Current, searchItem))
+                {
+                    return num;
+                }
+                num += 1;
+            }
+        }
+        return -1;
+    }
+
+    internal static unsafe wxWindow* GetGraphEditorMainWindow(WxNTGraphEditorHostWindow* e)
+    {
+        // The graph editor host orders its slots differently from the AnimNotify host: host panel
+        // at 0x1b0, main window at 0x1b4 and property window at 0x1b8. Do not copy offsets between
+        // the two.
+        return *((wxWindow**) ((byte*) e + 0x1b4));
+    }
+
+    internal static unsafe WxNTHostPanel* GetGraphEditorHostPanel(WxNTGraphEditorHostWindow* e)
+    {
+        return *((WxNTHostPanel**) ((byte*) e + 0x1b0));
+    }
+
+    internal static unsafe WxPropertyWindowHost* GetGraphEditorPropertyWindow(WxNTGraphEditorHostWindow* e)
+    {
+        return *((WxPropertyWindowHost**) ((byte*) e + 440));
+    }
+
+    internal static unsafe void SerializeGraphEditorHostWindow(WxNTGraphEditorHostWindow* e, FArchive* ar)
+    {
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool GetTestResultsFlag(UnitTest.TestResults* e)
+    {
+        // The result flag is the single byte at 0x10, and any nonzero value counts as true.
+        return *((byte*) e + 0x10) != 0;
+    }
+
+    internal static unsafe INTGraphEditor_Node_Interface* StubGraphGetRootNode(StubActualGraph* e)
+    {
+        // The root node pointer sits at offset 20 of the stub graph, and the setter below writes
+        // that same slot.
+        return *((INTGraphEditor_Node_Interface**) ((byte*) e + 20));
+    }
+
+    internal static unsafe void StubGraphSetRootNode(StubActualGraph* e, INTGraphEditor_Node_Interface* node)
+    {
+        *((INTGraphEditor_Node_Interface**) ((byte*) e + 20)) = node;
+    }
+
+    internal static unsafe void StubGraphGetNodes(StubActualGraph* e, StubNodeList* nodesOut)
+    {
+        int num = 0;
+        StubActualGraph* nodesIn = (StubActualGraph*) ((byte*) e + 8);
+        // The loop body is guarded, so an empty source adds nothing. Nodes are appended, so
+        // anything already in nodesOut is kept. The count is read again on every pass.
+        if (0 < StubNodeListCount(((StubNodeList*) nodesIn)))
+        {
+            do
+            {
+                StubNodeListAdd(nodesOut, (StubNodeListGet(((StubNodeList*) nodesIn), num)));
+                num += 1;
+            }
+            while (num < StubNodeListCount(((StubNodeList*) nodesIn)));
+        }
+    }
+
+    internal static unsafe void StubGraphClearNodes(StubActualGraph* e)
+    {
+        StubNodeListEmpty(((StubNodeList*) ((byte*) e + 8)), 0);
+    }
+
+    internal static unsafe UObject* StubGraphGetObject(StubActualGraph* e)
+    {
+        // Graph, node and link stubs all keep their backing UObject at offset 4.
+        return *((UObject**) ((byte*) e + 4));
+    }
+
+    internal static unsafe UClass* StubNodeGetClass(StubActualNode* e)
+    {
+        return null;
+    }
+
+    internal static unsafe void StubNodeGetLinks(StubActualNode* e, StubLinkList* linksOut)
+    {
+        int num = 0;
+        StubActualNode* linksIn = (StubActualNode*) ((byte*) e + 8);
+        // Same rule as for graph nodes: an empty link list adds nothing, and existing entries in
+        // linksOut stay.
+        if (0 < StubLinkListCount(((StubLinkList*) linksIn)))
+        {
+            do
+            {
+                StubLinkListAdd(linksOut, (StubLinkListGet(((StubLinkList*) linksIn), num)));
+                num += 1;
+            }
+            while (num < StubLinkListCount(((StubLinkList*) linksIn)));
+        }
+    }
+
+    internal static unsafe void StubNodeClearLinks(StubActualNode* e)
+    {
+        StubLinkListEmpty(((StubLinkList*) ((byte*) e + 8)), 0);
+    }
+
+    internal static unsafe float StubNodeGetX(StubActualNode* e)
+    {
+        // X is the float at offset 20 and Y is the float at offset 24. The getters and setters
+        // must use the same offsets.
+        return *((float*) ((byte*) e + 20));
+    }
+
+    internal static unsafe float StubNodeGetY(StubActualNode* e)
+    {
+        return *((float*) ((byte*) e + 0x18));
+    }
+
+    internal static unsafe void StubNodeSetX(StubActualNode* e, float x)
+    {
+        *((float*) ((byte*) e + 20)) = x;
+    }
+
+    internal static unsafe void StubNodeSetY(StubActualNode* e, float y)
+    {
+        *((float*) ((byte*) e + 0x18)) = y;
+    }
+
+    internal static unsafe void StubNodeSetFriendlyName(StubActualNode* e, FString* friendlyName)
+    {
+        // The name is assigned through AssignString into the FString at 0x1c, not by copying the
+        // pointer.
+        AssignString(((FString*) ((byte*) e + 0x1c)), friendlyName);
+    }
+
+    internal static unsafe void StubNodeSetGroupName(StubActualNode* e, FString* groupName)
+    {
+        // The group name is the FString at offset 40, which lies after the friendly name at 0x1c.
+        AssignString(((FString*) ((byte*) e + 40)), groupName);
+    }
+
+    internal static unsafe UObject* StubNodeGetObject(StubActualNode* e)
+    {
+        return *((UObject**) ((byte*) e + 4));
+    }
+
+    internal static unsafe INTGraphEditor_Node_Interface* StubLinkGetTarget(StubActualLink* e)
+    {
+        // The link target is at offset 8 of the link stub, the same place the setter writes.
+        return *((INTGraphEditor_Node_Interface**) ((byte*) e + 8));
+    }
+
+    internal static unsafe void StubLinkSetTarget(StubActualLink* e, INTGraphEditor_Node_Interface* target)
+    {
+        *((INTGraphEditor_Node_Interface**) ((byte*) e + 8)) = target;
+    }
+
+    internal static unsafe void StubLinkSetFriendlyName(StubActualLink* e, FString* friendlyName)
+    {
+        AssignString(((FString*) ((byte*) e + 0x18)), friendlyName);
+    }
+
+    internal static unsafe UObject* StubLinkGetObject(StubActualLink* e)
+    {
+        return *((UObject**) ((byte*) e + 4));
+    }
+
+    internal static void _RegisterNativeUnitTest_NTGraphEditor_Editor_Tests()
+    {
+    }
+
+    /// <summary>
+    /// Each test fixture pair is torn down separately. The test object goes through DestroyTest,
+    /// and its helper goes through the fixture-specific destroyer.
+    /// </summary>
+    internal static unsafe void DestroyDuplicateGraphObjectsTest(NTGraphEditor_Editor_Tests.TestNTGraphEditor_Editor_TestFixtureDuplicateGraphObjects* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyDuplicateGraphObjectsTestHelper(NTGraphEditor_Editor_Tests.NTGraphEditor_Editor_TestFixtureDuplicateGraphObjectsHelper* e)
+    {
+        DestroyEditorTestFixture((NTGraphEditor_Editor_TestFixture*) e);
+    }
+
+    internal static void _RegisterNativeUnitTest_NTGraphEditor_Graph_Tests()
+    {
+    }
+
+    internal static unsafe void DestroyGraphNameTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureName_MatchesActualGraphName* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyGraphNameTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureName_MatchesActualGraphNameHelper* e)
+    {
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyGraphActualInterfaceTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureActualGraphInterface_MatchesArgumentPassedToConstructor* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyGraphActualInterfaceTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureActualGraphInterface_MatchesArgumentPassedToConstructorHelper* e)
+    {
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyGraphActualObjectTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureActualGraphObject_MatchesArgumentPassedToConstructor* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyGraphActualObjectTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureActualGraphObject_MatchesArgumentPassedToConstructorHelper* e)
+    {
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyGraphNodesPopulatedTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureNodes_PopulatedFromActualGraphInterfacesNodesCollection* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyGraphNodesPopulatedTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureNodes_PopulatedFromActualGraphInterfacesNodesCollectionHelper* e)
+    {
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyGraphDuplicateNodeTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureNodes_DuplicateNodeInSourceList_OnlyContainsDuplicatedNodeOnce* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyGraphDuplicateNodeTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureNodes_DuplicateNodeInSourceList_OnlyContainsDuplicatedNodeOnceHelper* e)
+    {
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyGraphConvertTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureConvert* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyGraphConvertTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureConvertHelper* e)
+    {
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyGraphRootNodeGetTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureRootNodeGet* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyGraphRootNodeGetTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureRootNodeGetHelper* e)
+    {
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyGraphRootNodeSetTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureRootNodeSet* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyGraphRootNodeSetTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureRootNodeSetHelper* e)
+    {
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyGraphAddLinkToListTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureAddLink_AddsLinkToLinksList* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyGraphAddLinkToListTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureAddLink_AddsLinkToLinksListHelper* e)
+    {
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyGraphAddLinkToSourceNodeTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureAddLink_AddsLinkToSourceNodesLinksList* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyGraphAddLinkToSourceNodeTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureAddLink_AddsLinkToSourceNodesLinksListHelper* e)
+    {
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+    }
+
+    internal static void _RegisterNativeUnitTest_NTGraphEditor_Link_Tests()
+    {
+    }
+
+    internal static unsafe void DestroyLinkSourceTest(NTGraphEditor_Link_Tests.TestNTGraphEditor_Link_TestFixtureSource_MatchesArgumentGivenInConstructor* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyLinkSourceTestHelper(NTGraphEditor_Link_Tests.NTGraphEditor_Link_TestFixtureSource_MatchesArgumentGivenInConstructorHelper* e)
+    {
+        DestroyLinkTestFixture((NTGraphEditor_Link_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyLinkTargetTest(NTGraphEditor_Link_Tests.TestNTGraphEditor_Link_TestFixtureTarget_MatchesArgumentGivenInConstructor* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyLinkTargetTestHelper(NTGraphEditor_Link_Tests.NTGraphEditor_Link_TestFixtureTarget_MatchesArgumentGivenInConstructorHelper* e)
+    {
+        DestroyLinkTestFixture((NTGraphEditor_Link_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyLinkActualInterfaceTest(NTGraphEditor_Link_Tests.TestNTGraphEditor_Link_TestFixtureActualLinkInterface_MatchesArgumentGivenInConstructor* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyLinkActualInterfaceTestHelper(NTGraphEditor_Link_Tests.NTGraphEditor_Link_TestFixtureActualLinkInterface_MatchesArgumentGivenInConstructorHelper* e)
+    {
+        DestroyLinkTestFixture((NTGraphEditor_Link_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyLinkActualObjectTest(NTGraphEditor_Link_Tests.TestNTGraphEditor_Link_TestFixtureActualLinkObject_MatchesArgumentGivenInConstructor* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyLinkActualObjectTestHelper(NTGraphEditor_Link_Tests.NTGraphEditor_Link_TestFixtureActualLinkObject_MatchesArgumentGivenInConstructorHelper* e)
+    {
+        DestroyLinkTestFixture((NTGraphEditor_Link_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyLinkEqualsTest(NTGraphEditor_Link_Tests.TestNTGraphEditor_Link_TestFixtureEquals* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyLinkEqualsTestHelper(NTGraphEditor_Link_Tests.NTGraphEditor_Link_TestFixtureEqualsHelper* e)
+    {
+        DestroyLinkTestFixture((NTGraphEditor_Link_TestFixture*) e);
+    }
+
+    internal static void _RegisterNativeUnitTest_NTGraphEditor_Node_Tests()
+    {
+    }
+
+    internal static unsafe void DestroyNodeFriendlyNameGetterTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureFriendlyName_GetterReturnsActualObjectFriendlyName* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyNodeFriendlyNameGetterTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureFriendlyName_GetterReturnsActualObjectFriendlyNameHelper* e)
+    {
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyNodeFriendlyNameSetterTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureFriendlyName_SetterSetsActualObjectFriendlyName* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyNodeFriendlyNameSetterTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureFriendlyName_SetterSetsActualObjectFriendlyNameHelper* e)
+    {
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+    }
+
+    internal static void InitNodeTestsFlag()
+    {
+        NodeTestsFlag = true;
+    }
+
+    internal static unsafe void DestroyNodeFriendlyNameChangedTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureFriendlyName_SetterFiresFriendlyNameChangedAction* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyNodeFriendlyNameChangedTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureFriendlyName_SetterFiresFriendlyNameChangedActionHelper* e)
+    {
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyNodeGroupNameGetterTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureGroupName_GetterReturnsActualObjectGroupName* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyNodeGroupNameGetterTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureGroupName_GetterReturnsActualObjectGroupNameHelper* e)
+    {
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyNodeGroupNameSetterTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureGroupName_SetterSetsActualObjectGroupName* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyNodeGroupNameSetterTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureGroupName_SetterSetsActualObjectGroupNameHelper* e)
+    {
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyNodeEqualsTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureEquals* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyNodeEqualsTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureEqualsHelper* e)
+    {
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyNodeLinksTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureLinks* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyNodeLinksTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureLinksHelper* e)
+    {
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyNodeFindDescendantsTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureFindDescendants* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyNodeFindDescendantsTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureFindDescendantsHelper* e)
+    {
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyNodeXTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureX_GetsAndSetsAcualNodeX* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyNodeXTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureX_GetsAndSetsAcualNodeXHelper* e)
+    {
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+    }
+
+    internal static unsafe void DestroyNodeYTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureY_GetsAndSetsAcualNodeX* e)
+    {
+        DestroyTest((UnitTest.Test*) e);
+    }
+
+    internal static unsafe void DestroyNodeYTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureY_GetsAndSetsAcualNodeXHelper* e)
+    {
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+    }
+
+    internal static unsafe uint InitMassiveLodsPage(NTMassiveLodsPage* e, WxNTMassiveLodsPageHost* InParentHost, HWND__* InParentWindowHandle)
+    {
+        msclr.MassiveLodsPageRoot* massiveLodsPagePtr = (msclr.MassiveLodsPageRoot*) ((byte*) e + 4);
+        // The managed page wrapper has to be stored in the root at offset 4 before
+        // GetMassiveLodsPage can resolve it. The value returned is whatever the page's own init
+        // returns.
+        SetMassiveLodsPageRoot(massiveLodsPagePtr, new MNTMassiveLodsPage(e));
+        return GetMassiveLodsPage((MassiveLodsPageHandle*) massiveLodsPagePtr).InitMassiveLodsPage(InParentHost, InParentWindowHandle);
+    }
+
+    internal static unsafe void ShowMassiveLodsPage(NTMassiveLodsPage* e, uint bShow)
+    {
+        bool flag = bShow != 0;
+        // These are Win32 ShowWindow codes: 5 shows the window and 0 hides it. Any nonzero bShow
+        // counts as show, so 2 behaves like 1.
+        int nCmdShow = flag ? 5 : 0;
+        ShowWindow(GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).GetWindowHandle(), nCmdShow);
+    }
+
+    internal static unsafe void RefreshMassiveLodsPage(NTMassiveLodsPage* e)
+    {
+        GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).Refresh();
+    }
+
+    internal static unsafe void RefreshAllMassiveLodsPage(NTMassiveLodsPage* e)
+    {
+        GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).RefreshAll();
+    }
+
+    internal static unsafe void ResizeMassiveLodsPage(NTMassiveLodsPage* e, HWND__* hWndParent, int x, int y, int Width, int Height)
+    {
+        GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).Resize(hWndParent, x, y, Width, Height);
+    }
+
+    internal static unsafe void FocusMassiveLodsPage(NTMassiveLodsPage* e)
+    {
+        if (GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)) != null)
+        {
+            GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).SetFocus();
+        }
+        // The page is refreshed after focus is set, so the focused page shows current data.
+        GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).Refresh();
+    }
+
+    internal static unsafe void OnMassiveLodsPageCallback(NTMassiveLodsPage* e, ECallbackEventType Event)
+    {
+        if (GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)) != null)
+        {
+            FrameworkElement rootVisual = (FrameworkElement)GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).GetRootVisual();
+            // Before a map loads, the whole WPF tree is disabled so the user cannot edit the page
+            // while its data is being replaced. Returning here leaves it disabled until the
+            // post-load event arrives.
+            if (Event == ECallbackEventType.CALLBACK_PreLoadMap)
+            {
+                rootVisual.IsEnabled = false;
+                return;
+            }
+            // After the load, the tree is enabled again and fully refreshed, so it shows the new
+            // map's data. Events other than pre-load and post-load are ignored.
+            if (Event == ECallbackEventType.CALLBACK_PostLoadMap)
+            {
+                rootVisual.IsEnabled = true;
+                GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).RefreshAll();
+            }
+        }
+    }
+
+    internal static uint MineCurrentWorldSoundBanks()
+    {
+        // A fresh miner and default options are made on every call. The result is always 1,
+        // whatever mining does.
+        JalraRia.QuariTo.SoundBankMiner.Miner miner = new JalraRia.QuariTo.SoundBankMiner.Miner();
+        JalraRia.SybeRel.SoundBankMiner.Model.MineOptions options = new JalraRia.SybeRel.SoundBankMiner.Model.MineOptions();
+        miner.MineCurrentWorld(options);
+        return 1;
+    }
+
+    internal static void ShowSoundBankMiner()
+    {
+        // Every call builds a new miner and proxy and passes them to the bootstrap.
+        MainWindowBootstrap.Show(new JalraRia.QuariTo.SoundBankMiner.Miner(), new JalraRia.QuariTo.SoundBankMiner.UnrealEdProxy());
+    }
+
+    internal static void ShutdownSoundBankMiner()
+    {
+        MainWindowBootstrap.Shutdown();
+    }
+
+    internal static unsafe void* DeleteExportHandle(ExportHandle* e, uint r)
+    {
+        // This follows the same rule as DeleteSelectionElement: the releasable part is always
+        // destroyed, and the memory is freed only when bit 0 of r is set.
+        DestroyReleasable(((ReleasableBase*) e));
+        if ((r & 1) != 0)
+        {
+            delete(e);
+        }
+        return e;
+    }
+
+    internal static unsafe void DestroyExportHandle(ExportHandle* e)
+    {
+        DestroyReleasable((ReleasableBase*) e);
+    }
+
+    internal static unsafe void DestroyReleasableHandle(ReleasableHandle* e)
+    {
+        DestroyReleasable((ReleasableBase*) e);
+    }
+
+    internal static unsafe void DestroyReleasableReference(ReleasableReference* e)
+    {
+        DestroyReleasable((ReleasableBase*) e);
+    }
+
+    internal static unsafe void* DeleteResourceHandle(ResourceHandle* e, uint r)
+    {
+        // The resource base is destroyed first, and the block is freed only when bit 0 of r is
+        // set. Freeing before destroying would run teardown on released memory.
+        DestroyReleasableResource(((ReleasableResourceBase*) e));
+        if ((r & 1) != 0)
+        {
+            delete(e);
+        }
+        return e;
+    }
+
+    internal static unsafe void DestroyResourceHandle(ResourceHandle* e)
+    {
+        DestroyReleasableResource((ReleasableResourceBase*) e);
+    }
+
+    internal static unsafe void DestroyResourceReference(ResourceReference* e)
+    {
+        DestroyReleasableResource((ReleasableResourceBase*) e);
+    }
+
+    internal static unsafe void DestroyResourcePointer(ResourcePointer* e)
+    {
+        DestroyReleasableResource((ReleasableResourceBase*) e);
+    }
+
+    internal static unsafe msclr.MassiveLodsPageRoot* InitMassiveLodsPageRoot(msclr.MassiveLodsPageRoot* e, MNTMassiveLodsPage _ptr)
+    {
+        // The GCHandle keeps the managed page alive while native memory holds it, because the
+        // collector cannot see native pointers. Its IntPtr is written into the first pointer-sized
+        // slot of e. The handle stays allocated until someone frees it explicitly.
+        GCHandle handle = GCHandle.Alloc(_ptr);
+        *(void**) e = GCHandle.ToIntPtr(handle).ToPointer();
+        return e;
+    }
+
+    internal static unsafe msclr.MassiveLodsPageRoot* AssignMassiveLodsPageRoot(msclr.MassiveLodsPageRoot* e, MNTMassiveLodsPage _right)
+    {
+        return SetMassiveLodsPageRoot(e, _right);
+    }
+
+    internal static unsafe MNTMassiveLodsPage MassiveLodsPageRootArrow(msclr.MassiveLodsPageRoot* e)
+    {
+        // The arrow and value accessors both resolve through the same handle, so they return the
+        // same page.
+        return GetMassiveLodsPage((MassiveLodsPageHandle*) e);
+    }
+
+    internal static unsafe MNTMassiveLodsPage MassiveLodsPageRootValue(msclr.MassiveLodsPageRoot* e)
+    {
+        return GetMassiveLodsPage((MassiveLodsPageHandle*) e);
+    }
+}

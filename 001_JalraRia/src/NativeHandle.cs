@@ -1,0 +1,37 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// Holds a raw pointer without owning it; replacing or dropping it never frees the object.
+/// </summary>
+internal class NativeHandle
+{
+	protected unsafe NativeObject* NativePointer;
+
+	public unsafe NativeHandle()
+	{
+		NativePointer = null;
+	}
+
+	[SpecialName]
+	[return: MarshalAs(UnmanagedType.U1)]
+	public unsafe bool op_Implicit()
+	{
+		if ((nint)NativePointer == 0)
+		{
+			return false;
+		}
+		return true;
+	}
+
+	public unsafe NativeObject* Get()
+	{
+		return NativePointer;
+	}
+
+	public virtual unsafe void Reset(NativeObject* InNativePointer)
+	{
+		NativePointer = InNativePointer;
+	}
+}

@@ -1,0 +1,215 @@
+using JalraRia.SybeRel;
+using JalraRia.SybeRel.AnimNotifyEditor;
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+
+namespace JalraRia.QuariTo.AnimNotifyEditor
+{
+internal partial class NTAnimNotify : IAnimNotify, IDisposable
+{
+    /// <summary>
+    /// Native notify object this wrapper edits; property edits write into it.
+    /// </summary>
+    protected unsafe UAnimNotify* m_actualNotify;
+
+    protected unsafe UAnimSequence* m_actualParentSequence;
+
+    protected IAnimSequence m_parentSequence;
+
+    protected ObjectPropertyDictionary m_objectProperties;
+
+    protected NTObjectProperty_Int m_layerIdProperty;
+
+    /// <summary>
+    /// Non-null only while the notify is transient; every getter then reads from this block instead
+    /// of the property dictionary.
+    /// </summary>
+    protected unsafe AnimNotifyTransientData* m_transientData;
+
+    public virtual unsafe string Name
+    {
+        get
+        {
+            if (IsTransient)
+            {
+                // Transient name is the string stored 12 bytes into the transient block.
+                return new string(Module1.drj((FString*)((byte*)this.m_transientData + 12)));
+            }
+            return this.ObjectProperties["Name"].StringValue;
+        }
+    }
+
+    public virtual unsafe float Time
+    {
+        get
+        {
+            if (this.IsTransient)
+            {
+                // Transient time is the float 24 bytes into the transient block.
+                return *(float*)((void*)((IntPtr)((void*)this.m_transientData) + 24));
+            }
+            // float.Parse uses the current culture, matching the string.Format("{0}") used by the
+            // setter.
+            float value2 = float.Parse(this.ObjectProperties["Time"].StringValue);
+            return value2;
+        }
+        set
+        {
+            // The setter always writes through the property dictionary, even while transient, so
+            // it only takes effect on the non-transient data.
+            this.ObjectProperties["Time"].StringValue = string.Format("{0}", value);
+        }
+    }
+
+    public virtual unsafe float Duration
+    {
+        get
+        {
+            if (this.IsTransient)
+            {
+                // Transient duration is the float 28 bytes into the transient block, right after
+                // the time.
+                return *(float*)((void*)((IntPtr)((void*)this.m_transientData) + 28));
+            }
+            float value2 = float.Parse(this.ObjectProperties["Duration"].StringValue);
+            return value2;
+        }
+        set
+        {
+            this.ObjectProperties["Duration"].StringValue = string.Format("{0}", value);
+        }
+    }
+
+    public virtual unsafe string Comment
+    {
+        get
+        {
+            if (IsTransient)
+            {
+                // Transient comment is the string 32 bytes into the transient block.
+                return new string(Module1.drj((FString*)((byte*)this.m_transientData + 32)));
+            }
+            return this.ObjectProperties["Comment"].StringValue;
+        }
+        set
+        {
+            this.ObjectProperties["Comment"].StringValue = string.Format("{0}", value);
+        }
+    }
+
+    public virtual unsafe int LayerId
+    {
+        get
+        {
+            if (this.IsTransient)
+            {
+                // Transient layer id is the int 44 bytes into the transient block.
+                return *(int*)((byte*)this.m_transientData + 44);
+            }
+            // Layer id comes from the dedicated int property, not from the dictionary by name.
+            return int.Parse(this.m_layerIdProperty.StringValue);
+        }
+        set
+        {
+            this.m_layerIdProperty.StringValue = string.Format("{0}", value);
+        }
+    }
+
+    public virtual ObjectPropertyDictionary ObjectProperties
+    {
+        get
+        {
+            return this.m_objectProperties;
+        }
+    }
+
+    public virtual unsafe bool IsTransient
+    {
+        [return: MarshalAs(UnmanagedType.U1)]
+        get
+        {
+            // Transient exactly when a transient data block is attached.
+            return (IntPtr)((void*)this.m_transientData) != IntPtr.Zero;
+        }
+        [param: MarshalAs(UnmanagedType.U1)]
+        set
+        {
+            if (value)
+            {
+                SetTransient();
+            }
+            else
+            {
+                SetNonTransient();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Starts non-transient and builds the property wrappers right away, so the native notify must
+    /// be valid at construction.
+    /// </summary>
+    public unsafe NTAnimNotify(UAnimNotify* actualNotify, UAnimSequence* actualParentSequence, IAnimSequence parentSequence)
+    {
+        m_actualNotify = actualNotify;
+        m_actualParentSequence = actualParentSequence;
+        m_parentSequence = parentSequence;
+        m_transientData = null;
+        CreateObjectProperties();
+    }
+
+    public unsafe UAnimNotify* GetActualNotify()
+    {
+        return this.m_actualNotify;
+    }
+
+    public unsafe UAnimSequence* GetActualParentSequence()
+    {
+        return this.m_actualParentSequence;
+    }
+
+    /// <summary>
+    /// Maps a native property to the matching typed wrapper, checked in order bool, float, int,
+    /// object, string, with the notify as owner; returns null for any other kind, so callers must
+    /// skip nulls.
+    /// </summary>
+    protected unsafe BaseObjectProperty CreateObjectProperty(UProperty* actualProp)
+    {
+        if (Module1.eiq((UObject*)actualProp) != null)
+        {
+            UAnimNotify* owner = m_actualNotify;
+            return new NTObjectProperty_Bool(actualProp, (UObject*)owner, this);
+        }
+        if (Module1.eis((UObject*)actualProp) != null)
+        {
+            UAnimNotify* owner2 = m_actualNotify;
+            return new NTObjectProperty_Float(actualProp, (UObject*)owner2, this);
+        }
+        if (Module1.eir((UObject*)actualProp) != null)
+        {
+            UAnimNotify* owner3 = m_actualNotify;
+            return new NTObjectProperty_Int(actualProp, (UObject*)owner3, this);
+        }
+        if (Module1.eip((UObject*)actualProp) != null)
+        {
+            UAnimNotify* owner4 = m_actualNotify;
+            return new NTObjectProperty_UObject(actualProp, (UObject*)owner4, this);
+        }
+        // Both kinds checked here share the string wrapper.
+        if (Module1.eiu((UObject*)actualProp) != null || Module1.eit((UObject*)actualProp) != null)
+        {
+            UAnimNotify* owner5 = m_actualNotify;
+            return new NTObjectProperty_String(actualProp, (UObject*)owner5, this);
+        }
+        return null;
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
+}

@@ -1,0 +1,94 @@
+using JalraRia.SybeRel;
+using JalraRia.SybeRel.AnimNotifyEditor;
+using System;
+
+namespace JalraRia.QuariTo.AnimNotifyEditor
+{
+	internal class NTObjectProperty_EventWrapper : NTObjectProperty_Base
+	{
+		private unsafe UAnimNotify* m_notify;
+
+		private unsafe UAnimSequence* m_parentSequence;
+
+		private MemberVar m_memberVarToWrap;
+
+		private string m_name;
+
+		/// <summary>
+		/// Name is the enum member name, computed once and cached.
+		/// </summary>
+		public override string Name
+		{
+			get
+			{
+				if (m_name == null)
+				{
+					m_name = Enum.GetName(typeof(MemberVar), m_memberVarToWrap);
+				}
+				return m_name;
+			}
+		}
+
+		public override string MetaData
+		{
+			get
+			{
+				return string.Empty;
+			}
+		}
+
+		public override Type TypeRepresented
+		{
+			get
+			{
+				switch (m_memberVarToWrap)
+				{
+				case MemberVar.Time:
+					return typeof(float);
+				case MemberVar.Duration:
+					return typeof(float);
+				case MemberVar.Comment:
+					return typeof(string);
+				default:
+					// Thrown for any member other than Time, Duration or Comment.
+					throw new Exception("Unexpected value of m_memberVarToWrap");
+				}
+			}
+		}
+
+		/// <summary>
+		/// No native property or owner is passed; the wrapper reaches the data through the notify
+		/// and its sequence.
+		/// </summary>
+		public unsafe NTObjectProperty_EventWrapper(UAnimNotify* notify, UAnimSequence* parentSequence, MemberVar m_memberVarToWrap, IAnimNotify parentNotify)
+			: base(null, null, parentNotify)
+		{
+			m_notify = notify;
+			m_parentSequence = parentSequence;
+			m_name = null;
+			this.m_memberVarToWrap = m_memberVarToWrap;
+		}
+
+		/// <summary>
+		/// Finds the event whose notify is this one by a linear search; null if the notify is no
+		/// longer in the sequence.
+		/// </summary>
+		private unsafe FAnimNotifyEvent* GetNotifyEvent()
+		{
+			ck* pntr = (ck*)((byte*)m_parentSequence + 64);
+			int num = Module1.eke((ds*)pntr);
+			checked
+			{
+				for (int i = 0; i < num; i++)
+				{
+					FAnimNotifyEvent* ptr = Module1.ekf((ds*)pntr, i);
+					if (*(UAnimNotify**)((byte*)ptr + 4) == m_notify)
+					{
+						return ptr;
+					}
+				}
+				return null;
+			}
+		}
+	}
+}

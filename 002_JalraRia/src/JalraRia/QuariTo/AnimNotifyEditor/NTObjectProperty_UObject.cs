@@ -1,0 +1,40 @@
+using JalraRia.SybeRel;
+using JalraRia.SybeRel.AnimNotifyEditor;
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace JalraRia.QuariTo.AnimNotifyEditor
+{
+	internal class NTObjectProperty_UObject : NTObjectProperty_Base
+	{
+		/// <summary>
+		/// Writes are ignored, and IsEditable is false, so object references are read-only here.
+		/// </summary>
+		public override string StringValue
+		{
+			set
+			{
+			}
+		}
+
+		public override bool IsEditable
+		{
+			[return: MarshalAs(UnmanagedType.U1)]
+			get
+			{
+				return false;
+			}
+		}
+
+		public unsafe NTObjectProperty_UObject(UProperty* prop, UObject* owner, IAnimNotify parentAnimNotify)
+			: base(prop, owner, parentAnimNotify)
+		{
+			// Rejects any property that is not an object property.
+			if (Module1.dnn((UObject*)m_property, Module1.eja()) == 0)
+			{
+				throw new ArgumentException("NTObjectProperty_UObject only supports UObject properties");
+			}
+		}
+	}
+}

@@ -1,0 +1,135 @@
+using System;
+
+namespace JalraRia.QuariTo.GraphEditor {
+    using System.Runtime.InteropServices;
+    using Exception = System.Exception;
+
+    /// <summary>
+    /// Defines a link implementation.
+    /// </summary>
+    partial class Link : JalraRia.SybeRel.GraphEditor.Model.ILink, ITransientObject, IDisposable {
+        public unsafe Link(INTGraphEditor_Link_Interface* actualLinkInterface,
+                          JalraRia.SybeRel.GraphEditor.Model.INode sourceNode,
+                          JalraRia.SybeRel.GraphEditor.Model.INode targetNode)
+        {
+            Init(actualLinkInterface, sourceNode, targetNode);
+        }
+
+        /// <summary>
+        /// Creates a link with a null Target. Node.FindDescendants skips such links.
+        /// </summary>
+        public unsafe Link(INTGraphEditor_Link_Interface* actualLinkInterface,
+                          JalraRia.SybeRel.GraphEditor.Model.INode sourceNode)
+        {
+            Init(actualLinkInterface, sourceNode, null);
+        }
+
+        public virtual event JalraRia.SybeRel.GraphEditor.Model.FriendlyNameChangedAction FriendlyNameChanged;
+
+        [System.Runtime.CompilerServices.SpecialName]
+        protected virtual void raise_FriendlyNameChanged()
+        {
+            // Local copy of the handler, so an unsubscribe between the check and the call cannot
+            // leave a null delegate.
+            JalraRia.SybeRel.GraphEditor.Model.FriendlyNameChangedAction handler = this.FriendlyNameChanged;
+            if (handler != null) {
+                handler();
+            }
+        }
+
+        public virtual JalraRia.SybeRel.GraphEditor.Model.INode Source
+        {
+            get {
+                return m_sourceNode;
+            }
+        }
+
+        public virtual JalraRia.SybeRel.GraphEditor.Model.INode Target
+        {
+            get {
+                return m_targetNode;
+            }
+        }
+
+        public virtual unsafe bool IsTransient
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get {
+                // A link is transient exactly when native transient data is attached to it.
+                return (m_transientData != null);
+            }
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public override bool Equals(object other)
+        {
+            // Only another Link can be equal to this one. Any other type, or null, returns false.
+            Link otherLink = (other as Link);
+            if (otherLink == null) {
+                return false;
+            }
+
+            return (m_id == otherLink.m_id);
+        }
+
+        /// <summary>
+        /// A change made to the native link from outside is reported to listeners as a friendly
+        /// name change.
+        /// </summary>
+        public void OnChangedExternally()
+        {
+            raise_FriendlyNameChanged();
+        }
+
+        public unsafe INTGraphEditor_Link_Interface* ActualLinkInterface
+        {
+            get {
+                return m_actualLinkInterface;
+            }
+        }
+
+        public unsafe UObject* ActualLinkObject
+        {
+            get {
+                return m_actualLinkObject;
+            }
+        }
+
+        [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool memberAlreadyDisposed)
+        {
+            // True runs the full DestroyLinkImplementation. False releases only native state.
+            if (memberAlreadyDisposed) {
+                DestroyLinkImplementation();
+            }
+            else {
+                // Cleanup unmanaged resources _only_
+                CleanupNativeObject();
+            }
+        }
+
+        public void Dispose()
+        {
+            // Suppress finalization only after the full teardown, so the native cleanup does not
+            // run twice.
+            Dispose(true);
+            System.GC.SuppressFinalize(this);
+        }
+
+        /// <summary>
+        /// Holds the implementation of the ILink interface that this wrapper
+        ///  hides away.
+        /// </summary>
+        unsafe INTGraphEditor_Link_Interface* m_actualLinkInterface;
+        unsafe UObject* m_actualLinkObject;
+
+        JalraRia.SybeRel.GraphEditor.Model.INode m_sourceNode;
+        JalraRia.SybeRel.GraphEditor.Model.INode m_targetNode;
+        
+        // Identifier of the link, must be unique across the graph
+        System.ValueType m_id;
+
+        // Null for non-transients; set otherwise
+        unsafe TransientData* m_transientData;
+    }
+}

@@ -1,0 +1,1254 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows;
+
+//=============================================================================
+//  FLandscapeEditWindow Exported Functions
+//=============================================================================
+
+#region FLandscapeEditWindow Exported Function Wrappers
+
+unsafe internal partial class Module1
+{
+
+    /// <summary>
+    /// Forwards editor callbacks to the managed landscape window; if no managed window is attached
+    /// to the handle, the event is dropped.
+    /// </summary>
+    internal static unsafe void LandscapeEditWindow_Send(FLandscapeEditWindow* e, ECallbackEventType Event)
+    {
+        if (LandscapeEditWindowRoot_Get(&e->WindowControl) != null)
+        {
+            // rootVisual is fetched before the switch even though only the modal cases use it; the
+            // cast throws if the root visual is not a FrameworkElement.
+            FrameworkElement rootVisual = (FrameworkElement)LandscapeEditWindowRoot_Get(&e->WindowControl).GetRootVisual();
+            switch (Event)
+            {
+                // Map, world and property changes all rebuild the landscape list so it never shows
+                // landscapes from a map that was unloaded or edited.
+                case ECallbackEventType.CALLBACK_MapChange:
+                case ECallbackEventType.CALLBACK_WorldChange:
+                case ECallbackEventType.CALLBACK_ObjectPropertyChanged:
+                    LandscapeEditWindowRoot_Get(&e->WindowControl).UpdateLandscapeList();
+                    break;
+                // Pre-modal and post-modal are expected in pairs: the panel stays disabled from
+                // the first until the second arrives.
+                case ECallbackEventType.CALLBACK_EditorPreModal:
+                    rootVisual.IsEnabled = false;
+                    break;
+                case ECallbackEventType.CALLBACK_EditorPostModal:
+                    rootVisual.IsEnabled = true;
+                    break;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Each Notify wrapper below checks the handle first, so notifications arriving before a
+    /// managed window is assigned, or after it is cleared, are silently ignored.
+    /// </summary>
+    internal static unsafe void LandscapeEditWindow_NotifyCurrentToolChanged(FLandscapeEditWindow* e, FString* ToolSetName)
+    {
+        if (LandscapeEditWindowRoot_Get(&e->WindowControl) != null)
+        {
+            // The native FString is converted by cjb before crossing into managed code.
+            LandscapeEditWindowRoot_Get(&e->WindowControl).NotifyCurrentToolChanged(cjb(ToolSetName));
+        }
+    }
+
+    internal static unsafe void LandscapeEditWindow_NotifyMaskEnableChanged(FLandscapeEditWindow* e, uint bEnabled)
+    {
+        if (LandscapeEditWindowRoot_Get(&e->WindowControl) != null)
+        {
+            // Any nonzero native value counts as enabled, so 1 and 0xFFFFFFFF both give true.
+            bool enabled = bEnabled != 0u;
+            LandscapeEditWindowRoot_Get(&e->WindowControl).NotifyMaskEnableChanged(enabled);
+        }
+    }
+
+    internal static unsafe void LandscapeEditWindow_NotifyBrushSizeChanged(FLandscapeEditWindow* e, float Radius)
+    {
+        if (LandscapeEditWindowRoot_Get(&e->WindowControl) != null)
+        {
+            LandscapeEditWindowRoot_Get(&e->WindowControl).NotifyBrushSizeChanged(Radius);
+        }
+    }
+
+    internal static unsafe void LandscapeEditWindow_NotifyBrushComponentSizeChanged(FLandscapeEditWindow* e, int Size)
+    {
+        if (LandscapeEditWindowRoot_Get(&e->WindowControl) != null)
+        {
+            LandscapeEditWindowRoot_Get(&e->WindowControl).NotifyBrushComponentSizeChanged(Size);
+        }
+    }
+
+}
+
+#endregion // FLandscapeEditWindow Exported Function Wrappers
+
+//=============================================================================
+//  Managed Handle Helpers
+//=============================================================================
+
+#region Managed Handle Helpers
+
+unsafe internal partial class Module1
+{
+
+    /// <summary>
+    /// Construct, Destruct, Assign and Get form the lifetime of one GCHandle stored in a native
+    /// struct. Construct allocates a handle with a null target; Assign swaps the target without
+    /// reallocating; Destruct frees it. Get and Deref on a destructed root would read a freed
+    /// handle, so Destruct must come last.
+    /// </summary>
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecuritySafeCritical]
+    internal static unsafe lr* ConsolidateObjectsPanelRoot_Construct(lr* root)
+    {
+        // GCHandle.Alloc without a type gives a normal (non-pinned) handle: it keeps the managed
+        // object alive but does not fix its address, which is all a native owner needs here.
+        IntPtr handle = GCHandle.ToIntPtr(GCHandle.Alloc(null));
+        root->_handle = handle.ToPointer();
+        return root;
+    }
+
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static unsafe void ConsolidateObjectsPanelRoot_Destruct(lr* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        handle.Free();
+        // Nulling the pointer after Free leaves no stale handle value in the native struct.
+        root->_handle = null;
+    }
+
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static unsafe lr* ConsolidateObjectsPanelRoot_Assign(lr* root, MConsolidateObjectsPanel panel)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        // Replacing the target does not dispose or release the previous object; callers that own
+        // it must dispose it first, as the Handle_Reset and Handle_Assign helpers do.
+        handle.Target = panel;
+        return root;
+    }
+
+    [System.Security.SecuritySafeCritical]
+    internal static unsafe MConsolidateObjectsPanel ConsolidateObjectsPanelRoot_Get(lr* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        // The cast throws InvalidCastException if the handle holds an object of another type; a
+        // null target returns null.
+        return (MConsolidateObjectsPanel)handle.Target;
+    }
+
+    /// <summary>
+    /// Deref behaves exactly like Get; both names are kept for callers that use either.
+    /// </summary>
+    [System.Security.SecuritySafeCritical]
+    internal static unsafe MConsolidateObjectsPanel ConsolidateObjectsPanelRoot_Deref(lr* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        return (MConsolidateObjectsPanel)handle.Target;
+    }
+
+    [System.Security.SecuritySafeCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static unsafe lu* FileSystemNotificationRoot_Construct(lu* root)
+    {
+        IntPtr handle = GCHandle.ToIntPtr(GCHandle.Alloc(null));
+        root->_handle = handle.ToPointer();
+        return root;
+    }
+
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static unsafe void FileSystemNotificationRoot_Destruct(lu* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        handle.Free();
+        root->_handle = null;
+    }
+
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static unsafe lu* FileSystemNotificationRoot_Assign(lu* root, MFileSystemNotificationWrapper wrapper)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        handle.Target = wrapper;
+        return root;
+    }
+
+    [System.Security.SecuritySafeCritical]
+    internal static unsafe MFileSystemNotificationWrapper FileSystemNotificationRoot_Get(lu* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        return (MFileSystemNotificationWrapper)handle.Target;
+    }
+
+    [System.Security.SecuritySafeCritical]
+    internal static unsafe MFileSystemNotificationWrapper FileSystemNotificationRoot_Deref(lu* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        return (MFileSystemNotificationWrapper)handle.Target;
+    }
+
+    /// <summary>
+    /// Auto-handle reset: if the new window differs by reference from the current one, the current
+    /// one is disposed before the handle is retargeted. Passing the same instance does nothing, so
+    /// an object is never disposed while it remains assigned.
+    /// </summary>
+    internal static unsafe void LightingToolsWindowHandle_Reset(msclr.lv* autoHandle, MLightingToolsWindow _new_ptr)
+    {
+        if (!object.ReferenceEquals(LightingToolsWindowRoot_Get(&autoHandle->m_handle), _new_ptr))
+        {
+            if (LightingToolsWindowRoot_Get(&autoHandle->m_handle) != null)
+            {
+                // The managed window is treated as IDisposable; the null test after the implicit
+                // conversion repeats the one above and never fails here.
+                IDisposable disposable = LightingToolsWindowRoot_Get(&autoHandle->m_handle);
+                if (disposable != null)
+                {
+                    disposable.Dispose();
+                }
+            }
+            // Assignment happens after disposal, so the handle never points at a new window while
+            // the old one is still live in it; passing null disposes and clears.
+            LightingToolsWindowRoot_Assign(&autoHandle->m_handle, _new_ptr);
+        }
+    }
+
+    internal static unsafe void LandscapeEditWindowHandle_Reset(msclr.lw* autoHandle, MLandscapeEditWindow _new_ptr)
+    {
+        if (!object.ReferenceEquals(LandscapeEditWindowRoot_Get(&autoHandle->m_handle), _new_ptr))
+        {
+            if (LandscapeEditWindowRoot_Get(&autoHandle->m_handle) != null)
+            {
+                IDisposable disposable = LandscapeEditWindowRoot_Get(&autoHandle->m_handle);
+                if (disposable != null)
+                {
+                    disposable.Dispose();
+                }
+            }
+            LandscapeEditWindowRoot_Assign(&autoHandle->m_handle, _new_ptr);
+        }
+    }
+
+    /// <summary>
+    /// Same rule as Reset, but returns the auto-handle so assignments can be chained as in a C++
+    /// operator=.
+    /// </summary>
+    internal static unsafe msclr.lv* LightingToolsWindowHandle_Assign(msclr.lv* autoHandle, MLightingToolsWindow _right)
+    {
+        if (!object.ReferenceEquals(LightingToolsWindowRoot_Get(&autoHandle->m_handle), _right))
+        {
+            if (LightingToolsWindowRoot_Get(&autoHandle->m_handle) != null)
+            {
+                IDisposable disposable = LightingToolsWindowRoot_Get(&autoHandle->m_handle);
+                if (disposable != null)
+                {
+                    disposable.Dispose();
+                }
+            }
+            LightingToolsWindowRoot_Assign(&autoHandle->m_handle, _right);
+        }
+        return autoHandle;
+    }
+
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static unsafe void LightingToolsWindowRoot_Destruct(me* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        handle.Free();
+        root->_handle = null;
+    }
+
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static unsafe me* LightingToolsWindowRoot_Assign(me* root, MLightingToolsWindow window)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        handle.Target = window;
+        return root;
+    }
+
+    [System.Security.SecuritySafeCritical]
+    internal static unsafe MLightingToolsWindow LightingToolsWindowRoot_Get(me* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        return (MLightingToolsWindow)handle.Target;
+    }
+
+    internal static unsafe msclr.lw* LandscapeEditWindowHandle_Assign(msclr.lw* autoHandle, MLandscapeEditWindow _right)
+    {
+        if (!object.ReferenceEquals(LandscapeEditWindowRoot_Get(&autoHandle->m_handle), _right))
+        {
+            if (LandscapeEditWindowRoot_Get(&autoHandle->m_handle) != null)
+            {
+                IDisposable disposable = LandscapeEditWindowRoot_Get(&autoHandle->m_handle);
+                if (disposable != null)
+                {
+                    disposable.Dispose();
+                }
+            }
+            LandscapeEditWindowRoot_Assign(&autoHandle->m_handle, _right);
+        }
+        return autoHandle;
+    }
+
+    [System.Security.SecurityCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static unsafe void LandscapeEditWindowRoot_Destruct(mf* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        handle.Free();
+        root->_handle = null;
+    }
+
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static unsafe mf* LandscapeEditWindowRoot_Assign(mf* root, MLandscapeEditWindow window)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        handle.Target = window;
+        return root;
+    }
+
+    [System.Security.SecuritySafeCritical]
+    internal static unsafe MLandscapeEditWindow LandscapeEditWindowRoot_Get(mf* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        return (MLandscapeEditWindow)handle.Target;
+    }
+
+}
+
+#endregion // Managed Handle Helpers
+
+//=============================================================================
+//  FWelcomeScreen / FNewMapScreen Exported Functions
+//=============================================================================
+
+#region FWelcomeScreen Exported Function Wrappers
+
+unsafe internal partial class Module1
+{
+
+    internal static unsafe void ShowWelcomeScreen()
+    {
+        // The welcome screen is created once on first call and cached in arr; later calls reuse it
+        // and only re-show the panel, so the screen is never rebuilt.
+        if (arr == null)
+        {
+            // Raw native allocation of 12 bytes; the constructor cof runs on this memory
+            // separately, so the size must match the native FWelcomeScreen layout.
+            FWelcomeScreen* memory = (FWelcomeScreen*)@new(12u);
+            bool constructed = false;
+            FWelcomeScreen* newScreen;
+            // Mirrors C++ new-expression semantics: if the constructor throws, the raw memory is
+            // released in the finally block instead of leaking.
+            try
+            {
+                // A null allocation is passed through as a null screen rather than calling the
+                // constructor on null memory.
+                newScreen = memory != null ? cof(memory) : null;
+                constructed = true;
+            }
+            finally
+            {
+                // constructed stays false only when cof threw, so memory is freed only on that
+                // path; on success ownership passes to arr.
+                if (!constructed)
+                {
+                    delete((void*)memory);
+                }
+            }
+            arr = newScreen;
+        }
+        FWelcomeScreen* screen = arr;
+        // Shows the panel currently held by the screen's handle; if the panel target is null,
+        // SetContentAndShow receives null.
+        cdj(&screen->HostFrame).SetContentAndShow(WelcomeScreenPanelRoot_Get(&screen->WelcomeScreenPanel));
+    }
+
+    /// <summary>
+    /// Disables the host window while the editor shows a modal dialog and re-enables it afterwards;
+    /// every other event is ignored.
+    /// </summary>
+    internal static unsafe void WelcomeScreen_Send(FWelcomeScreen* e, ECallbackEventType Event)
+    {
+        if (Event != ECallbackEventType.CALLBACK_EditorPreModal)
+        {
+            if (Event == ECallbackEventType.CALLBACK_EditorPostModal)
+            {
+                EnableWindow(cdj(&e->HostFrame).GetWindowHandle(), 1);
+            }
+        }
+        else
+        {
+            EnableWindow(cdj(&e->HostFrame).GetWindowHandle(), 0);
+        }
+    }
+
+    /// <summary>
+    /// Tears down the cached new-map screen: runs its native destructor, frees its memory, then
+    /// clears aro so a later call is a no-op.
+    /// </summary>
+    internal static unsafe void DestroyNewMapScreen()
+    {
+        // The pointer is copied before cou runs so the same address is handed to delete
+        // afterwards.
+        FNewMapScreen* screen = aro;
+        if (aro != null)
+        {
+            cou(aro);
+            delete((void*)screen);
+        }
+        // aro is cleared on both paths, so calling this twice never destroys or frees the same
+        // screen twice.
+        aro = null;
+    }
+
+    [System.Security.SecuritySafeCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static unsafe mz* WelcomeScreenPanelRoot_Construct(mz* root)
+    {
+        IntPtr handle = GCHandle.ToIntPtr(GCHandle.Alloc(null));
+        root->_handle = handle.ToPointer();
+        return root;
+    }
+
+    [System.Security.SecurityCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static unsafe void WelcomeScreenPanelRoot_Destruct(mz* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        handle.Free();
+        root->_handle = null;
+    }
+
+    [System.Security.SecurityCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static unsafe mz* WelcomeScreenPanelRoot_Assign(mz* root, MWelcomeScreenPanel panel)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        handle.Target = panel;
+        return root;
+    }
+
+    [System.Security.SecuritySafeCritical]
+    internal static unsafe MWelcomeScreenPanel WelcomeScreenPanelRoot_Get(mz* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        return (MWelcomeScreenPanel)handle.Target;
+    }
+
+    [System.Security.SecuritySafeCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static unsafe nb* NewMapPanelRoot_Construct(nb* root)
+    {
+        IntPtr handle = GCHandle.ToIntPtr(GCHandle.Alloc(null));
+        root->_handle = handle.ToPointer();
+        return root;
+    }
+
+    [System.Security.SecurityCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static unsafe void NewMapPanelRoot_Destruct(nb* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        handle.Free();
+        root->_handle = null;
+    }
+
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static unsafe nb* NewMapPanelRoot_Assign(nb* root, MNewMapPanel panel)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        handle.Target = panel;
+        return root;
+    }
+
+    [System.Security.SecuritySafeCritical]
+    internal static unsafe MNewMapPanel NewMapPanelRoot_Get(nb* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        return (MNewMapPanel)handle.Target;
+    }
+
+    [System.Security.SecuritySafeCritical]
+    internal static unsafe MNewMapPanel NewMapPanelRoot_Deref(nb* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        return (MNewMapPanel)handle.Target;
+    }
+
+}
+
+#endregion // FWelcomeScreen Exported Function Wrappers
+
+//=============================================================================
+//  FFoliageEditWindow Exported Functions
+//=============================================================================
+
+#region FFoliageEditWindow Exported Function Wrappers
+
+unsafe internal partial class Module1
+{
+
+    /// <summary>
+    /// Unlike the landscape wrappers, the foliage wrappers do not check for a null managed window,
+    /// so calling them before one is assigned throws NullReferenceException.
+    /// </summary>
+    internal static unsafe void FoliageEditWindow_SaveWindowSettings(FFoliageEditWindow* e)
+    {
+        FoliageEditWindowRoot_Get(&e->WindowControl).SaveWindowSettings();
+    }
+
+    /// <summary>
+    /// A new current level needs both a level notification and a mesh list rebuild, in that order,
+    /// so the list reflects the new level; a plain editor refresh only rebuilds the list.
+    /// </summary>
+    internal static unsafe void FoliageEditWindow_Send(FFoliageEditWindow* e, ECallbackEventType Event)
+    {
+        if (Event != ECallbackEventType.CALLBACK_NewCurrentLevel)
+        {
+            if (Event == ECallbackEventType.CALLBACK_RefreshEditor)
+            {
+                FoliageEditWindowRoot_Get(&e->WindowControl).RefreshMeshList();
+            }
+        }
+        else
+        {
+            FoliageEditWindowRoot_Get(&e->WindowControl).NotifyNewCurrentLevel();
+            FoliageEditWindowRoot_Get(&e->WindowControl).RefreshMeshList();
+        }
+    }
+
+    internal static unsafe void FoliageEditWindow_NotifyFoliageMeshesChanged(FFoliageEditWindow* e)
+    {
+        // Raises change notification on the bound mesh collection value rather than rebuilding the
+        // list directly.
+        FoliageEditWindowRoot_Get(&e->WindowControl).FoliageMeshesValue.NotifyChanged();
+    }
+
+    internal static unsafe void FoliageEditWindowHandle_Reset(msclr.na* autoHandle, MFoliageEditWindow _new_ptr)
+    {
+        if (!object.ReferenceEquals(FoliageEditWindowRoot_Get(&autoHandle->m_handle), _new_ptr))
+        {
+            if (FoliageEditWindowRoot_Get(&autoHandle->m_handle) != null)
+            {
+                IDisposable disposable = FoliageEditWindowRoot_Get(&autoHandle->m_handle);
+                if (disposable != null)
+                {
+                    disposable.Dispose();
+                }
+            }
+            FoliageEditWindowRoot_Assign(&autoHandle->m_handle, _new_ptr);
+        }
+    }
+
+    internal static unsafe msclr.na* FoliageEditWindowHandle_Assign(msclr.na* autoHandle, MFoliageEditWindow _right)
+    {
+        if (!object.ReferenceEquals(FoliageEditWindowRoot_Get(&autoHandle->m_handle), _right))
+        {
+            if (FoliageEditWindowRoot_Get(&autoHandle->m_handle) != null)
+            {
+                IDisposable disposable = FoliageEditWindowRoot_Get(&autoHandle->m_handle);
+                if (disposable != null)
+                {
+                    disposable.Dispose();
+                }
+            }
+            FoliageEditWindowRoot_Assign(&autoHandle->m_handle, _right);
+        }
+        return autoHandle;
+    }
+
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static unsafe void FoliageEditWindowRoot_Destruct(nc* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        handle.Free();
+        root->_handle = null;
+    }
+
+    [System.Security.SecurityCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static unsafe nc* FoliageEditWindowRoot_Assign(nc* root, MFoliageEditWindow window)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        handle.Target = window;
+        return root;
+    }
+
+    [System.Security.SecuritySafeCritical]
+    internal static unsafe MFoliageEditWindow FoliageEditWindowRoot_Get(nc* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        return (MFoliageEditWindow)handle.Target;
+    }
+
+}
+
+#endregion // FFoliageEditWindow Exported Function Wrappers
+
+//=============================================================================
+//  Swarm Interface Exported Functions
+//=============================================================================
+
+#region Swarm Interface Exported Function Wrappers
+
+unsafe internal partial class Module1
+{
+
+    /// <summary>
+    /// Fills the four 32-bit parts of a Swarm GUID in order A, B, C, D; no validation, so an
+    /// all-zero GUID is accepted.
+    /// </summary>
+    internal static unsafe NSwarm.FGuid* FGuid_Construct(NSwarm.FGuid* guid, uint InA, uint InB, uint InC, uint InD)
+    {
+        guid->A = InA;
+        guid->B = InB;
+        guid->C = InC;
+        guid->D = InD;
+        return guid;
+    }
+
+    /// <summary>
+    /// Only Version and Type are set; any further fields of derived message structs are left to the
+    /// caller.
+    /// </summary>
+    internal static unsafe NSwarm.FMessage* FMessage_Construct(NSwarm.FMessage* message, NSwarm.TSwarmVersionValue NewVersion, NSwarm.TMessageType NewType)
+    {
+        message->Version = NewVersion;
+        message->Type = NewType;
+        return message;
+    }
+
+    /// <summary>
+    /// Info messages are always stamped VERSION_1_0 and MESSAGE_INFO. The text pointer is stored,
+    /// not copied, so the buffer must outlive the message.
+    /// </summary>
+    internal static unsafe NSwarm.FInfoMessage* FInfoMessage_Construct(NSwarm.FInfoMessage* message, char* InTextMessage)
+    {
+        message->Version = NSwarm.TSwarmVersionValue.VERSION_1_0;
+        message->Type = NSwarm.TMessageType.MESSAGE_INFO;
+        message->TextMessage = InTextMessage;
+        return message;
+    }
+
+    /// <summary>
+    /// Task request responses are always stamped VERSION_1_0 and MESSAGE_TASK_REQUEST_RESPONSE with
+    /// the given response type.
+    /// </summary>
+    internal static unsafe NSwarm.FTaskRequestResponse* FTaskRequestResponse_Construct(NSwarm.FTaskRequestResponse* response, NSwarm.TTaskRequestResponseType NewResponseType)
+    {
+        response->Version = NSwarm.TSwarmVersionValue.VERSION_1_0;
+        response->Type = NSwarm.TMessageType.MESSAGE_TASK_REQUEST_RESPONSE;
+        response->ResponseType = NewResponseType;
+        return response;
+    }
+
+    internal static unsafe int SwarmInterfaceImpl_CloseConnection(NSwarm.FSwarmInterfaceImpl* e)
+    {
+        return SwarmInterfaceManagedImplRoot_Get(&e->ManagedSwarmInterface).CloseConnection();
+    }
+
+    internal static unsafe int SwarmInterfaceImpl_SendMessage(NSwarm.FSwarmInterfaceImpl* e, NSwarm.FMessage* Message)
+    {
+        return SwarmInterfaceManagedImplRoot_Get(&e->ManagedSwarmInterface).SendMessage(Message);
+    }
+
+    /// <summary>
+    /// A null text pointer returns the agent's null-pointer error code instead of throwing on
+    /// string construction.
+    /// </summary>
+    internal static unsafe int SwarmInterfaceImpl_Log(NSwarm.FSwarmInterfaceImpl* e, NSwarm.TVerbosityLevel Verbosity, uint TextColour, char* Message)
+    {
+        if (Message == null)
+        {
+            return AgentInterface.Constants.ERROR_NULL_POINTER;
+        }
+        // Copies the null-terminated native UTF-16 text into a managed string before the call.
+        string text = new string(Message);
+        // TextColour is packed ARGB, one byte per channel from alpha down to blue; for example
+        // 0xFFFF0000 gives opaque red. The cast to int keeps the bit pattern even when alpha is
+        // above 0x7F.
+        System.Drawing.Color colour = System.Drawing.Color.FromArgb((int)TextColour);
+        return SwarmInterfaceManagedImplRoot_Get(&e->ManagedSwarmInterface).Log(Verbosity, colour, text);
+    }
+
+    [System.Security.SecuritySafeCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static unsafe nd* SwarmInterfaceManagedImplRoot_Construct(nd* root)
+    {
+        IntPtr handle = GCHandle.ToIntPtr(GCHandle.Alloc(null));
+        root->_handle = handle.ToPointer();
+        return root;
+    }
+
+    [System.Security.SecurityCritical]
+    [System.Diagnostics.DebuggerStepThrough]
+    internal static unsafe void SwarmInterfaceManagedImplRoot_Destruct(nd* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        handle.Free();
+        root->_handle = null;
+    }
+
+    [System.Diagnostics.DebuggerStepThrough]
+    [System.Security.SecurityCritical]
+    internal static unsafe nd* SwarmInterfaceManagedImplRoot_Assign(nd* root, NSwarm.FSwarmInterfaceManagedImpl impl)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        handle.Target = impl;
+        return root;
+    }
+
+    [System.Security.SecuritySafeCritical]
+    internal static unsafe NSwarm.FSwarmInterfaceManagedImpl SwarmInterfaceManagedImplRoot_Get(nd* root)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
+        return (NSwarm.FSwarmInterfaceManagedImpl)handle.Target;
+    }
+
+}
+
+#endregion // Swarm Interface Exported Function Wrappers
+
+//=============================================================================
+//  Global Constant Initializers
+//=============================================================================
+
+#region Global Constant Initializers
+
+unsafe internal partial class Module1
+{
+
+    /// <summary>
+    /// These initializers fill shared vector constants once; each register holds X, Y, Z, W in
+    /// argument order.
+    /// </summary>
+    internal static void InitVectorZero()
+    {
+        axq = MakeVectorRegister(0f, 0f, 0f, 0f);
+    }
+
+    internal static void InitVectorOne()
+    {
+        baj = MakeVectorRegister(1f, 1f, 1f, 1f);
+    }
+
+    internal static void InitVectorUnitW()
+    {
+        bce = MakeVectorRegister(0f, 0f, 0f, 1f);
+    }
+
+    /// <summary>
+    /// Small-number epsilon of 1e-8 in every lane.
+    /// </summary>
+    internal static void InitVectorSmallNumber()
+    {
+        bdr = MakeVectorRegister(1e-08f, 1e-08f, 1e-08f, 1e-08f);
+    }
+
+    internal static void InitVectorHundredth()
+    {
+        bdt = MakeVectorRegister(0.01f, 0.01f, 0.01f, 0.01f);
+    }
+
+    /// <summary>
+    /// Multiplying by this register negates only W.
+    /// </summary>
+    internal static void InitVectorSignFlipW()
+    {
+        bae = MakeVectorRegister(1f, 1f, 1f, -1f);
+    }
+
+    internal static void InitVectorHalf()
+    {
+        bds = MakeVectorRegister(0.5f, 0.5f, 0.5f, 0.5f);
+    }
+
+    /// <summary>
+    /// Negates X, Y and Z and keeps W, for example (2, 3, 4, 5) becomes (-2, -3, -4, 5).
+    /// </summary>
+    internal static void InitVectorSignFlipXYZ()
+    {
+        baw = MakeVectorRegister(-1f, -1f, -1f, 1f);
+    }
+
+    internal static void InitVectorSignFlipYW()
+    {
+        bdv = MakeVectorRegister(1f, -1f, 1f, -1f);
+    }
+
+    internal static void InitVectorSignFlipZW()
+    {
+        bbc = MakeVectorRegister(1f, 1f, -1f, -1f);
+    }
+
+    internal static void InitVectorSignFlipXW()
+    {
+        bcz = MakeVectorRegister(-1f, 1f, 1f, -1f);
+    }
+
+    internal static void InitVectorKindaSmallNumber()
+    {
+        bdu = MakeVectorRegister(1e-05f, 1e-05f, 1e-05f, 1e-05f);
+    }
+
+    /// <summary>
+    /// Holds the same values as the all-ones vector but is a separate global, so both must be
+    /// initialized.
+    /// </summary>
+    internal static void InitVectorOneSecondary()
+    {
+        bcn = MakeVectorRegister(1f, 1f, 1f, 1f);
+    }
+
+    /// <summary>
+    /// Version tuples are passed as four parts in order; constants 1 and 4 hold the same value but
+    /// are separate globals.
+    /// </summary>
+    internal static void InitVersionConstant1()
+    {
+        ayp = MakeVersion(2, 3, 3, 1);
+    }
+
+    internal static void InitVersionConstant2()
+    {
+        bay = MakeVersion(2, 3, 3, 0);
+    }
+
+    internal static void InitVersionConstant3()
+    {
+        azk = MakeVersion(2, 2, 0, 0);
+    }
+
+    internal static void InitVersionConstant4()
+    {
+        bcw = MakeVersion(2, 3, 3, 1);
+    }
+
+    internal static void InitVersionConstant5()
+    {
+        ayr = MakeVersion(2, 3, 0, 0);
+    }
+
+    internal static void InitVersionConstant6()
+    {
+        ayn = MakeVersion(2, 3, 1, 32);
+    }
+
+    internal static void InitVersionConstant7()
+    {
+        axm = MakeVersion(2, 3, 2, 32);
+    }
+
+}
+
+#endregion // Global Constant Initializers
+
+//=============================================================================
+//  NTCameraEditor Exported Functions
+//=============================================================================
+
+#region NTCameraEditor Exported Function Wrappers
+
+unsafe internal partial class Module1
+{
+
+    internal static void CameraEditor_CreateInstance()
+    {
+        JalraRia.QuariTo.CameraEditor.NTCameraEditorFactory.CreateInstance();
+    }
+
+    internal static void CameraEditor_DestroyInstance()
+    {
+        JalraRia.QuariTo.CameraEditor.NTCameraEditorFactory.DestroyInstance();
+    }
+
+	internal static void CameraEditor_OnCameraSelectionChangedExternally()
+	{
+		JalraRia.QuariTo.CameraEditor.NTCameraEditorFactory.OnCameraSelectionChangedExternally();
+	}
+
+	internal static void CameraEditor_OnControlPointsChangedExternally()
+	{
+		JalraRia.QuariTo.CameraEditor.NTCameraEditorFactory.OnControlPointsChangedExternally();
+	}
+
+	internal static void CameraEditor_OnControlPointSelectionChangedExternally()
+	{
+		JalraRia.QuariTo.CameraEditor.NTCameraEditorFactory.OnControlPointSelectionChangedExternally();
+	}
+
+	internal static void CameraEditor_OnScrubProgressChangedExternally()
+	{
+		JalraRia.QuariTo.CameraEditor.NTCameraEditorFactory.OnScrubProgressChangedExternally();
+	}
+
+}
+#endregion // NTCameraEditor Exported Function Wrappers
+
+#region CameraEditorCallbackHandler Exported Function Wrappers
+
+unsafe internal partial class Module1
+{
+
+    /// <summary>
+    /// Any editor callback, whatever the event or object, triggers a data refresh on the single
+    /// camera editor instance, if one exists.
+    /// </summary>
+    internal static unsafe void OnCameraEventCallbackCameraEditor(CameraEditorCallbackHandler *  callbackHandler,
+                                                                  ECallbackEventType             editorEvent,
+                                                                  UObject *                      inObject)
+    {
+        JalraRia.QuariTo.CameraEditor.NTCameraEditor ntCameraEditor =
+            JalraRia.QuariTo.CameraEditor.NTCameraEditorFactory.Instance;
+        if (ntCameraEditor != null)
+        {
+            ntCameraEditor.OnDataChangedExternally(false);
+        }
+    }
+
+    /// <summary>
+    /// The camera editor is a single instance, so editorId is not used to look one up.
+    /// </summary>
+    internal static void OnHostPanelResizedCallbackCameraEditor(int newX, int newY, int newWidth, int newHeight, int editorId)
+    {
+        JalraRia.QuariTo.CameraEditor.NTCameraEditor ntCameraEditor =
+            JalraRia.QuariTo.CameraEditor.NTCameraEditorFactory.Instance;
+        if (ntCameraEditor != null)
+        {
+            ntCameraEditor.OnHostPanelResized(newX, newY, newWidth, newHeight);
+        }
+    }
+
+    /// <summary>
+    /// Destroying any camera host window destroys the single camera editor instance regardless of
+    /// editorId.
+    /// </summary>
+    internal static void OnHostWindowDestroyedCallbackCameraEditor(int editorId)
+    {
+        JalraRia.QuariTo.CameraEditor.NTCameraEditorFactory.DestroyInstance();
+    }
+
+    internal static void OnHostWindowActivatedCallbackCameraEditor(int editorId, [MarshalAs(UnmanagedType.U1)]bool active)
+    {
+        JalraRia.QuariTo.CameraEditor.NTCameraEditor ntCameraEditor =
+            JalraRia.QuariTo.CameraEditor.NTCameraEditorFactory.Instance;
+        if (ntCameraEditor != null)
+        {
+            if (active)
+            {
+                ntCameraEditor.OnHostWindowActivated();
+            }
+            else
+            {
+                ntCameraEditor.OnHostWindowDeactivated();
+            }
+        }
+    }
+
+}
+#endregion // CameraEditorCallbackHandler Exported Function Wrappers
+
+#region NTCameraEditorHostWindow Exported Function Wrappers
+
+unsafe internal partial class Module1
+{
+
+    /// <summary>
+    /// The camera host window itself is returned as its container window by a plain pointer cast,
+    /// which relies on WxNTCameraEditorHostWindow starting with a wxWindow.
+    /// </summary>
+    internal static unsafe wxWindow* WxNTCameraEditorHostWindow_GetContainerWindow(WxNTCameraEditorHostWindow* self)
+    {
+        return (wxWindow*)self;
+    }
+
+    internal static unsafe WxNTHostPanel* WxNTCameraEditorHostWindow_GetHostPanel(WxNTCameraEditorHostWindow* self)
+    {
+        return self->HostPanel;
+    }
+
+}
+
+#endregion // NTCameraEditorHostWindow Exported Function Wrappers
+
+
+//=============================================================================
+//  NTAnimNotifyEditor Exported Functions
+//=============================================================================
+
+unsafe internal partial class Module1
+{
+
+    internal static unsafe void ShowAnimNotifyEditor(UAnimSet* animSet, UAnimSequence* animSequence, UAnimNotify* notify) 
+    {
+        JalraRia.QuariTo.AnimNotifyEditor.NTAnimNotifyEditorFactory.CreateInstance(animSet, animSequence, notify);
+    }
+}
+
+#region NTAnimNotifyHostWindow Exported Function Wrappers
+unsafe internal partial class Module1
+{
+    internal static void OnHostWindowDestroyedCallback(int editorId)
+    {
+        JalraRia.QuariTo.AnimNotifyEditor.NTAnimNotifyEditorFactory.DestroyInstance(editorId);
+    }
+
+    internal static void OnHostWindowActivatedCallback(int editorId, [MarshalAs(UnmanagedType.U1)]bool active)
+    {
+        JalraRia.QuariTo.AnimNotifyEditor.NTAnimNotifyEditor ntAnimNotifyEditor =
+        JalraRia.QuariTo.AnimNotifyEditor.NTAnimNotifyEditorFactory.FindInstance(editorId);
+        if (ntAnimNotifyEditor != null)
+        {
+            if (active)
+            {
+                ntAnimNotifyEditor.OnHostWindowActivated();
+            }
+            else
+            {
+                ntAnimNotifyEditor.OnHostWindowDeactivated();
+            }
+        }
+    }
+}
+
+#endregion // NTAnimNotifyHostWindow Exported Function Wrappers
+
+//=============================================================================
+//  NTAnimNotifyEditor Exported Function Wrappers
+//=============================================================================
+
+#region NTAnimNotifyEditor Exported Function Wrappers
+
+unsafe internal partial class Module1
+{
+
+    /// <summary>
+    /// userData is the key used to find the anim notify editor that owns the preview viewport; with
+    /// no match the key press is dropped.
+    /// </summary>
+    internal static unsafe void OnPreviewViewportKeyPressedStatic(FName key, void* userData)
+    {
+        JalraRia.QuariTo.AnimNotifyEditor.NTAnimNotifyEditor ntAnimNotifyEditor =
+            JalraRia.QuariTo.AnimNotifyEditor.NTAnimNotifyEditorFactory.FindInstance(userData);
+        if (ntAnimNotifyEditor != null)
+        {
+            ntAnimNotifyEditor.OnPreviewViewportKeyPressed(key);
+        }
+    }
+}
+#endregion // NTAnimNotifyEditor Exported Function Wrappers
+
+//=============================================================================
+//  NTAnimNotifyEditorIndirectCallbackHandler Exported Functions
+//=============================================================================
+
+#region NTAnimNotifyEditorIndirectCallbackHandler Exported Function Wrappers
+
+unsafe internal partial class Module1
+{
+
+    /// <summary>
+    /// The handler's Id selects the editor instance, so several anim notify editors can be open and
+    /// only the matching one refreshes.
+    /// </summary>
+    internal static unsafe void OnAnimNotifyCallback(AnimNotifyEditorCallbackHandler * callbackHandler, ECallbackEventType editorEvent, UObject * inObject)
+    {
+        JalraRia.QuariTo.AnimNotifyEditor.NTAnimNotifyEditor ntAnimNotifyEditor =
+            JalraRia.QuariTo.AnimNotifyEditor.NTAnimNotifyEditorFactory.FindInstance(callbackHandler->Id);
+        if (ntAnimNotifyEditor != null)
+        {
+            ntAnimNotifyEditor.OnDataChangedExternally();
+        }
+    }
+}
+#endregion // NTAnimNotifyEditorIndirectCallbackHandler Exported Function Wrappers
+
+//==============================================================================
+// WxNTAnimNotifyHostWindow
+//==============================================================================
+
+#region Wx WxNTAnimNotifyHostWindow Wrappers
+
+unsafe internal partial class Module1
+{
+    internal static unsafe wxWindow* WxNTAnimNotifyHostWindow_GetContainerWindow(WxNTAnimNotifyHostWindow* self)
+    {
+        return self->ContainerWindow;
+    }
+
+    internal static unsafe WxNTHostPanel* WxNTAnimNotifyHostWindow_GetHostPanel(WxNTAnimNotifyHostWindow* self)
+    {
+        return self->HostPanel;
+    }
+}
+
+#endregion
+
+//=============================================================================
+//  NTGraphEditor Exported Function Wrappers
+//=============================================================================
+
+#region NTGraphEditor Exported Function Wrappers
+
+unsafe internal partial class Module1
+{
+
+    /// <summary>
+    /// A graph editor opens only when ela returns a graph interface for the object; otherwise
+    /// nothing is created.
+    /// </summary>
+    internal static unsafe void NTGraphEditorFactory_CreateInstance(UObject * inObject)
+    {
+        INTGraphEditor_Graph_Interface * nativeInterface = ela(inObject);
+        if (nativeInterface != null)
+        {
+            JalraRia.QuariTo.GraphEditor.EditorFactory.CreateInstance(new JalraRia.QuariTo.GraphEditor.Graph(nativeInterface));
+        }
+    }
+
+}
+
+#endregion // NTGraphEditor Exported Function Wrappers
+
+//=============================================================================
+//  NTGraphEditorCallbackHandler Exported Functions
+//=============================================================================
+
+#region NTGraphEditorCallbackHandler Exported Function Wrappers
+
+unsafe internal partial class Module1
+{
+
+    /// <summary>
+    /// Only property-change events reach the graph editor; the changed object is passed on so the
+    /// editor can decide whether it affects its graph.
+    /// </summary>
+    internal static unsafe void OnDataChangedCallbackNTGraphEditor(NTGraphEditorCallbackHandler * callbackHandler, ECallbackEventType editorEvent, UObject * inObject)
+    {
+        if (editorEvent == ECallbackEventType.CALLBACK_ObjectPropertyChanged)
+        {
+            JalraRia.QuariTo.GraphEditor.Editor editor =
+            JalraRia.QuariTo.GraphEditor.EditorFactory.FindInstance(callbackHandler->Id);
+            if (editor != null)
+            {
+                editor.OnDataChangedExternally(inObject);
+            }
+        }
+    }
+
+}
+
+#endregion // NTGraphEditorCallbackHandler Exported Function Wrappers
+
+//=============================================================================
+//  NTHostWindow Exported Functions
+//=============================================================================
+
+#region NTHostWindow Exported Function Wrappers
+
+unsafe internal partial class Module1
+{
+
+    /// <summary>
+    /// The host panel is destroyed through its wxPanel base.
+    /// </summary>
+    internal static unsafe void WxNTHostPanel_Destruct(WxNTHostPanel* panel)
+    {
+        eni((wxPanel*)panel);
+    }
+
+    /// <summary>
+    /// Intentionally empty; the window has no native state to release here.
+    /// </summary>
+    internal static unsafe void WxNTHostWindow_Destruct(WxNTHostWindow* window)
+    {
+    }
+
+    internal static unsafe int WxNTHostWindow_GetEditorId(WxNTHostWindow* window)
+    {
+        return window->EditorId;
+    }
+
+    internal static void OnHostWindowDestroyedCallbackGraphEditor(int editorId)
+    {
+        JalraRia.QuariTo.GraphEditor.EditorFactory.DestroyInstance(editorId);
+    }
+
+    internal static void OnHostPanelResizedCallbackGraphEditor(int newX, int newY, int newWidth, int newHeight, int editorId)
+    {
+        JalraRia.QuariTo.GraphEditor.Editor editor =
+            JalraRia.QuariTo.GraphEditor.EditorFactory.FindInstance(editorId);
+        if (editor != null)
+        {
+            editor.OnHostPanelResized(newX, newY, newWidth, newHeight);
+        }
+    }
+
+    /// <summary>
+    /// Activation and deactivation are routed to the editor with the matching id; callbacks for an
+    /// editor already destroyed find no instance and are ignored.
+    /// </summary>
+    internal static void OnHostWindowActivatedCallbackGraphEditor(int editorId, [MarshalAs(UnmanagedType.U1)]bool active)
+    {
+        JalraRia.QuariTo.GraphEditor.Editor editor =
+            JalraRia.QuariTo.GraphEditor.EditorFactory.FindInstance(editorId);
+        if (editor != null)
+        {
+            if (active)
+            {
+                editor.OnHostWindowActivated();
+            }
+            else
+            {
+                editor.OnHostWindowDeactivated();
+            }
+        }
+    }
+
+}
+
+#endregion // NTHostWindow Exported Function Wrappers
+
+#region FExportObjectInnerContext Exported Function Wrappers
+
+unsafe internal partial class Module1
+{
+
+    internal static unsafe void FExportObjectInnerContext_Construct(FExportObjectInnerContext * context)
+    {
+        ejd((br*)context);
+    }
+
+}
+#endregion // FExportObjectInnerContext Exported Function Wrappers
+
+//=============================================================================
+//  FObjectDuplicationParameters Exported Function Wrappers
+//=============================================================================
+
+#region FObjectDuplicationParameters Wrappers
+
+unsafe internal partial class Module1
+{
+
+    /// <summary>
+    /// Releases the duplication seed held by the parameters; nothing else in the struct is torn
+    /// down here.
+    /// </summary>
+    internal static unsafe void FObjectDuplicationParameters_Destruct(FObjectDuplicationParameters * parameters)
+    {
+        ejf(&parameters->DuplicationSeed);
+    }
+}
+#endregion // FObjectDuplicationParameters Wrappers

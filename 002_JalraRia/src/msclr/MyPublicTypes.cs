@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+
+using System.Runtime.InteropServices;
+
+namespace msclr
+{
+    /// <summary>
+    /// Owns an enumerator and disposes it when the handle is disposed. A null enumerator is allowed
+    /// and skipped.
+    /// </summary>
+    internal class StringEnumeratorHandle : IDisposable
+    {
+        private IEnumerator<string> m_handle;
+
+        public StringEnumeratorHandle( IEnumerator<string> _ptr )
+        {
+            m_handle = _ptr;
+        }
+
+        /// <summary>
+        /// Gives direct access to the wrapped enumerator. The handle keeps ownership of it.
+        /// </summary>
+        public IEnumerator<string> op_MemberSelection()
+        {
+            return m_handle;
+        }
+
+        private void ReleaseHandle()
+        {
+            if ( valid() )
+            {
+                m_handle.Dispose();
+            }
+        }
+
+        [return: MarshalAs( UnmanagedType.U1 )]
+        private bool valid()
+        {
+            return m_handle != null;
+        }
+
+        /// <summary>
+        /// The enumerator is released only on explicit disposal. The finalizer path touches no
+        /// managed objects.
+        /// </summary>
+        protected virtual void Dispose( [MarshalAs( UnmanagedType.U1 )] bool e )
+        {
+            if ( e )
+            {
+                ReleaseHandle();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose( true );
+            GC.SuppressFinalize( this );
+        }
+    }
+
+    /// <summary>
+    /// Same ownership rules as StringEnumeratorHandle, but for float enumerators.
+    /// </summary>
+    internal class FloatEnumeratorHandle : IDisposable
+    {
+        private IEnumerator<float> m_handle;
+
+        public FloatEnumeratorHandle( IEnumerator<float> _ptr )
+        {
+            m_handle = _ptr;
+        }
+
+        public IEnumerator<float> op_MemberSelection()
+        {
+            return m_handle;
+        }
+
+        private void ReleaseHandle()
+        {
+            if ( valid() )
+            {
+                m_handle.Dispose();
+            }
+        }
+
+        [return: MarshalAs( UnmanagedType.U1 )]
+        private bool valid()
+        {
+            return m_handle != null;
+        }
+
+        protected virtual void Dispose( [MarshalAs( UnmanagedType.U1 )] bool e )
+        {
+            if ( e )
+            {
+                ReleaseHandle();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose( true );
+            GC.SuppressFinalize( this );
+        }
+    }
+
+    /// <summary>
+    /// Same ownership rules as StringEnumeratorHandle, but for int enumerators.
+    /// </summary>
+    internal class IntEnumeratorHandle : IDisposable
+    {
+        private IEnumerator<int> m_handle;
+
+        public IntEnumeratorHandle( IEnumerator<int> _ptr )
+        {
+            m_handle = _ptr;
+        }
+
+        public IEnumerator<int> op_MemberSelection()
+        {
+            return m_handle;
+        }
+
+        private void ReleaseHandle()
+        {
+            if ( valid() )
+            {
+                m_handle.Dispose();
+            }
+        }
+
+        [return: MarshalAs( UnmanagedType.U1 )]
+        private bool valid()
+        {
+            return m_handle != null;
+        }
+
+        protected virtual void Dispose( [MarshalAs( UnmanagedType.U1 )] bool e )
+        {
+            if ( e )
+            {
+                ReleaseHandle();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose( true );
+            GC.SuppressFinalize( this );
+        }
+    }
+}
