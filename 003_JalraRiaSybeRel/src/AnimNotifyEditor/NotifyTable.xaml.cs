@@ -10,7 +10,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using JalraRia.TorleVo.Transactions;
+using JalraRia.NinjaGUI.Transactions;
 using JalraRia.SybeRel.AnimNotifyEditor.Transactions;
 using JalraRia.SybeRel.Properties;
 

@@ -6,7 +6,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using JalraRia.NinjaGUI;
-using JalraRia.NinjaGUI.Core;
 using System.Collections.ObjectModel;
 
 namespace JalraRia.SybeRel.CameraEditor

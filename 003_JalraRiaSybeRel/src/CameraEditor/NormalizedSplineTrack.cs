@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using JalraRia.NinjaGUI.Core;
 using System.Collections.ObjectModel;
 
 namespace JalraRia.SybeRel.CameraEditor

@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using JalraRia.UnrealEdSDK;
 using JalraRia.SybeRel.AnimNotifyEditor;
 
 namespace JalraRia.QuariTo

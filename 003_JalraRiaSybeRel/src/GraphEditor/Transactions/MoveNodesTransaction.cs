@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using JalraRia.TorleVo.Transactions;
+using JalraRia.NinjaGUI.Transactions;
 using JalraRia.SybeRel.GraphEditor.ViewModel;
 
 namespace JalraRia.SybeRel.GraphEditor.Transactions

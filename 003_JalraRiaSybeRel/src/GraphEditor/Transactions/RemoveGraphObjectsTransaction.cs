@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JalraRia.TorleVo.Transactions;
+using JalraRia.NinjaGUI.Transactions;
 using JalraRia.SybeRel.GraphEditor.Model;
 
 namespace JalraRia.SybeRel.GraphEditor.Transactions

@@ -1,5 +1,5 @@
 using System;
-using JalraRia.TorleVo.Transactions;
+using JalraRia.NinjaGUI.Transactions;
 using JalraRia.SybeRel.GraphEditor.Model;
 
 namespace JalraRia.SybeRel.GraphEditor.Transactions

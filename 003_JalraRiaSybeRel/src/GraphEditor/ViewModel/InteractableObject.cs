@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Input;
 using JalraRia.NinjaGUI;
 using JalraRia.NinjaGUI.Commands;
-using JalraRia.NinjaGUI.ViewModel;
 using JalraRia.SybeRel.GraphEditor.Model;
 
 namespace JalraRia.SybeRel.GraphEditor.ViewModel

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using JalraRia.NinjaGUI.Commands;
-using JalraRia.NinjaGUI.ObservablePattern;
 using JalraRia.NinjaGUI.Transactions;
 
 namespace JalraRia.SybeRel.GraphEditor.ViewModel

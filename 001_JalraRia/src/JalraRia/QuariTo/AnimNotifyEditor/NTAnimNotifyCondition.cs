@@ -1,4 +1,3 @@
-using JalraRia.UnrealEdSDK;
 using JalraRia.SybeRel.AnimNotifyEditor;
 using JalraRia.SybeRel;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using JalraRia.UnrealEdSDK;
 using JalraRia.SybeRel;
 using JalraRia.SybeRel.AnimNotifyEditor;
 
