@@ -32,7 +32,7 @@ namespace JalraRia
             Trace.TraceError("{0}: {1} {2}", caption, message, exception);
             if (!silently)
             {
-                MessageBox.Show(string.Format("{0}\n\n{1}", message, exception), caption, MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show((message + "\n\n" + exception).Trim(), caption, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
     }
