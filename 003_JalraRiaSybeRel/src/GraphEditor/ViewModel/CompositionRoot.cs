@@ -4,8 +4,6 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
 
     using Ninject;
 
-    using Ninject.Parameters;
-
     using JalraRia.SybeRel.GraphEditor.Model;
     using JalraRia.SybeRel.GraphEditor.View;
     using JalraRia.SybeRel.GraphEditor.Transactions;
