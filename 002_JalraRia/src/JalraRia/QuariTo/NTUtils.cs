@@ -37,5 +37,29 @@ namespace JalraRia.QuariTo
             m_bChangingGameData = true;
             m_bChangingGameData = false;
         }
+
+        /// <summary>
+        /// The host's change notice for the object goes out while the changing flag is set, so the
+        /// editors' own callbacks take it for this edit and ignore it.
+        /// </summary>
+        public static unsafe void NotifyGameDataChanged(UObject* changedObject)
+        {
+            StartChangingGameData();
+            Module1.CallbackEvent_Send(ECallbackEventType.CALLBACK_ObjectPropertyChanged, changedObject);
+            NotifyGameDataChanged();
+        }
+
+        /// <summary>
+        /// The changes notified since the last call have the host refresh its editors once; with
+        /// none, nothing is sent.
+        /// </summary>
+        public static unsafe void PerformExpensiveUpdate()
+        {
+            if (m_bHasPendingExpensiveUpdate)
+            {
+                m_bHasPendingExpensiveUpdate = false;
+                Module1.CallbackEvent_Send(ECallbackEventType.CALLBACK_RefreshEditor, null);
+            }
+        }
 	}
 }
