@@ -80,6 +80,13 @@ internal static unsafe partial class Engine
         CreateClass("ObjectProperty", s_propertyClass, 0),
     };
 
+    static Engine()
+    {
+        // "Object" and "Class" are made before the class of classes exists.
+        GetRecord((UObject*)ObjectClass).Class = s_classClass;
+        GetRecord((UObject*)s_classClass).Class = s_classClass;
+    }
+
     /// <summary>The class of the properties of one kind.</summary>
     public static UClass* PropertyClass(PropertyKind kind)
     {
