@@ -63,26 +63,6 @@ internal partial class Module1
         NTCameraEditorFactory.OnScrubProgressChangedExternally();
     }
 
-    internal static void OnHostPanelResizedCallbackCameraEditor(int newX, int newY, int newWidth, int newHeight, int editorId)
-    {
-        NTCameraEditor instance = NTCameraEditorFactory.Instance;
-        // The single camera editor may already be destroyed when a late resize arrives, so a null
-        // instance is skipped.
-        if (instance != null)
-        {
-            instance.OnHostPanelResized(newX, newY, newWidth, newHeight);
-        }
-    }
-
-    /// <summary>
-    /// There is only one camera editor instance, so editorId is ignored and that instance is
-    /// destroyed.
-    /// </summary>
-    internal static void OnHostWindowDestroyedCallbackCameraEditor(int editorId)
-    {
-        NTCameraEditorFactory.DestroyInstance();
-    }
-
     /// <summary>
     /// U1 marshals the flag as one byte, with 0 meaning false and any other value meaning true.
     /// </summary>
@@ -168,39 +148,11 @@ internal partial class Module1
         DestroyDuplicationState(((DuplicationState*) ((byte*) e + 40)));
     }
 
-    internal static void OnHostPanelResizedCallbackGraphEditor(int newX, int newY, int newWidth, int newHeight, int editorId)
-    {
-        Editor editor = EditorFactory.FindInstance(editorId);
-        if (editor != null)
-        {
-            editor.OnHostPanelResized(newX, newY, newWidth, newHeight);
-        }
-    }
-
     internal static void OnHostWindowDestroyedCallbackGraphEditor(int editorId)
     {
         // Destroying the host window removes only the graph editor whose id matches. Other graph
         // editors are left alone.
         EditorFactory.DestroyInstance(editorId);
-    }
-
-    internal static void OnHostWindowActivatedCallbackGraphEditor(int editorId, [MarshalAs(UnmanagedType.U1)] bool active)
-    {
-        Editor editor = EditorFactory.FindInstance(editorId);
-        // A window event can arrive after its editor has been destroyed. When no editor matches
-        // the id, the event is dropped.
-        if (editor == null)
-        {
-            return;
-        }
-        if (active)
-        {
-            editor.OnHostWindowActivated();
-        }
-        else
-        {
-            editor.OnHostWindowDeactivated();
-        }
     }
 
     internal static unsafe void* DeleteSelectionElement(ObjectSelectionSet.FElement* e, uint r)
@@ -230,6 +182,14 @@ internal partial class Module1
         CopyLeaderboardEntries((LeaderboardEntries*) ((byte*) e + 20), (LeaderboardEntries*) ((byte*) r + 20));
         return e;
     }
+
+    internal static VectorRegister VectorZero, VectorOne, Vector0001, VectorTinyThreshold, VectorHundredth, VectorNegateW,
+        VectorHalf, VectorNegateXyz, VectorNegateYw, VectorNegateZw, VectorNegateXw, VectorSmallNumber, VectorOnes;
+
+    internal static System.Version SdkVersion2_3_3_1, SdkVersion2_3_3_0, SdkVersion2_2_0_0, ClientVersion2_3_3_1,
+        SdkVersion2_3_0_0, SdkVersion2_3_1_32, SdkVersion2_3_2_32;
+
+    internal static bool NodeTestsFlag;
 
     internal static void InitVectorZero()
     {

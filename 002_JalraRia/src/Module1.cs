@@ -729,19 +729,11 @@ unsafe internal partial class Module1
 unsafe internal partial class Module1
 {
 
-    /// <summary>
-    /// These initializers fill shared vector constants once; each register holds X, Y, Z, W in
-    /// argument order.
-    /// </summary>
-    internal static void InitVectorZero()
-    {
-        axq = MakeVectorRegister(0f, 0f, 0f, 0f);
-    }
+    // The constants filled below; 001's InitVector* and InitSdkVersion* fill the same values under
+    // their own names.
+    internal static VectorRegister bce, bdr, bae, baw, bdv, bbc, bcz, bdu, bcn;
 
-    internal static void InitVectorOne()
-    {
-        baj = MakeVectorRegister(1f, 1f, 1f, 1f);
-    }
+    internal static Version ayp, bay, azk, bcw, ayr, ayn, axm;
 
     internal static void InitVectorUnitW()
     {
@@ -749,16 +741,12 @@ unsafe internal partial class Module1
     }
 
     /// <summary>
-    /// Small-number epsilon of 1e-8 in every lane.
+    /// Small-number epsilon of 1e-8 in every lane. (001's InitVectorSmallNumber is the 1e-5 one,
+    /// InitVectorKindaSmallNumber here.)
     /// </summary>
-    internal static void InitVectorSmallNumber()
+    internal static void InitVectorTinySmallNumber()
     {
         bdr = MakeVectorRegister(1e-08f, 1e-08f, 1e-08f, 1e-08f);
-    }
-
-    internal static void InitVectorHundredth()
-    {
-        bdt = MakeVectorRegister(0.01f, 0.01f, 0.01f, 0.01f);
     }
 
     /// <summary>
@@ -767,11 +755,6 @@ unsafe internal partial class Module1
     internal static void InitVectorSignFlipW()
     {
         bae = MakeVectorRegister(1f, 1f, 1f, -1f);
-    }
-
-    internal static void InitVectorHalf()
-    {
-        bds = MakeVectorRegister(0.5f, 0.5f, 0.5f, 0.5f);
     }
 
     /// <summary>
@@ -937,23 +920,6 @@ unsafe internal partial class Module1
     internal static void OnHostWindowDestroyedCallbackCameraEditor(int editorId)
     {
         JalraRia.QuariTo.CameraEditor.NTCameraEditorFactory.DestroyInstance();
-    }
-
-    internal static void OnHostWindowActivatedCallbackCameraEditor(int editorId, [MarshalAs(UnmanagedType.U1)]bool active)
-    {
-        JalraRia.QuariTo.CameraEditor.NTCameraEditor ntCameraEditor =
-            JalraRia.QuariTo.CameraEditor.NTCameraEditorFactory.Instance;
-        if (ntCameraEditor != null)
-        {
-            if (active)
-            {
-                ntCameraEditor.OnHostWindowActivated();
-            }
-            else
-            {
-                ntCameraEditor.OnHostWindowDeactivated();
-            }
-        }
     }
 
 }
@@ -1178,11 +1144,6 @@ unsafe internal partial class Module1
     internal static unsafe int WxNTHostWindow_GetEditorId(WxNTHostWindow* window)
     {
         return window->EditorId;
-    }
-
-    internal static void OnHostWindowDestroyedCallbackGraphEditor(int editorId)
-    {
-        JalraRia.QuariTo.GraphEditor.EditorFactory.DestroyInstance(editorId);
     }
 
     internal static void OnHostPanelResizedCallbackGraphEditor(int newX, int newY, int newWidth, int newHeight, int editorId)

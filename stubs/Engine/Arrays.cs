@@ -81,6 +81,25 @@ internal unsafe struct TArray
     }
 
     /// <summary>
+    /// Makes target hold a copy of source's elements, byte for byte.
+    /// </summary>
+    public static void Copy(TArray* target, TArray* source)
+    {
+        Remove(target, 0, target->Num);
+        if (source->Num > 0)
+        {
+            int elementSize;
+            lock (s_blocks)
+            {
+                elementSize = s_blocks[source->m_dataHandle].ElementSize;
+            }
+            long size = (long)source->Num * elementSize;
+            Add(target, source->Num, elementSize);
+            Buffer.MemoryCopy(GetData(source, 0), GetData(target, 0), size, size);
+        }
+    }
+
+    /// <summary>
     /// Removes count elements from index on; the later ones move down.
     /// </summary>
     public static void Remove(TArray* array, int index, int count)
