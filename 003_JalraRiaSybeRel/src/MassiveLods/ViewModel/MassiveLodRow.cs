@@ -71,7 +71,7 @@ namespace JalraRia.SybeRel.MassiveLods.ViewModel
             this.NotifyPropertyChanged("Selection");
         }
 
-        private void RefreshAll()
+        internal void RefreshAll()
         {
             this.ForceRequery();
             this.Refresh();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Threading;
@@ -156,6 +157,17 @@ namespace JalraRia.SybeRel.SoundBankMiner.ViewModel
 			get
 			{
 				return IsMining ? @"Resources\working.ico" : @"Resources\success.ico";
+			}
+		}
+
+		/// <summary>
+		/// The sum of the sizes of the levels whose bank files are all present.
+		/// </summary>
+		public float TotalSizeInMB
+		{
+			get
+			{
+				return ResultsPrivate.OfType<LevelResultTreeViewItem_ViewModel>().Select( x => x.SizeInBytes ).Where( x => x != -1 ).Sum() / 1024.0f / 1024.0f;
 			}
 		}
 
@@ -364,8 +376,6 @@ namespace JalraRia.SybeRel.SoundBankMiner.ViewModel
 				ResultsPrivate.Add( levelResultViewModel );
 			}
 
-			// TotalSizeInMB is not defined on this class; this event only matters to a binding
-			// that resolves it.
 			OnPropertyChanged( "TotalSizeInMB" );
 		}
 

@@ -1,0 +1,60 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+
+using JalraRia.SybeRel.MassiveLods.Model;
+
+namespace JalraRia.SybeRel.MassiveLods.ViewModel
+{
+    /// <summary>
+    /// The massive LODs page: one row per massive LOD that the manager finds.
+    /// </summary>
+    public class MainControlViewModel : INotifyPropertyChanged
+    {
+        IManager Manager;
+        IDialogFactory DialogFactory = new DialogFactory();
+
+        public MainControlViewModel(IManager manager)
+        {
+            this.Manager = manager;
+            this.MassiveLods = new ReadOnlyCollection<MassiveLodRow>(new MassiveLodRow[0]);
+            this.RefreshAll();
+        }
+
+        public ReadOnlyCollection<MassiveLodRow> MassiveLods { get; private set; }
+
+        /// <summary>
+        /// Re-reads the shown values of every row.
+        /// </summary>
+        public void Refresh()
+        {
+            foreach (MassiveLodRow row in this.MassiveLods)
+                row.Refresh();
+        }
+
+        /// <summary>
+        /// Finds the massive LODs again. A row that was already listed (same FullyQualifiedName)
+        /// is kept with its selection and re-reads its children.
+        /// </summary>
+        public void RefreshAll()
+        {
+            var rows = this.Manager.MassiveLods.Select(x => new MassiveLodRow(x, this.DialogFactory)).ToList();
+            for (int i = 0; i < rows.Count; i++)
+            {
+                int oldIndex = this.MassiveLods.IndexOf(rows[i]);
+                if (oldIndex >= 0)
+                {
+                    rows[i] = this.MassiveLods[oldIndex];
+                    rows[i].RefreshAll();
+                }
+            }
+            this.MassiveLods = rows.AsReadOnly();
+
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
+                handler(this, new PropertyChangedEventArgs("MassiveLods"));
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+    }
+}
