@@ -740,7 +740,8 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
                 this,
                 SelectedAnimSequence,
                 clipboardData,
-                layerId);
+                layerId,
+                null);
             TransactionStack.Do(pasteTrans);
 
             // PastedNotifies is read only after Do has run.

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using JalraRia.NinjaGUI;
 using JalraRia.NinjaGUI.Transactions;
 using JalraRia.SybeRel.AnimNotifyEditor.Transactions;
-using Ninject;
 using System.Linq;
 namespace JalraRia.SybeRel.AnimNotifyEditor
 {
