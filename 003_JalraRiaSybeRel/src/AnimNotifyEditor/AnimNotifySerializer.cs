@@ -406,9 +406,9 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
                 // Shifts every notify by the same amount so that the earliest one lands on
                 // timeStart. For example, timeStart 5.0 and times 1.5 and 2.0 give 5.0 and 5.5.
                 float translation = timeStart.Value - min.Value;
-                // Times stay in list order. CreateNotifies takes the first entries for
-                // non-conditional notifies and the rest for conditional ones.
-                IEnumerable<float> times = list.Select( x => x.Time + translation );
+                // Times go in the order CreateNotifies takes them: the non-conditional entries
+                // first, then the conditional ones, each in list order (OrderBy is stable).
+                IEnumerable<float> times = list.OrderBy( x => x is SerializedAnimNotifyConditional ).Select( x => x.Time + translation );
                 added.AddRange( CreateNotifies( list, parentAnimSequence, context, layerId, times ) );
             }
             else

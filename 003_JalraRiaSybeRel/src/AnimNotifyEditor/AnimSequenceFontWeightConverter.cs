@@ -16,7 +16,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             IAnimSequence temp = value as IAnimSequence;
             if (null == temp)
             {
-                return System.Windows.FontStyles.Normal;
+                return System.Windows.FontWeights.Normal;
             }
             // Bold only when the animation has one or more notifies; zero notifies gives normal
             // weight.

@@ -485,16 +485,22 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
                 return; // no drag in progress.
             }
 
+            // A drag across layers made the sibling timelines capture start times too, after this
+            // one had moved its events. The drag ends for all of them, so the next drag captures
+            // fresh start times wherever it starts.
+            List<float> dragStartTimes = DragStartTimes;
+            ParentLayeredTimeline.ChildTimelines.ForEach(x => x.DragStartTimes = null);
+
             // A transaction is built only when the selection still has exactly one start time per
             // notify. Otherwise the pairing by index would be off.
-            if (SelectedNotifiesOnAllTimelines.Count == 0 || SelectedNotifiesOnAllTimelines.Count != DragStartTimes.Count)
+            if (SelectedNotifiesOnAllTimelines.Count == 0 || SelectedNotifiesOnAllTimelines.Count != dragStartTimes.Count)
             {
                 return;
             }
 
             List<float> newTimes = new List<float>(SelectedNotifiesOnAllTimelines.Select(x => x.Time));
             MoveNotifiesTransaction moveTransaction = new MoveNotifiesTransaction(
-                SelectedNotifiesOnAllTimelines, DragStartTimes, newTimes);
+                SelectedNotifiesOnAllTimelines, dragStartTimes, newTimes);
 
             // we have already moved the notifies, so undo this to add it to the transaction stack
             moveTransaction.Undo();
@@ -502,8 +508,6 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             // Do applies newTimes again and records the entry. Together with the Undo above, the
             // notifies end at their dragged times with one undo step.
             ParentControl.TransactionStack.Do(moveTransaction);
-            // Cleared so the next drag captures fresh start times.
-            DragStartTimes = null;
         }
 
         #endregion

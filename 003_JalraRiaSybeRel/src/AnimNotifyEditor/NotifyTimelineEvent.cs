@@ -89,7 +89,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             BackgroundHueTopProperty = DependencyProperty.Register("BackgroundHueTop", typeof(SolidColorBrush), typeof(NotifyTimelineEvent));
             BackgroundHueBottomProperty = DependencyProperty.Register("BackgroundHueBottom", typeof(SolidColorBrush), typeof(NotifyTimelineEvent));
             GlowForegroundProperty = DependencyProperty.Register("GlowForeground", typeof(SolidColorBrush), typeof(NotifyTimelineEvent));
-            GlowDropShadowProperty = DependencyProperty.Register("GlowBackground", typeof(SolidColorBrush), typeof(NotifyTimelineEvent));
+            GlowDropShadowProperty = DependencyProperty.Register("GlowDropShadow", typeof(SolidColorBrush), typeof(NotifyTimelineEvent));
         }
 
         public NotifyTimelineEvent(IAnimNotify animNotify, AnimLayer layer)

@@ -41,13 +41,13 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
         static PopupSliderTrigger()
         {
             ValueProperty = DependencyProperty.Register("Value", typeof(double), 
-                typeof(PopupSlider));
+                typeof(PopupSliderTrigger));
             MinimumProperty = DependencyProperty.Register("Minimum", typeof(double),
-                typeof(PopupSlider));
+                typeof(PopupSliderTrigger));
             MaximumProperty = DependencyProperty.Register("Maximum", typeof(double),
-                typeof(PopupSlider));
+                typeof(PopupSliderTrigger));
             OrientationProperty = DependencyProperty.Register("Orientation", typeof(Orientation),
-                typeof(PopupSlider));
+                typeof(PopupSliderTrigger));
 
             // Register events.
             PopupOpenedEvent = EventManager.RegisterRoutedEvent("PopupOpened", 
