@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Windows.Media;
 using JalraRia.NinjaGUI;
 
 namespace JalraRia.SybeRel.AnimNotifyEditor
@@ -17,8 +16,8 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
         CustomObservableCollection<string> LayerNames { get; }
         string GetLayerName(int layerId);
         int GetLayerId(string layerName);
-        Color GetLayerColor(int layerId);
-        void SetLayerColor(int layerId, Color color);
+        LayerColor GetLayerColor(int layerId);
+        void SetLayerColor(int layerId, LayerColor color);
         void OnSelected(ISkeletalMesh previewMesh);
 
         /// <summary>
