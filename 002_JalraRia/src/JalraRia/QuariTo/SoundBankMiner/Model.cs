@@ -1,5 +1,4 @@
 using System;
-using System.Management;
 using System.Collections.Generic;
 using JalraRia.SybeRel.SoundBankMiner.Model;
 
@@ -58,6 +57,19 @@ namespace JalraRia.QuariTo.SoundBankMiner
         {
             Dispose(true);
             System.GC.SuppressFinalize(this);
+        }
+
+        public unsafe void PrimeCharacterTemplateReferenceCache()
+        {
+            SBM.ReferencerIndex.Prime(m_characterTemplateReferencerCache, Module1.FindClass("CharacterTemplate"));
+        }
+
+        /// <summary>
+        /// The character templates that objects of the level reference, each with those objects.
+        /// </summary>
+        public unsafe Dictionary<IntPtr, List<IntPtr>> FindCharacterTemplates(ULevel* level)
+        {
+            return SBM.ReferencerIndex.FindReferencers(m_characterTemplateReferencerCache, level);
         }
 
         unsafe SBM.CharacterReferencerCache* m_characterTemplateReferencerCache;
@@ -182,6 +194,58 @@ namespace JalraRia.QuariTo.SoundBankMiner
             }
         }
 
+        /// <summary>
+        /// Mines each level of the world, the persistent level first, with a LevelMiner of its own.
+        /// </summary>
+        public unsafe List<ILevelResult> MineCurrentWorld(MineOptions mineOptions)
+        {
+            List<ILevelResult> results = new List<ILevelResult>();
+            ULevelArray* levels = &Module1.GWorld->Levels;
+
+            for (Int32 i = 0; i < Module1.GetArrayNum(levels); ++i) {
+                ULevel* level = Module1.GetArrayElement(levels, i);
+                m_currentLevelName = Module1.GetObjectName((UObject*) level);
+                LevelResult result = new LevelResult(m_currentLevelName, level == Module1.GWorld->PersistentLevel);
+
+                using (LevelMiner levelMiner = new LevelMiner(mineOptions)) {
+                    levelMiner.ProgressChanged = LevelMiner_ProgressChanged;
+                    levelMiner.PrimeObjectReferenceCaches();
+                    levelMiner.MineLevel(level, result);
+                }
+                results.Add(result);
+            }
+
+            m_currentLevelName = null;
+            UpdateProgress(String.Format("Mined {0} level(s).", results.Count));
+            return (results);
+        }
+
+        /// <summary>
+        /// Adds each bank that a level's result requires, and that the level does not load always
+        /// yet, to the level's always-loaded banks.
+        /// </summary>
+        public unsafe void SaveResults(IEnumerable<ILevelResult> results)
+        {
+            UnrealEdProxy unrealEd = new UnrealEdProxy();
+            ULevelArray* levels = &Module1.GWorld->Levels;
+
+            foreach (ILevelResult result in results) {
+                for (Int32 i = 0; i < Module1.GetArrayNum(levels); ++i) {
+                    ULevel* level = Module1.GetArrayElement(levels, i);
+                    if (Module1.GetObjectName((UObject*) level) == result.Name) {
+                        FStringArray* banks = result.IsPersistentLevel ? &Module1.GetWorldInfo(level)->AlwaysLoadedSoundBanks : &Module1.FindStreamingLevel(level)->AlwaysLoadedSoundBanks;
+                        List<System.String> alwaysLoadedBanks = GetLevelSpecificAlwaysLoadedBanks(level);
+
+                        foreach (ISoundBankResult bank in result.GetRequiredSoundBanks(unrealEd)) {
+                            if (!alwaysLoadedBanks.Contains(bank.Name)) {
+                                Module1.AddArrayElement(banks, bank.Name);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
         void LevelMiner_ProgressChanged(System.String progress)
         {
             // With a level name, the message is prefixed. "Level1" with "Finding..." becomes
@@ -247,6 +311,24 @@ namespace JalraRia.QuariTo.SoundBankMiner
     {
         public UnrealEdProxy()
         {
+        }
+
+        public String WwiseGeneratedSoundBanksPath
+        {
+            get {
+                return Module1.GetEditorSetting("Wwise", "GeneratedSoundBanksPath");
+            }
+        }
+
+        /// <summary>
+        /// Shows the properties of the object of that name; a name no object has shows nothing.
+        /// </summary>
+        public unsafe void ViewObject(String objectName)
+        {
+            UObject* found = Module1.FindObject(objectName);
+            if (found != null) {
+                Module1.ShowObjectProperties(found);
+            }
         }
     }
 }
