@@ -1,8 +1,8 @@
 // Stand-in for the Ninject dependency-injection library (no registry here serves it): a small
 // kernel with the members the graph editor's composition root needs. A type is bound to an
-// implementation, to itself or to a given instance, transient or single per kernel; Get builds
-// the implementation through its public constructor with the most parameters, getting each
-// argument from the bindings.
+// implementation, to itself or to a given instance, transient, single per kernel or single per
+// scope object; Get builds the implementation through its public constructor with the most
+// parameters, getting each argument from the bindings.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,8 +13,8 @@ namespace Ninject
     {
         private readonly Dictionary<Type, Binding> bindings = new Dictionary<Type, Binding>();
 
-        /// <summary>Single instances, by implementation type: bindings to one type share it.</summary>
-        private readonly Dictionary<Type, object> singletons = new Dictionary<Type, object>();
+        /// <summary>Single instances, by implementation type and scope: bindings to one type share it.</summary>
+        private readonly Dictionary<Tuple<Type, object>, object> singletons = new Dictionary<Tuple<Type, object>, object>();
 
         public Binding<T> Bind<T>()
         {
@@ -46,15 +46,16 @@ namespace Ninject
             }
 
             object instance;
-            if (binding.IsSingleton && singletons.TryGetValue(binding.Implementation, out instance))
+            var key = binding.Scope == null ? null : Tuple.Create(binding.Implementation, binding.Scope(this));
+            if (key != null && singletons.TryGetValue(key, out instance))
             {
                 return instance;
             }
             var constructor = binding.Implementation.GetConstructors().OrderByDescending(c => c.GetParameters().Length).First();
             instance = constructor.Invoke(constructor.GetParameters().Select(p => Get(p.ParameterType)).ToArray());
-            if (binding.IsSingleton)
+            if (key != null)
             {
-                singletons[binding.Implementation] = instance;
+                singletons[key] = instance;
             }
             return instance;
         }
@@ -75,10 +76,11 @@ namespace Ninject
     {
         internal Type Implementation;
         internal object Constant;
-        internal bool IsSingleton;
+        /// <summary>Null for transient; else gives the object whose lifetime the instance shares.</summary>
+        internal Func<StandardKernel, object> Scope;
     }
 
-    /// <summary>How a service type is bound: To, ToSelf or ToConstant, then optionally InSingletonScope.</summary>
+    /// <summary>How a service type is bound: To, ToSelf or ToConstant, then optionally InSingletonScope or InScope.</summary>
     public class Binding<T> : Binding
     {
         internal Binding()
@@ -106,7 +108,13 @@ namespace Ninject
 
         public Binding<T> InSingletonScope()
         {
-            IsSingleton = true;
+            return InScope(kernel => kernel);
+        }
+
+        /// <summary>One instance for each object the scope gives when the service is requested.</summary>
+        public Binding<T> InScope(Func<StandardKernel, object> scope)
+        {
+            Scope = scope;
             return this;
         }
     }

@@ -46,10 +46,10 @@ namespace JalraRia.SybeRel.GraphEditor.Transactions
 				// type name.
 				if ( ExistingNodeModelAdded == null )
 				{
-					return string.Format( "Add exiting node of type \"{0}\"", NodeTypeToAdd.Name );
+					return string.Format( "Add existing node of type \"{0}\"", NodeTypeToAdd.Name );
 				}
 
-				return string.Format( "Add exiting node \"{0}\"", ExistingNodeModelAdded.FriendlyName );
+				return string.Format( "Add existing node \"{0}\"", ExistingNodeModelAdded.FriendlyName );
 			}
 		}
 

@@ -59,8 +59,8 @@ namespace JalraRia.SybeRel.GraphEditor.Transactions
 		/// </summary>
 		public override string Description
 		{
-			// Reads the live name, so after Do the text shows the new name on both sides.
-			get { return string.Format( "Rename \"{0}\" to \"{1}\"", GroupToRename.FriendlyName, NewName ); }
+			// The stored original name, as the live name is the new one once Do has run.
+			get { return string.Format( "Rename \"{0}\" to \"{1}\"", OriginalName, NewName ); }
 		}
 
 

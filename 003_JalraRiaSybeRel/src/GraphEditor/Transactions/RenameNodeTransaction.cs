@@ -59,8 +59,8 @@ namespace JalraRia.SybeRel.GraphEditor.Transactions
 		/// </summary>
 		public override string Description
 		{
-			// Reads the live name, so after Do both quoted names are the new one.
-			get { return string.Format( "Rename \"{0}\" to \"{1}\"", NodeToRename.FriendlyName, NewName ); }
+			// The stored original name, as the live name is the new one once Do has run.
+			get { return string.Format( "Rename \"{0}\" to \"{1}\"", OriginalName, NewName ); }
 		}
 
 

@@ -12,21 +12,61 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
     public class CompositionRoot : IDisposable
     {
         /// <summary>
-        /// Set by RegisterEditor but never read in this class.
+        /// Set by RegisterEditor; the scope of the editor's bindings, so each registered editor
+        /// gets its own view, view models and transaction stack.
         /// </summary>
         private IEditor CurrentEditorScope { get; set; }
         public StandardKernel NinjectKernel { get; private set; }
 
+        public CompositionRoot()
+        {
+            this.NinjectKernel = new StandardKernel();
+
+            this.BindInEditorScope<MainControl, MainControl>();
+            this.BindInEditorScope<IDialogFactory, DialogFactory>();
+            this.BindInEditorScope<ITransactionExecutor, TransactionExecutor>();
+            this.BindInEditorScope<ITransactionStack, TransactionStack>();
+            this.BindInEditorScope<MainControlViewModel, MainControlViewModel>();
+            this.BindInEditorScope<IViewModelFactory, ViewModelFactory>();
+            this.BindInEditorScope<IEditorViewModel, EditorViewModel>();
+            this.BindInEditorScope<INodeTypeFactory, NodeTypeFactory>();
+            this.BindInEditorScope<IInputProvider, InputProvider>();
+            this.BindInEditorScope<INodeGrouper, NodeGrouper>();
+
+            // The clipboard is shared, so objects copied in one editor can be pasted in another.
+            this.NinjectKernel.Bind<IClipboardProxy>().To<ClipboardProxy>().InSingletonScope();
+            this.NinjectKernel.Bind<ClipboardProxy>().ToSelf().InSingletonScope();
+
+            this.NinjectKernel.Bind<IBootstrap>().To<Bootstrap>();
+            this.NinjectKernel.Bind<Bootstrap>().ToSelf();
+
+            // Made by the view model factory for a graph, not resolved from the kernel.
+            this.NinjectKernel.Bind<GraphViewModel>().ToSelf();
+            this.NinjectKernel.Bind<SelectionBoxViewModel>().ToSelf();
+            this.NinjectKernel.Bind<NodeSearchResultProvider>().ToSelf();
+        }
+
         public void RegisterEditor(IEditor editor)
         {
             this.CurrentEditorScope = editor;
+            this.NinjectKernel.Bind<IEditor>().ToConstant(editor);
         }
 
+        /// <summary>
+        /// Resolves the view and view model of the editor registered last.
+        /// </summary>
         public IBootstrap ResolveBootstrap()
         {
-            // NinjectKernel is never assigned here, so this and Dispose rely on it being set
-            // elsewhere before use.
             return this.NinjectKernel.Get<IBootstrap>();
+        }
+
+        /// <summary>
+        /// Binds the service and its implementation to one instance per registered editor.
+        /// </summary>
+        private void BindInEditorScope<TService, TImplementation>() where TImplementation : TService
+        {
+            this.NinjectKernel.Bind<TService>().To<TImplementation>().InScope(x => this.CurrentEditorScope);
+            this.NinjectKernel.Bind<TImplementation>().ToSelf().InScope(x => this.CurrentEditorScope);
         }
 
         /// <summary>

@@ -281,9 +281,12 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
 			OnPropertyChanged("Height");
 		}
 
+		/// <summary>
+		/// Everything after the first dot, so a friendly name may hold dots itself.
+		/// </summary>
 		private string ToFriendlyName(string name)
 		{
-			string[] splitName = name.Split('.');
+			string[] splitName = name.Split(new[] { '.' }, 2);
 			if (splitName.Count() > 1)
 			{
 				return splitName[1];

@@ -39,10 +39,13 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
 				{
 					// Fetched lazily on first access because the editor view model may not have
 					// its graph ready at construction; the group event handlers are attached only
-					// once, when the backing field is first filled.
+					// once, when the backing field is first filled with a graph view model.
 					graphViewModel = EditorViewModel.GraphViewModel;
-					GraphViewModel.GroupCollapsed += GraphViewModel_GroupCollapsedOrExpanded;
-					GraphViewModel.GroupExpanded += GraphViewModel_GroupCollapsedOrExpanded;
+					if ( graphViewModel != null )
+					{
+						graphViewModel.GroupCollapsed += GraphViewModel_GroupCollapsedOrExpanded;
+						graphViewModel.GroupExpanded += GraphViewModel_GroupCollapsedOrExpanded;
+					}
 				}
 
 				return graphViewModel;
