@@ -40,7 +40,8 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
             this.NinjectKernel.Bind<IBootstrap>().To<Bootstrap>();
             this.NinjectKernel.Bind<Bootstrap>().ToSelf();
 
-            // Made by the view model factory for a graph, not resolved from the kernel.
+            // Bound so that Dispose finds what it unbinds; the view model factory makes these for
+            // a graph, the kernel does not.
             this.NinjectKernel.Bind<GraphViewModel>().ToSelf();
             this.NinjectKernel.Bind<SelectionBoxViewModel>().ToSelf();
             this.NinjectKernel.Bind<NodeSearchResultProvider>().ToSelf();
