@@ -1,13 +1,24 @@
 // Stand-in of the native host's primitive components and editor selection, as the massive LODs
 // page uses them (not the host's code). A primitive component is an object of the class
 // "PrimitiveComponent" whose outer is its level (an object of the class "Level"); the host lists
-// the components of the loaded levels, level by level. A component may be a massive LOD (a UBOOL
+// the components of the loaded levels in the order they were added. A component may be a massive LOD (a UBOOL
 // and a tag name) and may belong to one (its parent): the parent reference keeps the 32-bit
 // layout, 4 bytes at 240 that are zero for none, here a handle into the host's list (index + 1).
-// The component's bounds origin places it. The editor selection is a list of components.
+// The component's bounds origin places it. The editor selection is a list of components. The
+// massive LODs page's native half and its host window are opaque here.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+
+/// <summary>The native half of the massive LODs page, which holds the managed page.</summary>
+internal struct NTMassiveLodsPage
+{
+}
+
+/// <summary>The host's window of the massive LODs page.</summary>
+internal struct WxNTMassiveLodsPageHost
+{
+}
 
 [StructLayout(LayoutKind.Explicit, Size = 268)]
 internal struct UPrimitiveComponent

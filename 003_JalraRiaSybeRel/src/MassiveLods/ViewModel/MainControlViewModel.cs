@@ -12,11 +12,18 @@ namespace JalraRia.SybeRel.MassiveLods.ViewModel
     public class MainControlViewModel : INotifyPropertyChanged
     {
         IManager Manager;
-        IDialogFactory DialogFactory = new DialogFactory();
+        IDialogFactory DialogFactory;
 
         public MainControlViewModel(IManager manager)
+            : this(manager, new DialogFactory())
+        {
+        }
+
+        // For unit testing sake: the dialogs (WPF) are given.
+        internal MainControlViewModel(IManager manager, IDialogFactory dialogFactory)
         {
             this.Manager = manager;
+            this.DialogFactory = dialogFactory;
             this.MassiveLods = new ReadOnlyCollection<MassiveLodRow>(new MassiveLodRow[0]);
             this.RefreshAll();
         }

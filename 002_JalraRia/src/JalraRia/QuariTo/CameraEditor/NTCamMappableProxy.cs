@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Interop;
 using JalraRia.SybeRel.CameraEditor;
+using static Module1;
 
 namespace JalraRia.QuariTo.CameraEditor
 {
@@ -55,6 +56,17 @@ namespace JalraRia.QuariTo.CameraEditor
             set
             {
                 FNTEdModeCamera_SetAutoUpdateControlPoint( m_owner, value );
+            }
+        }
+
+        /// <summary>
+        /// Empty when no camera is selected.
+        /// </summary>
+        public virtual unsafe string Name
+        {
+            get
+            {
+                return new string( FNTEdModeCamera_GetSelectedCamName( m_owner ) );
             }
         }
 

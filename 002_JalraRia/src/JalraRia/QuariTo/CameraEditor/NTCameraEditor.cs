@@ -32,6 +32,37 @@ namespace JalraRia.QuariTo.CameraEditor
 			m_bHostWindowActive = true;
 		}
 
+		/// <summary>
+		/// Shows the control in a child window of the host panel, and has the host send the
+		/// editor's change events.
+		/// </summary>
+		public unsafe void CreateControl( HWND__* hostPanelWindow )
+		{
+			m_control = new JalraRia.SybeRel.CameraEditor.CameraEditorControl();
+
+			HwndSourceParameters parameters = new HwndSourceParameters( "CameraEditor" );
+			parameters.ParentWindow = ( IntPtr ) hostPanelWindow;
+			parameters.WindowStyle = 0x50000000;	// WS_CHILD | WS_VISIBLE
+			m_hwndSource = new HwndSource( parameters );
+			m_hwndSource.AddHook( MessageHookFunction );
+			m_hwndSource.RootVisual = m_control;
+
+			m_externalCallbackHandler = ( CameraEditorCallbackHandler* ) Module1.@new( ( uint ) sizeof( CameraEditorCallbackHandler ) );
+			Module1.ConstructCameraEditorCallbackHandler( m_externalCallbackHandler );
+
+			this.OnCameraSelectionChangedExternally();
+		}
+
+		unsafe void Dispose_Native()
+		{
+			if( m_externalCallbackHandler != null )
+			{
+				Module1.DestructCameraEditorCallbackHandler( m_externalCallbackHandler );
+				Module1.delete( m_externalCallbackHandler );
+				m_externalCallbackHandler = null;
+			}
+		}
+
 		void Dispose_Managed()
 		{
 			if( m_control != null )
@@ -159,7 +190,7 @@ namespace JalraRia.QuariTo.CameraEditor
 			}
 		}
 
-		JalraRia.SybeRel.CameraEditor.ICamMappableProxy CameraProxy
+		unsafe JalraRia.SybeRel.CameraEditor.ICamMappableProxy CameraProxy
 		{
 			get
 			{
