@@ -85,9 +85,9 @@ internal static unsafe partial class Engine
 
 unsafe internal partial class Module1
 {
-    internal static FName GetObjectFName(UObject* obj)
+    internal static unsafe string GetObjectName(UObject* obj)
     {
-        return new FName(Engine.GetName(obj));
+        return Engine.GetName(obj);
     }
 
     internal static int GetNumPrimitiveComponents()

@@ -31,7 +31,7 @@ namespace JalraRia.QuariTo.MassiveLods
         {
             get {
                 if (m_cachedName == null) {
-                    m_cachedName = Module1.GetObjectFName((UObject*) m_component).ToString();
+                    m_cachedName = Module1.GetObjectName((UObject*) m_component);
                 }
 
                 return (m_cachedName);
@@ -47,7 +47,7 @@ namespace JalraRia.QuariTo.MassiveLods
                 if (m_cachedFullyQualifiedName == null) {
                     String name = Name;
                     for (UObject* outer = Module1.dpc((UObject*) m_component); outer != null; outer = Module1.dpc(outer)) {
-                        name = Module1.GetObjectFName(outer).ToString() + "." + name;
+                        name = Module1.GetObjectName(outer) + "." + name;
                     }
                     m_cachedFullyQualifiedName = name;
                 }
@@ -67,7 +67,7 @@ namespace JalraRia.QuariTo.MassiveLods
                     level = Module1.dpc(level);
                 }
 
-                return (level == null ? String.Empty : Module1.GetObjectFName(level).ToString());
+                return (level == null ? String.Empty : Module1.GetObjectName(level));
             }
         }
 
