@@ -73,10 +73,10 @@ internal static unsafe class StaticValues
         return Engine.EditorModeTools;
     }
 
-    /// <summary>The camera mode of the mode tools; null until the camera mode is entered.</summary>
+    /// <summary>The camera mode that the mode tools hold.</summary>
     public static FNTEdModeCamera* GetCameraMode(FEditorModeTools* modeTools)
     {
-        return (FNTEdModeCamera*)Engine.CurrentCameraMode;
+        return Engine.CameraMode;
     }
 }
 
@@ -87,7 +87,7 @@ internal static unsafe partial class Engine
     private static readonly Dictionary<IntPtr, CallbackEventHandler> s_cameraEditorHandlers = new Dictionary<IntPtr, CallbackEventHandler>();
     private static readonly IntPtr s_noCameraName = Marshal.StringToHGlobalUni("");
 
-    public static IntPtr CurrentCameraMode;
+    private static FNTEdModeCamera* s_cameraMode;
 
     public static FEditorModeTools* EditorModeTools
     {
@@ -101,13 +101,20 @@ internal static unsafe partial class Engine
         }
     }
 
-    /// <summary>The user enters the camera mode: a new one, with no cameras, becomes current.</summary>
+    public static FNTEdModeCamera* CameraMode
+    {
+        get
+        {
+            return s_cameraMode != null ? s_cameraMode : EnterCameraMode();
+        }
+    }
+
+    /// <summary>The mode tools' camera mode becomes a new one, with no cameras.</summary>
     public static FNTEdModeCamera* EnterCameraMode()
     {
-        var mode = (FNTEdModeCamera*)Module1.@new(1u);
-        s_cameraModes.Add((IntPtr)mode, new CameraModeRecord());
-        CurrentCameraMode = (IntPtr)mode;
-        return mode;
+        s_cameraMode = (FNTEdModeCamera*)Module1.@new(1u);
+        s_cameraModes.Add((IntPtr)s_cameraMode, new CameraModeRecord());
+        return s_cameraMode;
     }
 
     public static CameraModeRecord GetCameraMode(FNTEdModeCamera* mode)
