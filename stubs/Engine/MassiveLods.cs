@@ -1,11 +1,11 @@
 // Stand-in of the native host's primitive components and editor selection, as the massive LODs
 // page uses them (not the host's code). A primitive component is an object of the class
-// "PrimitiveComponent" whose outer is its level (an object of the class "Level"); the host lists
-// the components of the loaded levels in the order they were added. A component may be a massive LOD (a UBOOL
-// and a tag name) and may belong to one (its parent): the parent reference keeps the 32-bit
-// layout, 4 bytes at 240 that are zero for none, here a handle into the host's list (index + 1).
-// The component's bounds origin places it. The editor selection is a list of components. The
-// massive LODs page's native half and its host window are opaque here.
+// "PrimitiveComponent" whose outer is its level (one of GWorld's, see World.cs); the host lists
+// the components of the loaded levels in the order they were added. A component may be a
+// massive LOD (a UBOOL and a tag name) and may belong to one (its parent): the parent reference
+// keeps the 32-bit layout, 4 bytes at 240 that are zero for none, here a handle into the host's
+// list (index + 1). The component's bounds origin places it. The editor selection is a list of
+// components. The massive LODs page's native half and its host window are opaque here.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -44,7 +44,6 @@ internal struct UPrimitiveComponent
 
 internal static unsafe partial class Engine
 {
-    private static UClass* s_levelClass;
     private static UClass* s_primitiveComponentClass;
 
     public static readonly List<IntPtr> PrimitiveComponents = new List<IntPtr>();
@@ -52,22 +51,13 @@ internal static unsafe partial class Engine
     /// <summary>The editor's selection.</summary>
     public static readonly List<IntPtr> SelectedComponents = new List<IntPtr>();
 
-    public static UObject* CreateLevel(string name)
-    {
-        if (s_levelClass == null)
-        {
-            s_levelClass = CreateClass("Level", ObjectClass, 0);
-        }
-        return CreateObject(s_levelClass, name);
-    }
-
-    public static UPrimitiveComponent* AddPrimitiveComponent(UObject* level, string name, float x, float y, float z)
+    public static UPrimitiveComponent* AddPrimitiveComponent(ULevel* level, string name, float x, float y, float z)
     {
         if (s_primitiveComponentClass == null)
         {
             s_primitiveComponentClass = CreateClass("PrimitiveComponent", ObjectClass, sizeof(UPrimitiveComponent));
         }
-        var component = (UPrimitiveComponent*)CreateObject(s_primitiveComponentClass, name, level);
+        var component = (UPrimitiveComponent*)CreateObject(s_primitiveComponentClass, name, (UObject*)level);
         component->OriginX = x;
         component->OriginY = y;
         component->OriginZ = z;
@@ -85,11 +75,6 @@ internal static unsafe partial class Engine
 
 unsafe internal partial class Module1
 {
-    internal static unsafe string GetObjectName(UObject* obj)
-    {
-        return Engine.GetName(obj);
-    }
-
     internal static int GetNumPrimitiveComponents()
     {
         return Engine.PrimitiveComponents.Count;

@@ -21,7 +21,7 @@ namespace JalraRia.Tests
         public MassiveLodsJobTests()
         {
             Engine.UnloadLevels();
-            UObject* level = Engine.CreateLevel("Forest");
+            ULevel* level = Engine.CreateWorld("Forest")->PersistentLevel;
             m_lod = Engine.AddPrimitiveComponent(level, "TreesLod", 0, 0, 0);
             m_lod->bMassiveLod = 1;
             m_lod->MassiveLodTag = new FName("Far");
@@ -50,7 +50,7 @@ namespace JalraRia.Tests
             Assert.Equal("Forest", Row.ChildComponents[0].LevelColumn);
 
             MassiveLodRow kept = Row;
-            UPrimitiveComponent* reeds = Engine.AddPrimitiveComponent(Engine.CreateLevel("Lake"), "ReedsLod", 0, 0, 0);
+            UPrimitiveComponent* reeds = Engine.AddPrimitiveComponent(Engine.AddStreamingLevel("Lake"), "ReedsLod", 0, 0, 0);
             reeds->bMassiveLod = 1;
             m_page.RefreshAll();
             Assert.Same(kept, m_page.MassiveLods[0]);
