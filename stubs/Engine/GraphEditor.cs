@@ -9,6 +9,7 @@
 // browser selection that "add existing node" takes.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 
@@ -71,16 +72,13 @@ internal struct WxPropertyWindowHost
 }
 
 /// <summary>
-/// The graph editor's host frame: its window, the panel that holds the editor's view and the
-/// property window beside it, at the offsets 001 reads (the main window's slot at 0x1b4 falls
-/// inside the 8-byte panel pointer on these machines and is not kept).
+/// The graph editor's host frame (in the stand-in, its own window): the panel that holds the
+/// editor's view and the property window beside it, at the offsets 001 reads (the main window's
+/// slot at 0x1b4 falls inside the 8-byte panel pointer on these machines and is not kept).
 /// </summary>
 [StructLayout(LayoutKind.Explicit, Size = 0x1c0)]
 internal unsafe struct WxNTGraphEditorHostWindow
 {
-    [FieldOffset(0)]
-    public HWND__* Handle;
-
     [FieldOffset(0x1a8)]
     public int EditorId;
 
@@ -176,11 +174,6 @@ unsafe internal partial class Module1
     {
         IntPtr graph;
         return Engine.Graphs.TryGetValue((IntPtr)inObject, out graph) ? (INTGraphEditor_Graph_Interface*)graph : null;
-    }
-
-    internal static unsafe FName GetObjectName(UObject* obj)
-    {
-        return new FName(Engine.GetName(obj));
     }
 
     /// <summary>The object's properties as text, a "Name=Value" line each.</summary>
@@ -453,23 +446,18 @@ unsafe internal partial class Module1
     // Host window, property window and callback handler.
 
     /// <summary>
-    /// The graph editor's host frame for the editor id, with its panel and property window, not
-    /// yet shown.
+    /// Makes the editor's frame, not yet shown, with its host panel (a child window) and its
+    /// property window.
     /// </summary>
-    internal static unsafe WxNTGraphEditorHostWindow* CreateGraphEditorHostWindow(int editorId)
+    internal static unsafe void WxNTGraphEditorHostWindow_Construct(WxNTGraphEditorHostWindow* self, int editorId)
     {
-        var window = (WxNTGraphEditorHostWindow*)@new((uint)sizeof(WxNTGraphEditorHostWindow));
-        window->Handle = Engine.CreateWindowHandle(null, 0, 0, 1024, 768);
-        window->EditorId = editorId;
-        window->HostPanel = (WxNTHostPanel*)Engine.CreateWindowHandle(window->Handle, 0, 0, 768, 768);
-        window->PropertyWindow = (WxPropertyWindowHost*)@new((uint)sizeof(WxPropertyWindowHost));
-        return window;
-    }
-
-    /// <summary>The stand-in's panels are window handles: the handle is the panel's address.</summary>
-    internal static unsafe HWND__* GetHostPanelHandle(WxNTHostPanel* panel)
-    {
-        return (HWND__*)panel;
+        WindowRecord frame = Engine.GetWindow(self);
+        frame.Width = 1024;
+        frame.Height = 768;
+        self->EditorId = editorId;
+        self->HostPanel = (WxNTHostPanel*)Engine.CreateWindowHandle((HWND__*)self, 0, 0, 768, frame.Height);
+        Engine.GetWindow(self->HostPanel).Shown = true;
+        self->PropertyWindow = (WxPropertyWindowHost*)@new((uint)sizeof(WxPropertyWindowHost));
     }
 
     internal static unsafe void ObjectSelectionAdd(ObjectSelection* selection, UObject* obj)
@@ -485,6 +473,23 @@ unsafe internal partial class Module1
         {
             InsertPointer(&propertyWindow->Objects, GetPointer(&selection->Objects, i), -1);
         }
+    }
+
+    /// <summary>
+    /// Registers the handler for property changes, for the editor id. The host hands each one to
+    /// the plug-in's exported function, found by name as a native export is.
+    /// </summary>
+    internal static unsafe void ConstructGraphEditorCallbackHandler(NTGraphEditorCallbackHandler* handler, int editorId)
+    {
+        handler->Id = editorId;
+        MethodInfo export = typeof(Module1).GetMethod("OnDataChangedCallbackNTGraphEditor", BindingFlags.Static | BindingFlags.NonPublic);
+        Engine.RegisterCallback(ECallbackEventType.CALLBACK_ObjectPropertyChanged, (eventType, inObject) =>
+        {
+            if (export != null)
+            {
+                export.Invoke(null, new object[] { Pointer.Box(handler, typeof(NTGraphEditorCallbackHandler*)), eventType, Pointer.Box(inObject, typeof(UObject*)) });
+            }
+        });
     }
 
     private static unsafe INTGraphEditor_Node_Interface* NewNode(UObject* obj)

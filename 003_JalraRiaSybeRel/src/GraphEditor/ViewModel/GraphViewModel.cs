@@ -439,11 +439,12 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
         public ObservableCollection<IInteractableObject> SelectedObjects { get; private set; }
 
         /// <summary>
-        /// This only empties the view graph's vertices and edges.
+        /// Loads the view graph again from the rebuilt model.
         /// </summary>
         private void GraphReloaded(IGraph graph)
         {
-            Clear();
+            AllObjects.Clear();
+            GraphModel = graph;
         }
 
         /// <summary>
@@ -1152,8 +1153,8 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
 
         private void Rebuild()
         {
-            // The model then raises GraphRebuilt, which GraphReloaded answers by clearing the view
-            // graph.
+            // The model then raises GraphRebuilt, which GraphReloaded answers by loading the view
+            // graph again.
             GraphModel.Rebuild();
         }
 

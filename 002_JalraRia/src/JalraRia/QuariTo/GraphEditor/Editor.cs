@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Security.Permissions;
 using System.Windows.Interop;
 using System.Windows.Controls;
+using JalraRia.SybeRel.GraphEditor;
 using JalraRia.SybeRel.GraphEditor.Model;
 using JalraRia.SybeRel.GraphEditor.View;
 using JalraRia.SybeRel.GraphEditor.ViewModel;
@@ -42,6 +44,69 @@ namespace JalraRia.QuariTo.GraphEditor
 		void Dispose_Native()
 		{
 			(m_graphToView as IDisposable)?.Dispose();
+		}
+
+		/// <summary>
+		/// The node types the host's graph takes, in its order; a type's id is its index there.
+		/// </summary>
+		public virtual unsafe IEnumerable<INodeType> NodeTypes
+		{
+			get
+			{
+				if( m_nodeTypes == null )
+				{
+					m_nodeTypes = new List<INodeType>();
+					INTGraphEditor_Graph_Interface *actualGraphInterface = ( (Graph) m_graphToView ).ActualGraphInterface;
+					for( int i = 0; i < Module1.GraphGetNodeClassCount( actualGraphInterface ); ++i )
+					{
+						m_nodeTypes.Add( new NodeType( i, Module1.GetObjectName( (UObject *) Module1.GraphGetNodeClass( actualGraphInterface, i ) ) ) );
+					}
+				}
+
+				return m_nodeTypes;
+			}
+		}
+
+		/// <summary>
+		/// Shows the screen in the host window's panel: the view and view models that the bootstrap
+		/// resolved, viewing this editor's graph. The selection goes to the property window, keys
+		/// reach the view, and the host's property changes reach the graph.
+		/// </summary>
+		public unsafe void CreateControl( WxNTGraphEditorHostWindow *hostWindow, IBootstrap bootstrap )
+		{
+			m_control = bootstrap.View;
+			GraphViewModel graphViewModel = (GraphViewModel) ( (EditorViewModel) bootstrap.ViewModel.EditorViewModel ).SetGraph( m_graphToView );
+			graphViewModel.SelectionChanged += OnSelectionChanged;
+			m_control.DataContext = bootstrap.ViewModel;
+
+			HwndSourceParameters parameters = new HwndSourceParameters( "GraphEditor" );
+			parameters.ParentWindow = (IntPtr) Module1.WxNTHostPanel_GetHandle( hostWindow->HostPanel );
+			parameters.WindowStyle = 0x40000000 | 0x10000000;	// WS_CHILD | WS_VISIBLE
+			m_hwndSource = new HwndSource( parameters );
+			m_hwndSource.RootVisual = m_control;
+			m_hwndSource.AddHook( MessageHookFunction );
+
+			m_externalCallbackHandler = (NTGraphEditorCallbackHandler *) Module1.@new( (uint) sizeof( NTGraphEditorCallbackHandler ) );
+			Module1.ConstructGraphEditorCallbackHandler( m_externalCallbackHandler, m_id );
+		}
+
+		/// <summary>
+		/// The host window's property window shows the native objects of the selected nodes and
+		/// links.
+		/// </summary>
+		unsafe void ShowInPropertyWindow( IEnumerable<IInteractableObject> selection )
+		{
+			ObjectSelection objects = new ObjectSelection();
+			foreach( IGraphObject graphObject in selection.SelectMany( x => x.GraphObjectModels ) )
+			{
+				UObject *actualObject = ( graphObject is Node ) ? ( (Node) graphObject ).ActualNodeObject : ( (Link) graphObject ).ActualLinkObject;
+				if( actualObject != null )
+				{
+					Module1.ObjectSelectionAdd( &objects, actualObject );
+				}
+			}
+
+			Module1.SetPropertyWindowObjects( m_hostWindow->PropertyWindow, &objects, 1u );
 		}
 
 		public virtual IGraphObjectSerializer CreateGraphObjectSerializer()

@@ -71,6 +71,18 @@ namespace JalraRia.QuariTo.GraphEditor
 			return null;
 		}
 
+		/// <summary>
+		/// The host frame for the editor, with the editor's screen in its panel, shown.
+		/// </summary>
+		static unsafe WxNTGraphEditorHostWindow* CreateAndShowHostWindow( Editor editor )
+		{
+			WxNTGraphEditorHostWindow* hostWindow = (WxNTGraphEditorHostWindow*) Module1.@new( (uint) sizeof( WxNTGraphEditorHostWindow ) );
+			Module1.WxNTGraphEditorHostWindow_Construct( hostWindow, editor.Id );
+			editor.CreateControl( hostWindow, m_compositionRoot.ResolveBootstrap() );
+			Module1.ShowWindow( (HWND__*) hostWindow, 1 );	// SW_SHOWNORMAL
+			return hostWindow;
+		}
+
 		public static void DestroyInstance( int editorId )
 		{
 			Editor found = FindInstance( editorId );

@@ -11,6 +11,141 @@ namespace JalraRia.QuariTo.GraphEditor {
     /// </summary>
     class GraphObjectSerializer : JalraRia.SybeRel.GraphEditor.Model.IGraphObjectSerializer {
         /// <summary>
+        /// Writes the nodes, then the links, one record each: a node's type, friendly name, position
+        /// and properties; a link's source and target (their index among the nodes, -1 when not
+        /// among them), friendly name and properties.
+        /// </summary>
+        public unsafe IEnumerable<Byte> Serialize(IEnumerable<JalraRia.SybeRel.GraphEditor.Model.IGraphObject> graphObjects)
+        {
+            List<Node> nodes = graphObjects.OfType<Node>().ToList();
+            List<List<String>> records = new List<List<String>>();
+            foreach (Node node in nodes) {
+                records.Add(new List<String> {
+                    "Node",
+                    Module1.GetObjectName((UObject*)Module1.NodeGetClass(node.ActualNodeInterface)),
+                    node.FriendlyName,
+                    node.X.ToString("R", System.Globalization.CultureInfo.InvariantCulture),
+                    node.Y.ToString("R", System.Globalization.CultureInfo.InvariantCulture),
+                    ExportProperties(node.ActualNodeObject) });
+            }
+
+            foreach (Link link in graphObjects.OfType<Link>()) {
+                records.Add(new List<String> {
+                    "Link",
+                    nodes.IndexOf(link.Source as Node).ToString(),
+                    nodes.IndexOf(link.Target as Node).ToString(),
+                    link.FriendlyName,
+                    ExportProperties(link.ActualLinkObject) });
+            }
+
+            System.IO.MemoryStream stream = new System.IO.MemoryStream();
+            System.IO.BinaryWriter writer = new System.IO.BinaryWriter(stream);
+            foreach (List<String> record in records) {
+                writer.Write(record.Count);
+                record.ForEach(writer.Write);
+            }
+
+            return stream.ToArray();
+        }
+
+        /// <summary>
+        /// Makes new native objects from the data, out of the graph, in the destination of its
+        /// nodes: nodes under a free friendly name, links between the new nodes (the dummy node
+        /// where an end was not copied).
+        /// </summary>
+        public unsafe IEnumerable<JalraRia.SybeRel.GraphEditor.Model.IGraphObject> Deserialize(
+                List<Byte> data,
+                JalraRia.SybeRel.GraphEditor.Model.IGraph graph)
+        {
+            Graph parentGraph = (graph as Graph);
+            UObject* destination = FindObjectDestination(graph);
+            List<Node> nodes = new List<Node>();
+            List<JalraRia.SybeRel.GraphEditor.Model.IGraphObject> graphObjects = new List<JalraRia.SybeRel.GraphEditor.Model.IGraphObject>();
+
+            foreach (String[] record in ReadRecords(data)) {
+                if (record[0] == "Node") {
+                    Node node = parentGraph.CreateNode(Module1.GraphCreateNode(parentGraph.ActualGraphInterface, FindNodeClass(parentGraph, record[1]), destination));
+                    node.FriendlyName = record[2];
+                    node.FriendlyName = FindFreeFriendlyName(graph, node);
+                    node.X = Double.Parse(record[3], System.Globalization.CultureInfo.InvariantCulture);
+                    node.Y = Double.Parse(record[4], System.Globalization.CultureInfo.InvariantCulture);
+                    ImportProperties(node.ActualNodeObject, record[5]);
+                    nodes.Add(node);
+                    graphObjects.Add(node);
+                }
+                else {
+                    Int32 source = Int32.Parse(record[1]);
+                    Int32 target = Int32.Parse(record[2]);
+                    Link link = parentGraph.CreateLink((source >= 0) ? nodes[source] : graph.DummyNode, (target >= 0) ? nodes[target] : graph.DummyNode, destination);
+                    link.FriendlyName = record[3];
+                    ImportProperties(link.ActualLinkObject, record[4]);
+                    graphObjects.Add(link);
+                }
+            }
+
+            return graphObjects;
+        }
+
+        /// <summary>
+        /// Sets the properties of the first object of the data that is of the target's kind on the
+        /// target. Nothing new is made.
+        /// </summary>
+        public unsafe IEnumerable<JalraRia.SybeRel.GraphEditor.Model.IGraphObject> DeserializeOnto(
+                List<Byte> data,
+                JalraRia.SybeRel.GraphEditor.Model.IGraphObject graphObject,
+                JalraRia.SybeRel.GraphEditor.Model.IGraph graph)
+        {
+            String kind = (graphObject is Node) ? "Node" : "Link";
+            String[] record = ReadRecords(data).FirstOrDefault(x => x[0] == kind);
+            if (record != null) {
+                ImportProperties((graphObject is Node) ? (graphObject as Node).ActualNodeObject : (graphObject as Link).ActualLinkObject, record[record.Length - 1]);
+            }
+
+            return new List<JalraRia.SybeRel.GraphEditor.Model.IGraphObject>();
+        }
+
+        private static List<String[]> ReadRecords(List<Byte> data)
+        {
+            List<String[]> records = new List<String[]>();
+            System.IO.BinaryReader reader = new System.IO.BinaryReader(new System.IO.MemoryStream(data.ToArray()));
+            while (reader.BaseStream.Position < reader.BaseStream.Length) {
+                String[] record = new String[reader.ReadInt32()];
+                for (Int32 i = 0; i < record.Length; ++i) {
+                    record[i] = reader.ReadString();
+                }
+                records.Add(record);
+            }
+
+            return records;
+        }
+
+        private static unsafe UClass* FindNodeClass(Graph graph, String typeName)
+        {
+            UClass* nodeClass = null;
+            for (Int32 i = 0; i < Module1.GraphGetNodeClassCount(graph.ActualGraphInterface); ++i) {
+                if (Module1.GetObjectName((UObject*)Module1.GraphGetNodeClass(graph.ActualGraphInterface, i)) == typeName) {
+                    nodeClass = Module1.GraphGetNodeClass(graph.ActualGraphInterface, i);
+                }
+            }
+
+            return nodeClass;
+        }
+
+        private static unsafe String ExportProperties(UObject* actualObject)
+        {
+            FString text;
+            Module1.ExportObjectProperties(actualObject, &text);
+            return Module1.cjb(&text);
+        }
+
+        private static unsafe void ImportProperties(UObject* actualObject, String properties)
+        {
+            FString text;
+            FString.Assign(&text, properties);
+            Module1.ImportObjectProperties(actualObject, &text);
+        }
+
+        /// <summary>
         /// Create a new friendly name (such as for a new, duplicated, graph
         ///  object
         /// </summary>

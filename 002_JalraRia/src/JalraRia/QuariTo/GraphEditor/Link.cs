@@ -24,6 +24,53 @@ namespace JalraRia.QuariTo.GraphEditor {
             Init(actualLinkInterface, sourceNode, null);
         }
 
+        /// <summary>
+        /// The id is the native link's address, so two wrappers of one native link are equal.
+        /// </summary>
+        private unsafe void Init(INTGraphEditor_Link_Interface* actualLinkInterface,
+                                 JalraRia.SybeRel.GraphEditor.Model.INode sourceNode,
+                                 JalraRia.SybeRel.GraphEditor.Model.INode targetNode)
+        {
+            m_actualLinkInterface = actualLinkInterface;
+            m_actualLinkObject = Module1.LinkGetObject(actualLinkInterface);
+            m_sourceNode = sourceNode;
+            m_targetNode = targetNode;
+            m_id = (IntPtr)actualLinkInterface;
+            m_transientData = null;
+        }
+
+        public virtual unsafe String FriendlyName
+        {
+            get {
+                return Module1.cjb(Module1.LinkGetFriendlyName(m_actualLinkInterface));
+            }
+            set {
+                FString friendlyName;
+                FString.Assign(&friendlyName, value);
+                Module1.LinkSetFriendlyName(m_actualLinkInterface, &friendlyName);
+                raise_FriendlyNameChanged();
+            }
+        }
+
+        /// <summary>
+        /// Marks the link as off its node, remembering the index it had (-1 when made outside).
+        /// </summary>
+        internal unsafe void MakeTransient(int index)
+        {
+            m_transientData = (TransientData*)Module1.@new((uint)sizeof(TransientData));
+            m_transientData->Index = index;
+        }
+
+        /// <summary>
+        /// Marks the link as back on its node; returns the index it had.
+        /// </summary>
+        internal unsafe int MakeNonTransient()
+        {
+            int index = m_transientData->Index;
+            CleanupNativeObject();
+            return index;
+        }
+
         public virtual event JalraRia.SybeRel.GraphEditor.Model.FriendlyNameChangedAction FriendlyNameChanged;
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -69,7 +116,12 @@ namespace JalraRia.QuariTo.GraphEditor {
                 return false;
             }
 
-            return (m_id == otherLink.m_id);
+            return m_id.Equals(otherLink.m_id);
+        }
+
+        public override int GetHashCode()
+        {
+            return m_id.GetHashCode();
         }
 
         /// <summary>
@@ -106,6 +158,20 @@ namespace JalraRia.QuariTo.GraphEditor {
                 // Cleanup unmanaged resources _only_
                 CleanupNativeObject();
             }
+        }
+
+        private void DestroyLinkImplementation()
+        {
+            CleanupNativeObject();
+        }
+
+        /// <summary>
+        /// Frees the transient record; the native link belongs to the host.
+        /// </summary>
+        private unsafe void CleanupNativeObject()
+        {
+            Module1.delete(m_transientData);
+            m_transientData = null;
         }
 
         public void Dispose()

@@ -18,6 +18,139 @@ namespace JalraRia.QuariTo.GraphEditor {
             Init(actualNodeInterface, parentGraph, isDummy);
         }
 
+        public unsafe Node(INTGraphEditor_Node_Interface* actualNodeInterface, Graph parentGraph)
+        {
+            Init(actualNodeInterface, parentGraph, false);
+        }
+
+        /// <summary>
+        /// The id is the native node's address, so two wrappers of one native node are equal. The
+        /// dummy node has no native node.
+        /// </summary>
+        private unsafe void Init(INTGraphEditor_Node_Interface* actualNodeInterface, Graph parentGraph, bool isDummy)
+        {
+            m_actualNodeInterface = actualNodeInterface;
+            m_actualNodeObject = (actualNodeInterface != null) ? Module1.NodeGetObject(actualNodeInterface) : null;
+            m_parentGraph = parentGraph;
+            m_id = (IntPtr)actualNodeInterface;
+            m_isDummy = isDummy;
+            m_transientData = null;
+        }
+
+        public virtual unsafe String FriendlyName
+        {
+            get {
+                return (m_actualNodeInterface != null) ? Module1.cjb(Module1.NodeGetFriendlyName(m_actualNodeInterface)) : String.Empty;
+            }
+            set {
+                if (m_actualNodeInterface != null) {
+                    FString friendlyName;
+                    FString.Assign(&friendlyName, value);
+                    Module1.NodeSetFriendlyName(m_actualNodeInterface, &friendlyName);
+                    raise_FriendlyNameChanged();
+                }
+            }
+        }
+
+        public virtual unsafe String GroupName
+        {
+            get {
+                return (m_actualNodeInterface != null) ? Module1.cjb(Module1.NodeGetGroupName(m_actualNodeInterface)) : String.Empty;
+            }
+            set {
+                if (m_actualNodeInterface != null) {
+                    FString groupName;
+                    FString.Assign(&groupName, value);
+                    Module1.NodeSetGroupName(m_actualNodeInterface, &groupName);
+                }
+            }
+        }
+
+        public virtual unsafe Double X
+        {
+            get {
+                return (m_actualNodeInterface != null) ? Module1.NodeGetX(m_actualNodeInterface) : 0.0;
+            }
+            set {
+                if (m_actualNodeInterface != null) {
+                    Module1.NodeSetX(m_actualNodeInterface, (float)value);
+                    raise_XChanged(value);
+                }
+            }
+        }
+
+        public virtual unsafe Double Y
+        {
+            get {
+                return (m_actualNodeInterface != null) ? Module1.NodeGetY(m_actualNodeInterface) : 0.0;
+            }
+            set {
+                if (m_actualNodeInterface != null) {
+                    Module1.NodeSetY(m_actualNodeInterface, (float)value);
+                    raise_YChanged(value);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The outgoing links, wrapped on first access in the native node's order; a link with no
+        /// native target leads to the graph's dummy node.
+        /// </summary>
+        public virtual unsafe System.Collections.Generic.IEnumerable<JalraRia.SybeRel.GraphEditor.Model.ILink> Links
+        {
+            get {
+                if (m_links == null) {
+                    m_links = new List<JalraRia.SybeRel.GraphEditor.Model.ILink>();
+                    for (int i = 0; (m_actualNodeInterface != null) && (i < Module1.NodeGetLinkCount(m_actualNodeInterface)); ++i) {
+                        INTGraphEditor_Link_Interface* actualLinkInterface = Module1.NodeGetLink(m_actualNodeInterface, i);
+                        INTGraphEditor_Node_Interface* actualTargetInterface = Module1.LinkGetTarget(actualLinkInterface);
+                        m_links.Add(new Link(actualLinkInterface, this,
+                                             (actualTargetInterface != null) ? m_parentGraph.GetNode(actualTargetInterface) : m_parentGraph.DummyNode));
+                    }
+                }
+
+                return m_links;
+            }
+        }
+
+        /// <summary>
+        /// Puts the link on the native node at the index (-1: last), and in Links at the same place.
+        /// </summary>
+        internal unsafe void InsertLink(Link link, int index)
+        {
+            // Wrapped before the native list changes, so the link is not wrapped twice
+            List<JalraRia.SybeRel.GraphEditor.Model.ILink> links = (List<JalraRia.SybeRel.GraphEditor.Model.ILink>)Links;
+            links.Insert(Module1.NodeInsertLink(m_actualNodeInterface, link.ActualLinkInterface, index), link);
+        }
+
+        /// <summary>
+        /// Takes the link off the native node and out of Links; returns the index it had.
+        /// </summary>
+        internal unsafe int RemoveLink(Link link)
+        {
+            ((List<JalraRia.SybeRel.GraphEditor.Model.ILink>)Links).Remove(link);
+            return Module1.NodeRemoveLink(m_actualNodeInterface, link.ActualLinkInterface);
+        }
+
+        /// <summary>
+        /// Marks the node as out of its graph, remembering the index it had (-1 when made outside).
+        /// </summary>
+        internal unsafe void MakeTransient(int index)
+        {
+            m_transientData = (TransientData*)Module1.@new((uint)sizeof(TransientData));
+            m_transientData->Index = index;
+        }
+
+        /// <summary>
+        /// Marks the node as back in its graph; returns the index it had.
+        /// </summary>
+        internal unsafe int MakeNonTransient()
+        {
+            int index = m_transientData->Index;
+            CleanupNativeObject();
+            return index;
+        }
+
         public virtual event JalraRia.SybeRel.GraphEditor.Model.FriendlyNameChangedAction FriendlyNameChanged;
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -79,7 +212,12 @@ namespace JalraRia.QuariTo.GraphEditor {
                 return false;
             }
 
-            return (m_id == otherNode.m_id);
+            return m_id.Equals(otherNode.m_id);
+        }
+
+        public override int GetHashCode()
+        {
+            return m_id.GetHashCode();
         }
 
         public unsafe INTGraphEditor_Node_Interface* ActualNodeInterface
@@ -160,6 +298,21 @@ namespace JalraRia.QuariTo.GraphEditor {
             else {
                 CleanupNativeObject();
             }
+        }
+
+        private void DestroyNodeImplementation()
+        {
+            m_links = null;
+            CleanupNativeObject();
+        }
+
+        /// <summary>
+        /// Frees the transient record; the native node belongs to the host.
+        /// </summary>
+        private unsafe void CleanupNativeObject()
+        {
+            Module1.delete(m_transientData);
+            m_transientData = null;
         }
 
         public void Dispose()
