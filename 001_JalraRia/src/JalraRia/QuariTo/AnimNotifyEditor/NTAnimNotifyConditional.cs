@@ -8,7 +8,7 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
     /// </summary>
     class NTAnimNotifyConditional : NTAnimNotify, IAnimNotifyConditional
     {
-        public unsafe NTAnimNotifyConditional(UAnimNotify* actualNotify, UAnimNotify* actualChildNotify, UNTAnimNotify_Condition* actualCondition, UAnimSequence* actualParentSequence, IAnimSequence parentSequence)
+        public unsafe NTAnimNotifyConditional(UAnimNotify* actualNotify, UNTAnimNotify_Condition* actualCondition, UAnimNotify* actualChildNotify, UAnimSequence* actualParentSequence, IAnimSequence parentSequence)
             : base(actualNotify, actualParentSequence, parentSequence)
         {
             // The flag stays true unless every step below finishes, so a throw at any point leads

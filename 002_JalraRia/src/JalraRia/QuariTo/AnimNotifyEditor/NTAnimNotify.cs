@@ -117,6 +117,17 @@ internal partial class NTAnimNotify : IAnimNotify, IDisposable
         }
     }
 
+    /// <summary>
+    /// The name of the notify's class, e.g. NTAnimNotify_Footstep.
+    /// </summary>
+    public virtual unsafe string ActualTypeName
+    {
+        get
+        {
+            return Module1.UObject_GetName((UObject*)Module1.UObject_GetClass((UObject*)this.m_actualNotify));
+        }
+    }
+
     public virtual ObjectPropertyDictionary ObjectProperties
     {
         get
@@ -206,10 +217,83 @@ internal partial class NTAnimNotify : IAnimNotify, IDisposable
         return null;
     }
 
+    /// <summary>
+    /// Wraps each property of the notify's class (the layer id is kept apart from the others), then
+    /// the time, duration and comment of the notify's event.
+    /// </summary>
+    protected unsafe void CreateObjectProperties()
+    {
+        this.m_objectProperties = new ObjectPropertyDictionary();
+        UProperty* actualProp;
+        for (int i = 0; (actualProp = Module1.UClass_GetProperty(Module1.UObject_GetClass((UObject*)this.m_actualNotify), i)) != null; i++)
+        {
+            BaseObjectProperty property = CreateObjectProperty(actualProp);
+            if (property != null && property.Name == "LayerId")
+            {
+                this.m_layerIdProperty = (NTObjectProperty_Int)property;
+            }
+            else if (property != null)
+            {
+                this.m_objectProperties.Add(property);
+            }
+        }
+        this.m_objectProperties.Add(new NTObjectProperty_EventWrapper(this.m_actualNotify, this.m_actualParentSequence, MemberVar.Time, this));
+        this.m_objectProperties.Add(new NTObjectProperty_EventWrapper(this.m_actualNotify, this.m_actualParentSequence, MemberVar.Duration, this));
+        this.m_objectProperties.Add(new NTObjectProperty_EventWrapper(this.m_actualNotify, this.m_actualParentSequence, MemberVar.Comment, this));
+    }
+
+    /// <summary>
+    /// Keeps the name, time, duration, comment and layer id while the notify is out of its sequence,
+    /// whose event held them. A notify that is transient already keeps what it has.
+    /// </summary>
+    protected unsafe void SetTransient()
+    {
+        if (!IsTransient)
+        {
+            AnimNotifyTransientData* data = (AnimNotifyTransientData*)Module1.@new((uint)sizeof(AnimNotifyTransientData));
+            FString.Assign((FString*)((byte*)data + 12), Name);
+            *(float*)((byte*)data + 24) = Time;
+            *(float*)((byte*)data + 28) = Duration;
+            FString.Assign((FString*)((byte*)data + 32), Comment);
+            *(int*)((byte*)data + 44) = LayerId;
+            this.m_transientData = data;
+            ((NTAnimSequence)this.m_parentSequence).AddTransientNotify(this);
+        }
+    }
+
+    /// <summary>
+    /// Back in its sequence, the notify reads its event and properties again.
+    /// </summary>
+    protected unsafe void SetNonTransient()
+    {
+        if (IsTransient)
+        {
+            ((NTAnimSequence)this.m_parentSequence).RemoveTransientNotify(this);
+            Module1.delete(this.m_transientData);
+            this.m_transientData = null;
+        }
+    }
+
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        Module1.delete(this.m_transientData);
+        this.m_transientData = null;
+    }
+
     public void Dispose()
     {
         Dispose(true);
         GC.SuppressFinalize(this);
     }
 }
+}
+
+/// <summary>
+/// What a notify keeps while it is out of its sequence: its name (FString at 12), time (24),
+/// duration (28), comment (FString at 32) and layer id (44).
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Size = 48)]
+internal struct AnimNotifyTransientData
+{
 }

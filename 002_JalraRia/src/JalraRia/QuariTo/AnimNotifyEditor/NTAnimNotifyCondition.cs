@@ -35,6 +35,23 @@ internal partial class NTAnimNotifyCondition : IAnimNotifyCondition
     }
 
     /// <summary>
+    /// Wraps each property of the condition's class.
+    /// </summary>
+    private unsafe void CreateObjectProperties()
+    {
+        this.m_objectProperties = new ObjectPropertyDictionary();
+        UProperty* actualProp;
+        for (int i = 0; (actualProp = Module1.UClass_GetProperty(Module1.UObject_GetClass((UObject*)this.m_actualCondition), i)) != null; i++)
+        {
+            BaseObjectProperty property = CreateObjectProperty((UObject*)this.m_actualCondition, actualProp);
+            if (property != null)
+            {
+                this.m_objectProperties.Add(property);
+            }
+        }
+    }
+
+    /// <summary>
     /// Same type mapping as the notify version, but the owner is supplied by the caller and the
     /// parent notify is the condition's parent; returns null for unsupported kinds.
     /// </summary>

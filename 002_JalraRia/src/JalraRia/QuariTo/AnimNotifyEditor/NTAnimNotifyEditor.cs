@@ -37,6 +37,25 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
         }
 
         /// <summary>
+        /// Opens the editor in a new native host window: the preview viewport, the context, the WPF
+        /// control in the window's panel, and the handler of outside changes, all under the editor's
+        /// id.
+        /// </summary>
+        unsafe public void CreateEditor()
+        {
+            int editorId = GetHashCode();
+            WxNTAnimNotifyHostWindow* hostWindow = Module1.WxNTAnimNotifyHostWindow_Create( editorId );
+            NTAnimPreviewViewportClient* previewViewportClient = hostWindow->PreviewViewportClient;
+
+            m_previewer = new NTAnimPreviewer( previewViewportClient );
+            m_editorContext = new NTAnimNotifyEditorContext();
+            AnimNotifyEditorControl control = new AnimNotifyEditorControl( m_editorContext, m_previewer, ( IntPtr )previewViewportClient->Window );
+            m_mainControlHostWrapper = new NTHostPanelWrapper( control, hostWindow->HostPanel, editorId );
+            m_mainControlHostWrapper.AddHook( MessageHookFunction );
+            m_externalCallbackHandler = Module1.AnimNotifyEditorCallbackHandler_Create( editorId );
+        }
+
+        /// <summary>
         /// Selects the matching set, then sequence, then notify, each inside the previous
         /// selection. A non-null sequence or notify with no selection above it throws a null
         /// dereference.
@@ -166,6 +185,26 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
             }
 
             return ret;
+        }
+
+        /// <summary>
+        /// Takes the control out of the host window (the control keeps the camera and disposes the
+        /// previewer), then lets go of the context and of the native callback handler.
+        /// </summary>
+        private void DestroyEditor()
+        {
+            m_mainControlHostWrapper.Dispose();
+            m_editorContext.Dispose();
+            FinalizeEditor();
+        }
+
+        unsafe private void FinalizeEditor()
+        {
+            if ( m_externalCallbackHandler != null )
+            {
+                Module1.AnimNotifyEditorCallbackHandler_Destroy( m_externalCallbackHandler );
+                m_externalCallbackHandler = null;
+            }
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace JalraRia.QuariTo.AnimNotifyEditor
@@ -9,6 +10,19 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
     internal class NTAnimNotifyEditorFactory
     {
         private static List<NTAnimNotifyEditor> m_instances;
+
+        /// <summary>
+        /// Opens a new editor, listed before its host window opens so that the window's callbacks
+        /// find it, with the set, sequence and notify selected.
+        /// </summary>
+        public static unsafe NTAnimNotifyEditor CreateInstance( UAnimSet* animSet, UAnimSequence* animSequence, UAnimNotify* notify )
+        {
+            NTAnimNotifyEditor newEditor = new NTAnimNotifyEditor();
+            Instances.Add( newEditor );
+            newEditor.CreateEditor();
+            newEditor.SetInitialSelection( animSet, animSequence, notify );
+            return newEditor;
+        }
 
         /// <summary>
         /// Removes the editor from the list before it is disposed, and does so after the
@@ -39,6 +53,14 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// The editor whose preview viewport hands back userData, which holds the editor's id.
+        /// </summary>
+        public static unsafe NTAnimNotifyEditor FindInstance( void* userData )
+        {
+            return FindInstance( ( int )( IntPtr )userData );
         }
 
         /// <summary>

@@ -1,4 +1,6 @@
+using System;
 using JalraRia.SybeRel.AnimNotifyEditor;
+using static Module1;
 
 namespace JalraRia.QuariTo.AnimNotifyEditor
 {
@@ -107,14 +109,35 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
         }
 
         /// <summary>
-        /// Write-only. Writes the position straight into the native client at byte offset 20, so it
+        /// Reads and writes the position straight in the native client at byte offset 20, so it
         /// depends on that native layout staying the same.
         /// </summary>
         public override unsafe Vector3d CameraPosition
         {
+            get
+            {
+                FVector* position = ( FVector* )( ( byte* )m_previewViewportClient + 20 );
+                return new Vector3d { X = position->X, Y = position->Y, Z = position->Z };
+            }
             set
             {
                 FVector_Init( ( FVector* )( ( byte* )m_previewViewportClient + 20 ), value.X, value.Y, value.Z );
+            }
+        }
+
+        /// <summary>
+        /// The camera's pitch, yaw and roll in the native client.
+        /// </summary>
+        public override unsafe Vector3d CameraRotation
+        {
+            get
+            {
+                FRotator* rotation = &m_previewViewportClient->ViewRotation;
+                return new Vector3d { X = rotation->Pitch, Y = rotation->Yaw, Z = rotation->Roll };
+            }
+            set
+            {
+                m_previewViewportClient->ViewRotation = new FRotator { Pitch = ( int )value.X, Yaw = ( int )value.Y, Roll = ( int )value.Z };
             }
         }
 
@@ -207,13 +230,37 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
         /// If the managed side thinks playback is running but the native client has stopped, for
         /// example at the end of a non-looping play, Stop brings the base state back in line.
         /// </summary>
-        public override unsafe void Refresh()
+        protected override unsafe void Refresh()
         {
             base.Refresh();
 
             if ( IsPlaying && NTAnimPreviewViewportClient_IsPlaying( m_previewViewportClient ) == 0 )
             {
                 Stop();
+            }
+        }
+    
+        /// <summary>
+        /// Keys pressed in the preview viewport play it as the editor's own keys do: the space bar
+        /// plays or stops, Home goes back to the start.
+        /// </summary>
+        public void OnPreviewViewportKeyPressed( FName key )
+        {
+            if ( String.Equals( key.ToString(), "SpaceBar", StringComparison.OrdinalIgnoreCase ) )
+            {
+                if ( IsPlaying )
+                {
+                    Stop();
+                }
+                else
+                {
+                    Play();
+                }
+            }
+            else if ( String.Equals( key.ToString(), "Home", StringComparison.OrdinalIgnoreCase ) )
+            {
+                CurrentTime = 0.0f;
+                StartTime = 0.0f;
             }
         }
     }

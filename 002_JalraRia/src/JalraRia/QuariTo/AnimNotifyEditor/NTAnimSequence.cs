@@ -29,6 +29,19 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 
 	private List<IAnimNotify> m_transientAnimNotifies;
 
+	/// <summary>
+	/// The id each removed layer name had, which the name gets back when it is added again.
+	/// </summary>
+	private Dictionary<string, int> m_removedLayerIds = new Dictionary<string, int>();
+
+	public virtual unsafe string Name
+	{
+		get
+		{
+			return Module1.UObject_GetName((UObject*)this.m_actualAnimSequence);
+		}
+	}
+
 	public virtual unsafe CustomObservableCollection<IAnimNotify> AnimNotifies
 	{
 		get
@@ -49,9 +62,9 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 						if (Module1.dnn((UObject*)notify, Module1.ejj()) != 0)
 						{
 							UNTAnimNotify_Conditional* ptr2 = (UNTAnimNotify_Conditional*)notify;
-							// Conditional notifies also pass the condition at offset 84 and the
+							// Conditional notifies also pass the condition (m_Condition) and the
 							// child notify at offset 80.
-							this.m_animNotifies.Add(new NTAnimNotifyConditional((UAnimNotify*)ptr2, *(UNTAnimNotify_Condition**)((byte*)ptr2 + 84), *(UAnimNotify**)((byte*)ptr2 + 80), this.m_actualAnimSequence, this));
+							this.m_animNotifies.Add(new NTAnimNotifyConditional((UAnimNotify*)ptr2, ptr2->m_Condition, *(UAnimNotify**)((byte*)ptr2 + 80), this.m_actualAnimSequence, this));
 						}
 						else
 						{
@@ -222,9 +235,75 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 
 	public virtual unsafe void OnSelected(ISkeletalMesh previewMesh)
 	{
-		// Throws InvalidCastException unless the mesh is an NTSkeletalMesh.
-		this.m_currentActualPreviewMesh = ((NTSkeletalMesh)previewMesh).GetActualMesh();
+		// Throws InvalidCastException unless the mesh is an NTSkeletalMesh; with none selected, the
+		// notifies preview on no mesh.
+		this.m_currentActualPreviewMesh = previewMesh != null ? ((NTSkeletalMesh)previewMesh).GetActualMesh() : null;
 		PrepareNotifiesForEditing(AnimNotifies);
+	}
+
+	/// <summary>
+	/// Layers keep their colour in the sequence, as ARGB beside their ids; a layer without one, and
+	/// an unknown id, give transparent.
+	/// </summary>
+	public virtual unsafe LayerColor GetLayerColor(int layerId)
+	{
+		int index = GetLayerIndex(GetLayerName(layerId));
+		return new LayerColor { Argb = index < 0 ? 0u : (uint)*Module1.eju(&this.m_actualAnimSequence->LayerColors, index) };
+	}
+
+	public virtual unsafe void SetLayerColor(int layerId, LayerColor color)
+	{
+		int index = GetLayerIndex(GetLayerName(layerId));
+		if (index >= 0)
+		{
+			*Module1.eju(&this.m_actualAnimSequence->LayerColors, index) = (int)color.Argb;
+			NTUtils.NotifyGameDataChanged((UObject*)this.m_actualAnimSequence);
+		}
+	}
+
+	/// <summary>
+	/// Makes a notify of the type in the sequence, its event at the time and on the layer. It joins
+	/// AnimNotifies when the caller adds it.
+	/// </summary>
+	public virtual unsafe IAnimNotify CreateNotify(string type, float time, int layerId)
+	{
+		UAnimNotify* actualNotify = (UAnimNotify*)Module1.StaticConstructObject(Module1.StaticFindClass(type), (UObject*)this.m_actualAnimSequence);
+		AddActualNotify(actualNotify);
+		NTAnimNotify notify = new NTAnimNotify(actualNotify, this.m_actualAnimSequence, this);
+		notify.Time = time;
+		notify.LayerId = layerId;
+		PrepareNotifyForEditing(notify);
+		return notify;
+	}
+
+	/// <summary>
+	/// Makes a conditional notify, with its condition and a child of the type, the same way.
+	/// </summary>
+	public virtual unsafe IAnimNotifyConditional CreateConditionalNotify(string childType, float time, int layerId)
+	{
+		UAnimNotify* actualNotify = (UAnimNotify*)Module1.StaticConstructObject(Module1.ejj(), (UObject*)this.m_actualAnimSequence);
+		AddActualNotify(actualNotify);
+		NTAnimNotifyConditional notify = new NTAnimNotifyConditional(actualNotify,
+			(UNTAnimNotify_Condition*)Module1.StaticConstructObject(Module1.UNTAnimNotify_Condition_StaticClass(), (UObject*)actualNotify),
+			(UAnimNotify*)Module1.StaticConstructObject(Module1.StaticFindClass(childType), (UObject*)actualNotify),
+			this.m_actualAnimSequence, this);
+		notify.Time = time;
+		notify.LayerId = layerId;
+		notify.Child.LayerId = layerId;
+		PrepareNotifyForEditing(notify);
+		return notify;
+	}
+
+	/// <summary>
+	/// Gives each notify the mesh the sequence is previewed on, for the bone and socket names that
+	/// the property window offers.
+	/// </summary>
+	private unsafe void PrepareNotifiesForEditing(IEnumerable<IAnimNotify> notifies)
+	{
+		foreach (NTAnimNotify notify in notifies)
+		{
+			Module1.UAnimNotify_SetPreviewMesh(notify.GetActualNotify(), this.m_currentActualPreviewMesh);
+		}
 	}
 
 	[SpecialName]
@@ -294,6 +373,45 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 		}
 	}
 
+	/// <summary>
+	/// A notify added back after its removal gets an event again, from what it kept while out.
+	/// </summary>
+	private unsafe void AddNotifyToAnimSequence(NTAnimNotify notify)
+	{
+		int num = 0;
+		while (num < Module1.eke((ds*)((byte*)this.m_actualAnimSequence + 64)))
+		{
+			if (*(UAnimNotify**)((byte*)Module1.ekf((ds*)((byte*)this.m_actualAnimSequence + 64), num) + 4) == notify.GetActualNotify())
+			{
+				return;
+			}
+			num++;
+		}
+		FAnimNotifyEvent* notifyEvent = AddActualNotify(notify.GetActualNotify());
+		notifyEvent->Time = notify.Time;
+		notifyEvent->Duration = notify.Duration;
+		FString.Assign(&notifyEvent->Comment, notify.Comment);
+	}
+
+	/// <summary>
+	/// Appends an event for the notify to the sequence's events.
+	/// </summary>
+	private unsafe FAnimNotifyEvent* AddActualNotify(UAnimNotify* actualNotify)
+	{
+		ds* events = (ds*)((byte*)this.m_actualAnimSequence + 64);
+		FAnimNotifyEvent* notifyEvent = Module1.ekf(events, TArray.Add(&events->Array, 1, sizeof(FAnimNotifyEvent)));
+		*(UAnimNotify**)((byte*)notifyEvent + 4) = actualNotify;
+		return notifyEvent;
+	}
+
+	private unsafe void HandleNotifiesRemoved(IList removedNotifies)
+	{
+		foreach (NTAnimNotify notify in removedNotifies)
+		{
+			RemoveActualNotify(notify.GetActualNotify());
+		}
+	}
+
 	private unsafe void RemoveActualNotifies(nh* toRemove)
 	{
 		if (Module1.ekq(toRemove) != 0)
@@ -340,6 +458,67 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 			HandleLayerNamesReplaced(args.OldItems, args.NewItems);
 		}
 		raise_PropertyChanged(this, new PropertyChangedEventArgs("LayerNames"));
+	}
+
+	/// <summary>
+	/// Writes each added name into the sequence with a layer id: the one the name had when it was
+	/// removed (so undoing a removal finds the layer's notifies again), else an unused one.
+	/// </summary>
+	private unsafe void HandleLayerNamesAdded(IList addedNames)
+	{
+		foreach (string name in addedNames)
+		{
+			int layerId;
+			if (!this.m_removedLayerIds.TryGetValue(name, out layerId))
+			{
+				layerId = GetUnusedLayerId();
+			}
+			FString.Assign(Module1.fcb(&this.m_actualAnimSequence->LayerNames, TArray.Add(&this.m_actualAnimSequence->LayerNames.Array, 1, sizeof(FString))), name);
+			*Module1.eju(&this.m_actualAnimSequence->LayerIds, TArray.Add(&this.m_actualAnimSequence->LayerIds.Array, 1, sizeof(int))) = layerId;
+			TArray.Add(&this.m_actualAnimSequence->LayerColors.Array, 1, sizeof(int));
+		}
+		NTUtils.NotifyGameDataChanged((UObject*)this.m_actualAnimSequence);
+	}
+
+	private unsafe void HandleLayerNamesRemoved(IList removedNames)
+	{
+		foreach (string name in removedNames)
+		{
+			int index = GetLayerIndex(name);
+			this.m_removedLayerIds[name] = *Module1.eju(&this.m_actualAnimSequence->LayerIds, index);
+			TArray.Remove(&this.m_actualAnimSequence->LayerNames.Array, index, 1);
+			TArray.Remove(&this.m_actualAnimSequence->LayerIds.Array, index, 1);
+			TArray.Remove(&this.m_actualAnimSequence->LayerColors.Array, index, 1);
+		}
+		NTUtils.NotifyGameDataChanged((UObject*)this.m_actualAnimSequence);
+	}
+
+	/// <summary>
+	/// A renamed layer keeps its id and colour.
+	/// </summary>
+	private unsafe void HandleLayerNamesReplaced(IList oldNames, IList newNames)
+	{
+		for (int i = 0; i < oldNames.Count; i++)
+		{
+			FString.Assign(Module1.fcb(&this.m_actualAnimSequence->LayerNames, GetLayerIndex((string)oldNames[i])), (string)newNames[i]);
+		}
+		NTUtils.NotifyGameDataChanged((UObject*)this.m_actualAnimSequence);
+	}
+
+	/// <summary>
+	/// The layer's index in the sequence's names, ids and colours, matched as GetLayerId matches;
+	/// -1 for an unknown name.
+	/// </summary>
+	private unsafe int GetLayerIndex(string layerName)
+	{
+		for (int i = 0; i < Module1.dqg(&this.m_actualAnimSequence->LayerNames); i++)
+		{
+			if (string.Equals(new string(Module1.drj(Module1.fcb(&this.m_actualAnimSequence->LayerNames, i))), layerName, StringComparison.CurrentCultureIgnoreCase))
+			{
+				return i;
+			}
+		}
+		return -1;
 	}
 
 	/// <summary>

@@ -65,6 +65,27 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
             }
         }
 
+        public virtual unsafe string Name
+        {
+            get { return Module1.UObject_GetName( ( UObject* )m_actualAnimSet ); }
+        }
+
+        /// <summary>
+        /// The name of the mesh the set's sequences are previewed on; empty if it has none.
+        /// </summary>
+        public virtual unsafe string MeshName
+        {
+            get { return Module1.cjb( &m_actualAnimSet->PreviewSkelMeshName ); }
+        }
+
+        /// <summary>
+        /// Loads the set's preview mesh, so that the list of meshes can offer it.
+        /// </summary>
+        public virtual unsafe void EnsureMeshLoaded()
+        {
+            Module1.StaticLoadObject( Module1.USkeletalMesh_StaticClass(), MeshName );
+        }
+
         unsafe public UAnimSet* GetActualAnimSet()
         {
             return m_actualAnimSet;

@@ -12,6 +12,8 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
     internal class NTHostPanelWrapper : IDisposable
     {
         private const uint SWP_NOZORDER = 0x0004;
+        private const int WS_CHILD = 0x40000000;
+        private const int WS_VISIBLE = 0x10000000;
 
         private GCHandle m_panelResizeCallback;
         private HwndSource m_hWnd;
@@ -20,6 +22,26 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
 
         [DllImport( "user32.dll" )]
         private static extern bool SetWindowPos( IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, uint flags );
+
+        /// <summary>
+        /// Hosts the control in a child window of the native panel, which from now on tells the
+        /// wrapper its place and size, with the editor's id.
+        /// </summary>
+        unsafe public NTHostPanelWrapper( UserControl control, WxNTHostPanel* panel, int editorId )
+        {
+            m_control = control;
+            m_panel = panel;
+
+            HwndSourceParameters parameters = new HwndSourceParameters( "NTHostPanel" );
+            parameters.ParentWindow = ( IntPtr )Module1.WxNTHostPanel_GetHandle( panel );
+            parameters.WindowStyle = WS_CHILD | WS_VISIBLE;
+            m_hWnd = new HwndSource( parameters );
+            m_hWnd.RootVisual = control;
+
+            ResizeCallbackManaged resizeCallback = new ResizeCallbackManaged( OnPanelResized );
+            m_panelResizeCallback = GCHandle.Alloc( resizeCallback );
+            Module1.WxNTHostPanel_SetResizeCallback( panel, Marshal.GetFunctionPointerForDelegate( resizeCallback ), editorId );
+        }
 
         /// <summary>
         /// Disposes the source window and then the control. The resize callback handle is freed

@@ -15,17 +15,40 @@ internal class NTObjectProperty_Base : BaseObjectProperty
 
     protected string storedBRefValue;
 
-    /// <summary>
-    /// The base wrapper holds no value: it reads as empty and ignores writes.
-    /// </summary>
-    public override string StringValue
+    public override unsafe string Name
     {
         get
         {
-            return "";
+            return Module1.UObject_GetName((UObject*)this.m_property);
+        }
+    }
+
+    public override unsafe string MetaData
+    {
+        get
+        {
+            return Module1.UProperty_GetMetaData(this.m_property);
+        }
+    }
+
+    /// <summary>
+    /// The property's value in the owner, as text. A write that the property takes and that changes
+    /// the value signals the change; other writes leave the value as it is.
+    /// </summary>
+    public override unsafe string StringValue
+    {
+        get
+        {
+            return Module1.UProperty_ExportText(this.m_property, this.m_owner);
         }
         set
-        {}
+        {
+            string oldValue = StringValue;
+            if (Module1.UProperty_ImportText(this.m_property, this.m_owner, value) != 0 && StringValue != oldValue)
+            {
+                SignalStringValueChanged(oldValue, StringValue);
+            }
+        }
     }
 
     public override bool IsEnabled

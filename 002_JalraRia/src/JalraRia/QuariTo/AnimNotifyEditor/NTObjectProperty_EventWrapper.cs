@@ -4,6 +4,14 @@ using System;
 
 namespace JalraRia.QuariTo.AnimNotifyEditor
 {
+	/// <summary>The members of a notify's event that a wrapper reads and writes.</summary>
+	internal enum MemberVar
+	{
+		Time,
+		Duration,
+		Comment,
+	}
+
 	internal class NTObjectProperty_EventWrapper : NTObjectProperty_Base
 	{
 		private unsafe UAnimNotify* m_notify;
@@ -52,6 +60,57 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
 				default:
 					// Thrown for any member other than Time, Duration or Comment.
 					throw new Exception("Unexpected value of m_memberVarToWrap");
+				}
+			}
+		}
+
+		/// <summary>
+		/// The member in the notify's event, as text; empty while the notify has no event in the
+		/// sequence, and writes are then dropped. A time or duration that is not a number is dropped.
+		/// </summary>
+		public override unsafe string StringValue
+		{
+			get
+			{
+				FAnimNotifyEvent* notifyEvent = GetNotifyEvent();
+				if (notifyEvent == null)
+				{
+					return string.Empty;
+				}
+				switch (m_memberVarToWrap)
+				{
+				case MemberVar.Time:
+					return notifyEvent->Time.ToString();
+				case MemberVar.Duration:
+					return notifyEvent->Duration.ToString();
+				default:
+					return Module1.cjb(&notifyEvent->Comment);
+				}
+			}
+			set
+			{
+				FAnimNotifyEvent* notifyEvent = GetNotifyEvent();
+				string oldValue = StringValue;
+				float number = 0.0f;
+				if (notifyEvent == null || (m_memberVarToWrap != MemberVar.Comment && !float.TryParse(value, out number)))
+				{
+					return;
+				}
+				switch (m_memberVarToWrap)
+				{
+				case MemberVar.Time:
+					notifyEvent->Time = number;
+					break;
+				case MemberVar.Duration:
+					notifyEvent->Duration = number;
+					break;
+				default:
+					FString.Assign(&notifyEvent->Comment, value);
+					break;
+				}
+				if (StringValue != oldValue)
+				{
+					SignalStringValueChanged(oldValue, StringValue);
 				}
 			}
 		}

@@ -27,6 +27,17 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
 			}
 		}
 
+		/// <summary>
+		/// Points the property at the object.
+		/// </summary>
+		public unsafe UObject* ObjectValue
+		{
+			set
+			{
+				*(UObject**)((byte*)m_owner + Module1.UProperty_GetOffset(m_property)) = value;
+			}
+		}
+
 		public unsafe NTObjectProperty_UObject(UProperty* prop, UObject* owner, IAnimNotify parentAnimNotify)
 			: base(prop, owner, parentAnimNotify)
 		{

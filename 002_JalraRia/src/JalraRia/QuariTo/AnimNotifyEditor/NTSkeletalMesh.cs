@@ -13,6 +13,11 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
             m_actualMesh = actualMesh;
         }
 
+        public virtual unsafe string Name
+        {
+            get { return Module1.UObject_GetName( ( UObject* )m_actualMesh ); }
+        }
+
         /// <summary>
         /// Orders meshes by name. Throws if obj is not an ISkeletalMesh.
         /// </summary>
