@@ -242,13 +242,11 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
 
 		private void SnapToPlayhead(object sender, RoutedEventArgs e)
 		{
-			// Without a previewer the markers snap to time 0.
+			// Without a previewer the markers snap to time 0. The move is one undoable step.
 			float snapTime = AnimPreviewer != null ? AnimPreviewer.CurrentTime : 0f;
 
-			foreach (IAnimNotify notify in ItemSelector.Selection)
-			{
-				notify.Time = snapTime;
-			}
+			var notifies = ActualSelectedNotifies;
+			ParentControl.TransactionStack.Do(new MoveNotifiesTransaction(notifies, notifies.Select(x => x.Time), notifies.Select(x => snapTime)));
 		}
 
 		private void CreateDecoratedAnimNotifies()
@@ -312,6 +310,8 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
 			{
 				foreach (BaseObjectProperty property in animNotify.ObjectProperties.Values)
 				{
+					// Once per property, however often the grid is built.
+					property.StringValueChanged -= OnStringValueChanged;
 					property.StringValueChanged += OnStringValueChanged;
 				}
 			}
@@ -344,6 +344,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
 			{
 				case NotifyCollectionChangedAction.Add:
 					AddDecoratedAnimNotifies(e.NewItems.OfType<IAnimNotify>());
+					SetUpPropertyChangedNotifications();
 					UpdateGridViewColumns();
 					break;
 

@@ -688,11 +688,9 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
 
         private void SnapToPlayheadCommand_Execute()
         {
-            foreach (IAnimNotify notify in SelectedNotifiesOnAllTimelines)
-            {
-                // Every selected notify on all layers gets the same time.
-                notify.Time = AnimPreviewer.CurrentTime;
-            }
+            // Every selected notify on all layers gets the same time, in one undoable step.
+            List<IAnimNotify> notifies = SelectedNotifiesOnAllTimelines;
+            ParentControl.TransactionStack.Do(new MoveNotifiesTransaction(notifies, notifies.Select(x => x.Time), notifies.Select(x => AnimPreviewer.CurrentTime)));
         }
 
         private bool ShowPropertiesWindowCommand_CanExecute()
