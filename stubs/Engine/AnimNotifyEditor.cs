@@ -377,11 +377,6 @@ unsafe internal partial class Module1
         return Engine.GetClass(obj);
     }
 
-    internal static unsafe string UObject_GetName(UObject* obj)
-    {
-        return Engine.GetName(obj);
-    }
-
     /// <summary>The class's properties by index, inherited ones first; null past the last.</summary>
     internal static unsafe UProperty* UClass_GetProperty(UClass* objectClass, int index)
     {

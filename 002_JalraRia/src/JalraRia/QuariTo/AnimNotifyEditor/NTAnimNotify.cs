@@ -124,7 +124,7 @@ internal partial class NTAnimNotify : IAnimNotify, IDisposable
     {
         get
         {
-            return Module1.UObject_GetName((UObject*)Module1.UObject_GetClass((UObject*)this.m_actualNotify));
+            return Module1.GetObjectName((UObject*)Module1.UObject_GetClass((UObject*)this.m_actualNotify));
         }
     }
 

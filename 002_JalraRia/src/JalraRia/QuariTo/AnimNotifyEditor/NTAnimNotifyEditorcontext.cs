@@ -89,7 +89,7 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
                         if ( Module1.UClass_IsChildOf( ( UClass* )notifyClass, Module1.UAnimNotify_StaticClass() ) != 0 &&
                              ( UClass* )notifyClass != Module1.UAnimNotify_StaticClass() && ( UClass* )notifyClass != Module1.ejj() )
                         {
-                            m_notifyTypes.Add( Module1.UObject_GetName( ( UObject* )notifyClass ) );
+                            m_notifyTypes.Add( Module1.GetObjectName( ( UObject* )notifyClass ) );
                         }
                     }
                 }

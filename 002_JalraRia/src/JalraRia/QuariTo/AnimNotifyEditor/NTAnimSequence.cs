@@ -38,7 +38,7 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 	{
 		get
 		{
-			return Module1.UObject_GetName((UObject*)this.m_actualAnimSequence);
+			return Module1.GetObjectName((UObject*)this.m_actualAnimSequence);
 		}
 	}
 

@@ -67,7 +67,7 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
 
         public virtual unsafe string Name
         {
-            get { return Module1.UObject_GetName( ( UObject* )m_actualAnimSet ); }
+            get { return Module1.GetObjectName( ( UObject* )m_actualAnimSet ); }
         }
 
         /// <summary>

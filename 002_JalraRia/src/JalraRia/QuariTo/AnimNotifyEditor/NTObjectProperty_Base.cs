@@ -19,7 +19,7 @@ internal class NTObjectProperty_Base : BaseObjectProperty
     {
         get
         {
-            return Module1.UObject_GetName((UObject*)this.m_property);
+            return Module1.GetObjectName((UObject*)this.m_property);
         }
     }
 

@@ -15,7 +15,7 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
 
         public virtual unsafe string Name
         {
-            get { return Module1.UObject_GetName( ( UObject* )m_actualMesh ); }
+            get { return Module1.GetObjectName( ( UObject* )m_actualMesh ); }
         }
 
         /// <summary>
