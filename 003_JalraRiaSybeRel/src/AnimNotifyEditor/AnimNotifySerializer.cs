@@ -14,10 +14,16 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
     public static class AnimNotifySerializer
     {
         /// <summary>
+        /// The namespace the serializer would take by default, given so that it need not read the
+        /// assembly's attributes (Mono cannot read the WPF ones).
+        /// </summary>
+        private const string DataNamespace = "http://schemas.datacontract.org/2004/07/JalraRia.SybeRel.AnimNotifyEditor";
+
+        /// <summary>
         /// The KnownType attributes let conditional entries in the list keep their subclass when
         /// they round-trip through XML.
         /// </summary>
-        [DataContract]
+        [DataContract(Namespace = DataNamespace)]
         [KnownType(typeof(SerializedAnimNotify))]
         [KnownType(typeof(SerializedAnimNotifyConditional))]
         public class SerializedAnimNotifyList : IEnumerable<SerializedAnimNotify>
@@ -123,7 +129,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             }
         }
 
-        [DataContract]
+        [DataContract(Namespace = DataNamespace)]
         public class SerializedAnimNotify
         {
             [DataMember]
@@ -196,7 +202,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             }
         }
 
-        [DataContract]
+        [DataContract(Namespace = DataNamespace)]
         public class SerializedAnimNotifyConditional : SerializedAnimNotify
         {
             [DataMember]
