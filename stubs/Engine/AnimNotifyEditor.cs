@@ -1,13 +1,15 @@
 // Stand-in of the native host's part of the anim notify editor (not the host's code): anim sets,
 // anim sequences with their notify events and named layers, notifies and conditions as objects of
 // classes with typed properties, skeletal meshes, the preview viewport client, the property window,
-// and the editor's host window with its panel and callback handler. Structs keep the raw offsets the
+// and the editor's host window with its panel and callback handler, which hands the changes the
+// host sends to the plug-in's exported function. Structs keep the raw offsets the
 // plug-in reads (a sequence's notify events at +64, length at +100, layer names at +308 and ids at
 // +320; a notify event's notify at +4; the viewport client's camera position at +20). Object
 // natives (class, name, properties as text, construction, lookup) read and write the object model
 // of Objects.cs. Engine sets sets, sequences, events and layers up; Module1 holds the natives.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Runtime.InteropServices;
 
 [StructLayout(LayoutKind.Explicit, Size = 24)]
@@ -223,6 +225,7 @@ internal static unsafe partial class Engine
     private static UClass* s_notifyConditionClass;
     private static UClass* s_skeletalMeshClass;
     private static int s_constructedObjects;
+    internal static readonly Dictionary<IntPtr, CallbackEventHandler> AnimNotifyEditorHandlers = new Dictionary<IntPtr, CallbackEventHandler>();
     internal static readonly Dictionary<IntPtr, KeyValuePair<IntPtr, int>> PanelResizeCallbacks = new Dictionary<IntPtr, KeyValuePair<IntPtr, int>>();
 
     /// <summary>The text the host's clipboard holds.</summary>
@@ -632,11 +635,6 @@ unsafe internal partial class Module1
         return hostWindow;
     }
 
-    internal static unsafe HWND__* WxNTHostPanel_GetHandle(WxNTHostPanel* panel)
-    {
-        return (HWND__*)panel;
-    }
-
     /// <summary>
     /// The panel calls back with its place and size whenever they change, and once now.
     /// </summary>
@@ -647,15 +645,31 @@ unsafe internal partial class Module1
         Engine.ResizeHostPanel(panel, window.X, window.Y, window.Width, window.Height);
     }
 
+    /// <summary>
+    /// A handler that hands each change of an object's properties to the plug-in's exported
+    /// function, found by name as a native export is.
+    /// </summary>
     internal static unsafe AnimNotifyEditorCallbackHandler* AnimNotifyEditorCallbackHandler_Create(int editorId)
     {
         AnimNotifyEditorCallbackHandler* handler = (AnimNotifyEditorCallbackHandler*)@new((uint)sizeof(AnimNotifyEditorCallbackHandler));
         handler->Id = editorId;
+        MethodInfo export = typeof(Module1).GetMethod("OnAnimNotifyCallback", BindingFlags.Static | BindingFlags.NonPublic);
+        CallbackEventHandler send = (eventType, inObject) =>
+        {
+            if (export != null)
+            {
+                export.Invoke(null, new object[] { Pointer.Box(handler, typeof(AnimNotifyEditorCallbackHandler*)), eventType, Pointer.Box(inObject, typeof(UObject*)) });
+            }
+        };
+        Engine.AnimNotifyEditorHandlers.Add((IntPtr)handler, send);
+        Engine.RegisterCallback(ECallbackEventType.CALLBACK_ObjectPropertyChanged, send);
         return handler;
     }
 
     internal static unsafe void AnimNotifyEditorCallbackHandler_Destroy(AnimNotifyEditorCallbackHandler* handler)
     {
+        Engine.UnregisterCallback(Engine.AnimNotifyEditorHandlers[(IntPtr)handler]);
+        Engine.AnimNotifyEditorHandlers.Remove((IntPtr)handler);
         delete(handler);
     }
 }
