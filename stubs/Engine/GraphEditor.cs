@@ -1,17 +1,16 @@
 // Stand-in of the native host's side of the graph editor (not the host's code): the native graphs
 // behind INTGraphEditor_Graph_Interface, INTGraphEditor_Node_Interface and
 // INTGraphEditor_Link_Interface, each holding its UObject; the natives the plug-in calls on them
-// (the calls the 001 Stub* functions show, plus making, adding and removing nodes and links, the
-// host's checks and rebuild, and object export/import for copy and paste); the editor's host
-// window with its panel and property window, and its data-changed callback handler. A graph
-// lists its nodes and its root; a node its outgoing links, X, Y, friendly and group name; a link
-// its target (null for an empty link) and friendly name. Engine sets graphs up and holds the
-// browser selection that "add existing node" takes.
+// (the calls the 001 Stub* functions show, plus making, adding and removing nodes and links, and
+// the host's checks and rebuild); the editor's host window with its panel and property window,
+// and its data-changed callback handler. A graph lists its nodes and its root; a node its
+// outgoing links, X, Y, friendly and group name; a link its target (null for an empty link) and
+// friendly name. Engine sets graphs up and holds the browser selection that "add existing node"
+// takes.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using System.Text;
 
 internal unsafe struct INTGraphEditor_Graph_Interface
 {
@@ -174,32 +173,6 @@ unsafe internal partial class Module1
     {
         IntPtr graph;
         return Engine.Graphs.TryGetValue((IntPtr)inObject, out graph) ? (INTGraphEditor_Graph_Interface*)graph : null;
-    }
-
-    /// <summary>The object's properties as text, a "Name=Value" line each.</summary>
-    internal static unsafe void ExportObjectProperties(UObject* obj, FString* textOut)
-    {
-        var text = new StringBuilder();
-        UProperty* property;
-        for (int i = 0; (property = Engine.GetProperty(Engine.GetClass(obj), i)) != null; i++)
-        {
-            text.Append(Engine.GetName((UObject*)property)).Append('=').Append(Engine.GetValue(obj, property)).Append('\n');
-        }
-        FString.Assign(textOut, text.ToString());
-    }
-
-    /// <summary>Sets the properties that the text names and the object's class has.</summary>
-    internal static unsafe void ImportObjectProperties(UObject* obj, FString* text)
-    {
-        foreach (string line in cjb(text).Split('\n'))
-        {
-            int separator = line.IndexOf('=');
-            UProperty* property = separator > 0 ? Engine.FindProperty(Engine.GetClass(obj), line.Substring(0, separator)) : null;
-            if (property != null)
-            {
-                Engine.SetValue(obj, property, line.Substring(separator + 1));
-            }
-        }
     }
 
     // Graph.

@@ -11,9 +11,9 @@ namespace JalraRia.QuariTo.GraphEditor {
     /// </summary>
     class GraphObjectSerializer : JalraRia.SybeRel.GraphEditor.Model.IGraphObjectSerializer {
         /// <summary>
-        /// Writes the nodes, then the links, one record each: a node's type, friendly name, position
-        /// and properties; a link's source and target (their index among the nodes, -1 when not
-        /// among them), friendly name and properties.
+        /// Writes the nodes, then the links, one record each: a node's type, friendly name and
+        /// position, a link's source and target (their index among the nodes, -1 when not among
+        /// them) and friendly name, then the object's properties, a name and a value each.
         /// </summary>
         public unsafe IEnumerable<Byte> Serialize(IEnumerable<JalraRia.SybeRel.GraphEditor.Model.IGraphObject> graphObjects)
         {
@@ -25,8 +25,8 @@ namespace JalraRia.QuariTo.GraphEditor {
                     Module1.GetObjectName((UObject*)Module1.NodeGetClass(node.ActualNodeInterface)),
                     node.FriendlyName,
                     node.X.ToString("R", System.Globalization.CultureInfo.InvariantCulture),
-                    node.Y.ToString("R", System.Globalization.CultureInfo.InvariantCulture),
-                    ExportProperties(node.ActualNodeObject) });
+                    node.Y.ToString("R", System.Globalization.CultureInfo.InvariantCulture) });
+                AddProperties(records.Last(), node.ActualNodeObject);
             }
 
             foreach (Link link in graphObjects.OfType<Link>()) {
@@ -34,8 +34,8 @@ namespace JalraRia.QuariTo.GraphEditor {
                     "Link",
                     nodes.IndexOf(link.Source as Node).ToString(),
                     nodes.IndexOf(link.Target as Node).ToString(),
-                    link.FriendlyName,
-                    ExportProperties(link.ActualLinkObject) });
+                    link.FriendlyName });
+                AddProperties(records.Last(), link.ActualLinkObject);
             }
 
             System.IO.MemoryStream stream = new System.IO.MemoryStream();
@@ -69,7 +69,7 @@ namespace JalraRia.QuariTo.GraphEditor {
                     node.FriendlyName = FindFreeFriendlyName(graph, node);
                     node.X = Double.Parse(record[3], System.Globalization.CultureInfo.InvariantCulture);
                     node.Y = Double.Parse(record[4], System.Globalization.CultureInfo.InvariantCulture);
-                    ImportProperties(node.ActualNodeObject, record[5]);
+                    SetProperties(node.ActualNodeObject, record, 5);
                     nodes.Add(node);
                     graphObjects.Add(node);
                 }
@@ -78,7 +78,7 @@ namespace JalraRia.QuariTo.GraphEditor {
                     Int32 target = Int32.Parse(record[2]);
                     Link link = parentGraph.CreateLink((source >= 0) ? nodes[source] : graph.DummyNode, (target >= 0) ? nodes[target] : graph.DummyNode, destination);
                     link.FriendlyName = record[3];
-                    ImportProperties(link.ActualLinkObject, record[4]);
+                    SetProperties(link.ActualLinkObject, record, 4);
                     graphObjects.Add(link);
                 }
             }
@@ -98,7 +98,12 @@ namespace JalraRia.QuariTo.GraphEditor {
             String kind = (graphObject is Node) ? "Node" : "Link";
             String[] record = ReadRecords(data).FirstOrDefault(x => x[0] == kind);
             if (record != null) {
-                ImportProperties((graphObject is Node) ? (graphObject as Node).ActualNodeObject : (graphObject as Link).ActualLinkObject, record[record.Length - 1]);
+                if (graphObject is Node) {
+                    SetProperties((graphObject as Node).ActualNodeObject, record, 5);
+                }
+                else {
+                    SetProperties((graphObject as Link).ActualLinkObject, record, 4);
+                }
             }
 
             return new List<JalraRia.SybeRel.GraphEditor.Model.IGraphObject>();
@@ -131,18 +136,29 @@ namespace JalraRia.QuariTo.GraphEditor {
             return nodeClass;
         }
 
-        private static unsafe String ExportProperties(UObject* actualObject)
+        private static unsafe void AddProperties(List<String> record, UObject* actualObject)
         {
-            FString text;
-            Module1.ExportObjectProperties(actualObject, &text);
-            return Module1.cjb(&text);
+            UProperty* property;
+            for (Int32 i = 0; (property = Module1.UClass_GetProperty(Module1.UObject_GetClass(actualObject), i)) != null; ++i) {
+                record.Add(Module1.GetObjectName((UObject*)property));
+                record.Add(Module1.UProperty_ExportText(property, actualObject));
+            }
         }
 
-        private static unsafe void ImportProperties(UObject* actualObject, String properties)
+        /// <summary>
+        /// Sets the properties that the record names from its field first on, and the object's class
+        /// has.
+        /// </summary>
+        private static unsafe void SetProperties(UObject* actualObject, String[] record, Int32 first)
         {
-            FString text;
-            FString.Assign(&text, properties);
-            Module1.ImportObjectProperties(actualObject, &text);
+            for (Int32 field = first; field + 1 < record.Length; field += 2) {
+                UProperty* property;
+                for (Int32 i = 0; (property = Module1.UClass_GetProperty(Module1.UObject_GetClass(actualObject), i)) != null; ++i) {
+                    if (Module1.GetObjectName((UObject*)property) == record[field]) {
+                        Module1.UProperty_ImportText(property, actualObject, record[field + 1]);
+                    }
+                }
+            }
         }
 
         /// <summary>
