@@ -14,10 +14,16 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
     public static class AnimNotifySerializer
     {
         /// <summary>
+        /// The namespace the serializer would take by default, given so that it need not read the
+        /// assembly's attributes (Mono cannot read the WPF ones).
+        /// </summary>
+        private const string DataNamespace = "http://schemas.datacontract.org/2004/07/JalraRia.SybeRel.AnimNotifyEditor";
+
+        /// <summary>
         /// The KnownType attributes let conditional entries in the list keep their subclass when
         /// they round-trip through XML.
         /// </summary>
-        [DataContract]
+        [DataContract(Namespace = DataNamespace)]
         [KnownType(typeof(SerializedAnimNotify))]
         [KnownType(typeof(SerializedAnimNotifyConditional))]
         public class SerializedAnimNotifyList : IEnumerable<SerializedAnimNotify>
@@ -123,7 +129,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             }
         }
 
-        [DataContract]
+        [DataContract(Namespace = DataNamespace)]
         public class SerializedAnimNotify
         {
             [DataMember]
@@ -196,7 +202,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             }
         }
 
-        [DataContract]
+        [DataContract(Namespace = DataNamespace)]
         public class SerializedAnimNotifyConditional : SerializedAnimNotify
         {
             [DataMember]
@@ -406,9 +412,9 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
                 // Shifts every notify by the same amount so that the earliest one lands on
                 // timeStart. For example, timeStart 5.0 and times 1.5 and 2.0 give 5.0 and 5.5.
                 float translation = timeStart.Value - min.Value;
-                // Times stay in list order. CreateNotifies takes the first entries for
-                // non-conditional notifies and the rest for conditional ones.
-                IEnumerable<float> times = list.Select( x => x.Time + translation );
+                // Times go in the order CreateNotifies takes them: the non-conditional entries
+                // first, then the conditional ones, each in list order (OrderBy is stable).
+                IEnumerable<float> times = list.OrderBy( x => x is SerializedAnimNotifyConditional ).Select( x => x.Time + translation );
                 added.AddRange( CreateNotifies( list, parentAnimSequence, context, layerId, times ) );
             }
             else
