@@ -9,7 +9,6 @@
 // of Objects.cs. Engine sets sets, sequences, events and layers up; Module1 holds the natives.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Runtime.InteropServices;
 
 [StructLayout(LayoutKind.Explicit, Size = 24)]
@@ -647,20 +646,13 @@ unsafe internal partial class Module1
 
     /// <summary>
     /// A handler that hands each change of an object's properties to the plug-in's exported
-    /// function, found by name as a native export is.
+    /// function.
     /// </summary>
     internal static unsafe AnimNotifyEditorCallbackHandler* AnimNotifyEditorCallbackHandler_Create(int editorId)
     {
         AnimNotifyEditorCallbackHandler* handler = (AnimNotifyEditorCallbackHandler*)@new((uint)sizeof(AnimNotifyEditorCallbackHandler));
         handler->Id = editorId;
-        MethodInfo export = typeof(Module1).GetMethod("OnAnimNotifyCallback", BindingFlags.Static | BindingFlags.NonPublic);
-        CallbackEventHandler send = (eventType, inObject) =>
-        {
-            if (export != null)
-            {
-                export.Invoke(null, new object[] { Pointer.Box(handler, typeof(AnimNotifyEditorCallbackHandler*)), eventType, Pointer.Box(inObject, typeof(UObject*)) });
-            }
-        };
+        CallbackEventHandler send = (eventType, inObject) => OnAnimNotifyCallback(handler, eventType, inObject);
         Engine.AnimNotifyEditorHandlers.Add((IntPtr)handler, send);
         Engine.RegisterCallback(ECallbackEventType.CALLBACK_ObjectPropertyChanged, send);
         return handler;

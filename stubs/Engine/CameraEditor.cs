@@ -6,10 +6,9 @@
 // camera's view is the editor viewport's view when it is taken, and while a camera auto-updates,
 // moving the viewport carries its current point along. Also the camera editor's host window (a
 // docked frame with its host panel) and its callback handler, which hands each event the host
-// sends to the plug-in's exported function, found by name as a native export is.
+// sends to the plug-in's exported function.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Runtime.InteropServices;
 
 internal struct FEditorModeTools
@@ -151,14 +150,7 @@ internal static unsafe partial class Engine
 
     internal static void RegisterCameraEditorHandler(CameraEditorCallbackHandler* handler)
     {
-        MethodInfo export = typeof(Module1).GetMethod("OnCameraEventCallbackCameraEditor", BindingFlags.Static | BindingFlags.NonPublic);
-        CallbackEventHandler send = (eventType, inObject) =>
-        {
-            if (export != null)
-            {
-                export.Invoke(null, new object[] { Pointer.Box(handler, typeof(CameraEditorCallbackHandler*)), eventType, Pointer.Box(inObject, typeof(UObject*)) });
-            }
-        };
+        CallbackEventHandler send = (eventType, inObject) => Module1.OnCameraEventCallbackCameraEditor(handler, eventType, inObject);
         s_cameraEditorHandlers.Add((IntPtr)handler, send);
         foreach (ECallbackEventType eventType in new[] { ECallbackEventType.CALLBACK_MapChange, ECallbackEventType.CALLBACK_WorldChange, ECallbackEventType.CALLBACK_ObjectPropertyChanged, ECallbackEventType.CALLBACK_RefreshEditor })
         {

@@ -9,7 +9,6 @@
 // takes.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Runtime.InteropServices;
 
 internal unsafe struct INTGraphEditor_Graph_Interface
@@ -450,19 +449,12 @@ unsafe internal partial class Module1
 
     /// <summary>
     /// Registers the handler for property changes, for the editor id. The host hands each one to
-    /// the plug-in's exported function, found by name as a native export is.
+    /// the plug-in's exported function.
     /// </summary>
     internal static unsafe void ConstructGraphEditorCallbackHandler(NTGraphEditorCallbackHandler* handler, int editorId)
     {
         handler->Id = editorId;
-        MethodInfo export = typeof(Module1).GetMethod("OnDataChangedCallbackNTGraphEditor", BindingFlags.Static | BindingFlags.NonPublic);
-        Engine.RegisterCallback(ECallbackEventType.CALLBACK_ObjectPropertyChanged, (eventType, inObject) =>
-        {
-            if (export != null)
-            {
-                export.Invoke(null, new object[] { Pointer.Box(handler, typeof(NTGraphEditorCallbackHandler*)), eventType, Pointer.Box(inObject, typeof(UObject*)) });
-            }
-        });
+        Engine.RegisterCallback(ECallbackEventType.CALLBACK_ObjectPropertyChanged, (eventType, inObject) => OnDataChangedCallbackNTGraphEditor(handler, eventType, inObject));
     }
 
     private static unsafe INTGraphEditor_Node_Interface* NewNode(UObject* obj)

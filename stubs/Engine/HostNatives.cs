@@ -1,9 +1,8 @@
 // Stand-in of the native host's small structs and natives that the plug-in's entry points tear
 // down, copy or fill (not the host's code): vector and version constants, leaderboard results,
-// object selections and the property window, duplication parameters, the export inner-object
-// context, the releasable handles, and the massive LODs page's gcroot slot.
+// selection set elements, duplication parameters, the export inner-object context, the
+// releasable handles, and the massive LODs page's gcroot slot.
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 internal struct VectorRegister
@@ -28,12 +27,6 @@ internal struct FNTLeaderboardResult
     public LeaderboardEntries Entries;
 }
 
-/// <summary>A selection of objects: a TArray of UObject*.</summary>
-internal struct ObjectSelection
-{
-    public TArray Objects;
-}
-
 internal struct ObjectSelectionSet
 {
     /// <summary>An element of a selection set: its selection after the vtable pointer.</summary>
@@ -43,10 +36,6 @@ internal struct ObjectSelectionSet
         [FieldOffset(4)]
         public ObjectSelection Selection;
     }
-}
-
-internal struct WxPropertyWindowHost
-{
 }
 
 /// <summary>The duplicates made so far: a TArray of (original, duplicate) UObject* pairs.</summary>
@@ -136,26 +125,6 @@ internal unsafe struct MassiveLodsPageHandle
     public void* _handle;
 }
 
-internal static unsafe partial class Engine
-{
-    private static readonly Dictionary<IntPtr, List<IntPtr>> s_propertyWindows = new Dictionary<IntPtr, List<IntPtr>>();
-
-    /// <summary>The objects the property window shows.</summary>
-    public static List<IntPtr> GetPropertyWindowObjects(WxPropertyWindowHost* window)
-    {
-        lock (s_propertyWindows)
-        {
-            List<IntPtr> objects;
-            if (!s_propertyWindows.TryGetValue((IntPtr)window, out objects))
-            {
-                objects = new List<IntPtr>();
-                s_propertyWindows.Add((IntPtr)window, objects);
-            }
-            return objects;
-        }
-    }
-}
-
 unsafe internal partial class Module1
 {
     internal static VectorRegister MakeVectorRegister(float x, float y, float z, float w)
@@ -176,17 +145,6 @@ unsafe internal partial class Module1
     internal static unsafe void DestroyObjectSelection(ObjectSelection* selection)
     {
         TArray.Remove(&selection->Objects, 0, selection->Objects.Num);
-    }
-
-    /// <summary>The property window shows the selection's objects (the flag expands them, here ignored).</summary>
-    internal static unsafe void SetPropertyWindowObjects(WxPropertyWindowHost* window, ObjectSelection* selection, uint flags)
-    {
-        List<IntPtr> objects = Engine.GetPropertyWindowObjects(window);
-        objects.Clear();
-        for (int i = 0; i < selection->Objects.Num; i++)
-        {
-            objects.Add((IntPtr)(*(UObject**)TArray.GetData(&selection->Objects, i)));
-        }
     }
 
     internal static unsafe void DestroyDuplicationState(DuplicationState* state)
