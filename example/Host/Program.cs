@@ -2,7 +2,7 @@
 // its values), from the file named on its command line, or from the command line itself with the
 // steps split by ';'. It sets up the stand-in engine objects the steps name, calls Module1's
 // exports as the editor does, and prints what comes back and what the stand-in host received.
-// A step that needs WPF stops under Mono with FileNotFoundException.
+// A step that needs WPF stops under Mono: the runtime cannot find PresentationFramework.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +18,12 @@ internal static unsafe class Program
 
     private static NSwarm.FSwarmInterfaceImpl* s_swarm;
 
+    private static ULevel* s_level;
+
+    private static NTMassiveLodsPage* s_lodsPage;
+
+    private static HWND__* s_lodsParent;
+
     private static int Main(string[] args)
     {
         IEnumerable<string> steps = args.Length == 1 && File.Exists(args[0]) ? File.ReadAllLines(args[0]) : string.Join(" ", args).Split(';');
@@ -29,13 +35,16 @@ internal static unsafe class Program
             {
                 Run(words[0], words.Length > 1 ? words[1] : "", words.Skip(2).ToArray());
             }
-            catch (FileNotFoundException e)
-            {
-                Console.WriteLine("  stopped, needs WPF: " + e.Message);
-            }
             catch (Exception e)
             {
-                Console.WriteLine("  failed: " + e.GetType().Name + ": " + e.Message);
+                Exception cause = e;
+                while (cause.InnerException != null)
+                {
+                    cause = cause.InnerException;
+                }
+                // Under Mono a type that names a WPF type does not load either.
+                bool needsWpf = cause is FileNotFoundException || cause is TypeLoadException;
+                Console.WriteLine((needsWpf ? "  stopped, needs WPF: " : "  failed: ") + e.GetType().Name + ": " + cause.Message);
             }
             foreach (List<string> received in s_received)
             {
@@ -140,6 +149,90 @@ internal static unsafe class Program
             case "swarm close":
                 Print("CloseConnection", Module1.SwarmInterfaceImpl_CloseConnection(s_swarm));
                 break;
+            case "newmap show":
+                PrintFrame(&Engine.ShowNewMapScreen()->HostFrame);
+                break;
+            case "newmap destroy":
+                HostFrameRoot frame = Module1.aro->HostFrame;
+                Module1.DestroyNewMapScreen();
+                PrintFrame(&frame);
+                break;
+            case "world new":
+                s_level = Engine.CreateWorld(text)->PersistentLevel;
+                break;
+            case "world level":
+                s_level = Engine.AddStreamingLevel(text);
+                break;
+            case "world component":
+                Engine.AddPrimitiveComponent(s_level, values[0], float.Parse(values[1]), float.Parse(values[2]), float.Parse(values[3]));
+                break;
+            case "graph open":
+                INTGraphEditor_Graph_Interface* graph = Engine.CreateGraph(values[0], values.Skip(1).ToArray());
+                Module1.NTGraphEditorFactory_CreateInstance(graph->Object);
+                break;
+            case "graph callbacks":
+                int graphEditor = int.Parse(text);
+                var graphHandler = (NTGraphEditorCallbackHandler*)Module1.@new((uint)sizeof(NTGraphEditorCallbackHandler));
+                graphHandler->Id = graphEditor;
+                Send("OnHostPanelResizedCallbackGraphEditor", () => Module1.OnHostPanelResizedCallbackGraphEditor(0, 0, 800, 600, graphEditor));
+                Send("OnHostWindowActivatedCallbackGraphEditor", () => Module1.OnHostWindowActivatedCallbackGraphEditor(graphEditor, true));
+                Send("OnDataChangedCallbackNTGraphEditor", () => Module1.OnDataChangedCallbackNTGraphEditor(graphHandler, ECallbackEventType.CALLBACK_ObjectPropertyChanged, null));
+                Send("OnHostWindowDestroyedCallbackGraphEditor", () => Module1.OnHostWindowDestroyedCallbackGraphEditor(graphEditor));
+                break;
+            case "anim open":
+                UAnimSet* animSet = Engine.CreateAnimSet(values[0], values[2]);
+                Module1.ShowAnimNotifyEditor(animSet, Engine.AddAnimSequence(animSet, values[1], 2f), null);
+                break;
+            case "anim callbacks":
+                int animEditor = int.Parse(text);
+                var animHandler = (AnimNotifyEditorCallbackHandler*)Module1.@new((uint)sizeof(AnimNotifyEditorCallbackHandler));
+                animHandler->Id = animEditor;
+                Send("OnAnimNotifyCallback", () => Module1.OnAnimNotifyCallback(animHandler, ECallbackEventType.CALLBACK_ObjectPropertyChanged, null));
+                Send("OnPreviewViewportKeyPressedStatic", () => Module1.OnPreviewViewportKeyPressedStatic(new FName("SpaceBar"), (void*)animEditor));
+                Send("OnHostWindowActivatedCallback", () => Module1.OnHostWindowActivatedCallback(animEditor, true));
+                Send("OnHostWindowDestroyedCallback", () => Module1.OnHostWindowDestroyedCallback(animEditor));
+                break;
+            case "camera open":
+                Module1.CameraEditor_CreateInstance();
+                break;
+            case "camera callbacks":
+                var cameraHandler = (CameraEditorCallbackHandler*)Module1.@new((uint)sizeof(CameraEditorCallbackHandler));
+                Send("CameraEditor_OnControlPointsChangedExternally", () => Module1.CameraEditor_OnControlPointsChangedExternally());
+                Send("OnCameraEventCallbackCameraEditor", () => Module1.OnCameraEventCallbackCameraEditor(cameraHandler, ECallbackEventType.CALLBACK_MapChange, null));
+                Send("OnHostPanelResizedCallbackCameraEditor", () => Module1.OnHostPanelResizedCallbackCameraEditor(0, 0, 800, 600, 0));
+                Send("OnHostWindowActivatedCallbackCameraEditor", () => Module1.OnHostWindowActivatedCallbackCameraEditor(0, true));
+                Send("OnHostWindowDestroyedCallbackCameraEditor", () => Module1.OnHostWindowDestroyedCallbackCameraEditor(0));
+                break;
+            case "lods init":
+                s_lodsPage = (NTMassiveLodsPage*)Module1.@new((uint)sizeof(NTMassiveLodsPage));
+                Module1.InitMassiveLodsPageRoot(&s_lodsPage->Page, null);
+                s_lodsParent = Engine.CreateWindowHandle(null, 0, 0, 800, 600);
+                Print("InitMassiveLodsPage", Module1.InitMassiveLodsPage(s_lodsPage, (WxNTMassiveLodsPageHost*)Module1.@new(1u), s_lodsParent));
+                break;
+            case "lods show":
+                Module1.ShowMassiveLodsPage(s_lodsPage, uint.Parse(text));
+                break;
+            case "lods refresh":
+                Module1.RefreshMassiveLodsPage(s_lodsPage);
+                break;
+            case "lods resize":
+                Module1.ResizeMassiveLodsPage(s_lodsPage, s_lodsParent, int.Parse(values[0]), int.Parse(values[1]), int.Parse(values[2]), int.Parse(values[3]));
+                break;
+            case "lods focus":
+                Module1.FocusMassiveLodsPage(s_lodsPage);
+                break;
+            case "lods event":
+                Module1.OnMassiveLodsPageCallback(s_lodsPage, Event(text));
+                break;
+            case "miner mine":
+                Print("MineCurrentWorldSoundBanks", Module1.MineCurrentWorldSoundBanks());
+                break;
+            case "miner show":
+                Module1.ShowSoundBankMiner();
+                break;
+            case "miner shutdown":
+                Module1.ShutdownSoundBankMiner();
+                break;
             default:
                 throw new ArgumentException("unknown step");
         }
@@ -148,6 +241,12 @@ internal static unsafe class Program
     private static ECallbackEventType Event(string name)
     {
         return (ECallbackEventType)Enum.Parse(typeof(ECallbackEventType), "CALLBACK_" + name);
+    }
+
+    private static void Send(string call, Action send)
+    {
+        Console.WriteLine("  " + call);
+        send();
     }
 
     private static void Print(string call, object result)
@@ -159,6 +258,6 @@ internal static unsafe class Program
     {
         MHostFrame frame = Module1.cdj(root);
         WindowRecord window = Engine.GetWindow(frame.GetWindowHandle());
-        Console.WriteLine("  host frame shows " + frame.Content + ", shown " + window.Shown + ", enabled " + window.Enabled);
+        Console.WriteLine("  host frame shows " + (frame.Content ?? "nothing") + ", shown " + window.Shown + ", enabled " + window.Enabled);
     }
 }

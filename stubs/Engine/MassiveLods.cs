@@ -5,14 +5,20 @@
 // massive LOD (a UBOOL and a tag name) and may belong to one (its parent): the parent reference
 // keeps the 32-bit layout, 4 bytes at 240 that are zero for none, here a handle into the host's
 // list (index + 1). The component's bounds origin places it. The editor selection is a list of
-// components. The massive LODs page's native half and its host window are opaque here.
+// components. The massive LODs page's host window is opaque here.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
-/// <summary>The native half of the massive LODs page, which holds the managed page.</summary>
+/// <summary>
+/// The native half of the massive LODs page, which holds the managed page: its gcroot after the
+/// vtable pointer, where 001's Module1 reads it.
+/// </summary>
+[StructLayout(LayoutKind.Explicit, Size = 12)]
 internal struct NTMassiveLodsPage
 {
+    [FieldOffset(4)]
+    public msclr.MassiveLodsPageRoot Page;
 }
 
 /// <summary>The host's window of the massive LODs page.</summary>
