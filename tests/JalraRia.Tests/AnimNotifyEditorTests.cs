@@ -156,7 +156,9 @@ namespace JalraRia.Tests
         {
             string copied = AnimNotifySerializer.Serialize(m_sequence.AnimNotifies.ToList(), m_control.EditorContext);
             var paste = new PasteNotifiesTransaction(m_control, m_sequence, copied, 2, null);
-            var pasteHere = new PasteNotifiesTransaction(m_control, m_sequence, copied, 1, 3.0f);
+            // Copied with the conditional notify first: at a given time each notify keeps its own time.
+            string copiedConditionalFirst = AnimNotifySerializer.Serialize(m_sequence.AnimNotifies.Reverse().ToList(), m_control.EditorContext);
+            var pasteHere = new PasteNotifiesTransaction(m_control, m_sequence, copiedConditionalFirst, 1, 3.0f);
             m_control.TransactionStack.Do(paste);
             m_control.TransactionStack.Do(pasteHere);
 
