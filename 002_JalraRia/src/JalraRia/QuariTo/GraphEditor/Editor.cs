@@ -106,7 +106,7 @@ namespace JalraRia.QuariTo.GraphEditor
 				}
 			}
 
-			Module1.SetPropertyWindowObjects( m_hostWindow->PropertyWindow, &objects, 1u );
+			Module1.SetPropertyWindowObjectArray( m_hostWindow->PropertyWindow, &objects );
 		}
 
 		public virtual IGraphObjectSerializer CreateGraphObjectSerializer()
