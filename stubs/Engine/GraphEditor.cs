@@ -440,11 +440,7 @@ unsafe internal partial class Module1
     /// <summary>The property window shows the selection's objects from now on.</summary>
     internal static unsafe void SetPropertyWindowObjects(WxPropertyWindowHost* propertyWindow, ObjectSelection* selection, uint expand)
     {
-        propertyWindow->Objects.Num = 0;
-        for (int i = 0; i < selection->Objects.Num; i++)
-        {
-            InsertPointer(&propertyWindow->Objects, GetPointer(&selection->Objects, i), -1);
-        }
+        TArray.Copy(&propertyWindow->Objects, &selection->Objects);
     }
 
     /// <summary>
