@@ -150,15 +150,9 @@ internal static unsafe partial class Engine
         var names = new List<string>();
         foreach (KeyValuePair<IntPtr, ObjectRecord> entry in s_records)
         {
-            var obj = (UObject*)entry.Key;
-            UProperty* property;
-            for (int i = 0; (property = GetProperty(entry.Value.Class, i)) != null; i++)
+            if (Module1.GetReferencedObjects((UObject*)entry.Key).Contains((IntPtr)target))
             {
-                if (GetClass((UObject*)property) == PropertyClass(PropertyKind.Object) && *(UObject**)((byte*)obj + GetPropertyOffset(property)) == target)
-                {
-                    names.Add(entry.Value.Name);
-                    break;
-                }
+                names.Add(entry.Value.Name);
             }
         }
         return names;
