@@ -32,8 +32,8 @@ namespace JalraRia.QuariTo.GraphEditor {
             foreach (Link link in graphObjects.OfType<Link>()) {
                 records.Add(new List<String> {
                     "Link",
-                    nodes.IndexOf(link.Source as Node).ToString(),
-                    nodes.IndexOf(link.Target as Node).ToString(),
+                    Module1.IndexOfNode(nodes, link.Source as Node).ToString(),
+                    Module1.IndexOfNode(nodes, link.Target as Node).ToString(),
                     link.FriendlyName });
                 AddProperties(records.Last(), link.ActualLinkObject);
             }
