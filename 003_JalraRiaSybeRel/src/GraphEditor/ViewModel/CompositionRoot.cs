@@ -39,12 +39,6 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
 
             this.NinjectKernel.Bind<IBootstrap>().To<Bootstrap>();
             this.NinjectKernel.Bind<Bootstrap>().ToSelf();
-
-            // Bound so that Dispose finds what it unbinds; the view model factory makes these for
-            // a graph, the kernel does not.
-            this.NinjectKernel.Bind<GraphViewModel>().ToSelf();
-            this.NinjectKernel.Bind<SelectionBoxViewModel>().ToSelf();
-            this.NinjectKernel.Bind<NodeSearchResultProvider>().ToSelf();
         }
 
         public void RegisterEditor(IEditor editor)
