@@ -20,7 +20,6 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
         {
             Source = source;
             Target = target;
-            TransactionExecutor = transactionExecutor;
             ViewModelFactory = viewModelFactory;
             Parent = parent;
             Children = new ReadOnlyObservableCollection<ILinkViewModel>(children);
@@ -32,7 +31,6 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
             }
         }
 
-        public ITransactionExecutor TransactionExecutor { get; private set; }
         public IViewModelFactory ViewModelFactory { get; private set; }
 
         public INodeViewModel Source { get; private set; }
