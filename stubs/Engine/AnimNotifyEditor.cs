@@ -357,17 +357,12 @@ internal static unsafe partial class Engine
     /// <summary>The host moves or resizes an editor's panel: the panel's size callback hears of it.</summary>
     public static void ResizeHostPanel(WxNTHostPanel* panel, int x, int y, int width, int height)
     {
-        SetWindowPosition(panel, x, y, width, height);
+        WindowsFunctions.SetWindowPos(panel, IntPtr.Zero, x, y, width, height, WindowsFunctions.SWP_NOZORDER);
         KeyValuePair<IntPtr, int> callback;
         if (PanelResizeCallbacks.TryGetValue((IntPtr)panel, out callback))
         {
             ((HostPanelResizedCallback)Marshal.GetDelegateForFunctionPointer(callback.Key, typeof(HostPanelResizedCallback)))(x, y, width, height, callback.Value);
         }
-    }
-
-    private static void SetWindowPosition(void* window, int x, int y, int width, int height)
-    {
-        WindowsFunctions.SetWindowPos(window, IntPtr.Zero, x, y, width, height, WindowsFunctions.SWP_NOZORDER);
     }
 }
 
