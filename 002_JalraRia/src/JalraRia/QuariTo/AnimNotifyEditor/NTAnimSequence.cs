@@ -374,18 +374,14 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 	}
 
 	/// <summary>
-	/// A notify added back after its removal gets an event again, from what it kept while out.
+	/// A notify added back after its removal (still transient) gets an event again, from what it
+	/// kept while out; a new notify has had its event since it was created.
 	/// </summary>
 	private unsafe void AddNotifyToAnimSequence(NTAnimNotify notify)
 	{
-		int num = 0;
-		while (num < Module1.eke((ds*)((byte*)this.m_actualAnimSequence + 64)))
+		if (!notify.IsTransient)
 		{
-			if (*(UAnimNotify**)((byte*)Module1.ekf((ds*)((byte*)this.m_actualAnimSequence + 64), num) + 4) == notify.GetActualNotify())
-			{
-				return;
-			}
-			num++;
+			return;
 		}
 		FAnimNotifyEvent* notifyEvent = AddActualNotify(notify.GetActualNotify());
 		notifyEvent->Time = notify.Time;
