@@ -16,9 +16,10 @@ namespace JalraRia.Tests
 {
     // The miner's jobs over a stand-in world: a persistent level and a streaming level, and a
     // generated sound banks folder with each bank's definition and file. The window's view model
-    // is built as its constructor builds it, but with no dialog proxy: under Mono no class can
-    // implement ISimpleDialogProxy (its ShowMessageBox names PresentationFramework types). So
-    // Export and Save make the calls that their commands make after and before their dialogs.
+    // is built as its constructor builds it, but with no dialog proxy, which the internal
+    // constructor refuses: under Mono no class (nor a remoting proxy) can implement
+    // ISimpleDialogProxy (its ShowMessageBox names PresentationFramework types). So Export and
+    // Save make the calls that their commands make after and before their dialogs.
     public unsafe class SoundBankMinerJobTests : IDisposable
     {
         readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
