@@ -171,12 +171,7 @@ internal class MLandscapeEditWindow : MHostManagedWindow
     /// <summary>The window's WPF content, made on first use.</summary>
     public object GetRootVisual()
     {
-        return m_rootVisual ?? (m_rootVisual = NewRootVisual());
-    }
-
-    private static object NewRootVisual()
-    {
-        return new System.Windows.Controls.Grid();
+        return m_rootVisual ?? (m_rootVisual = new System.Windows.Controls.Grid());
     }
 
     public void UpdateLandscapeList()

@@ -69,7 +69,6 @@ internal static unsafe partial class Engine
 /// <summary>The Win32 window placement call, as the editors' host windows make it.</summary>
 internal static unsafe class WindowsFunctions
 {
-    public const uint SWP_NOSIZE = 0x1;
     public const uint SWP_NOMOVE = 0x2;
     public const uint SWP_NOZORDER = 0x4;
 
@@ -81,11 +80,8 @@ internal static unsafe class WindowsFunctions
             window.X = x;
             window.Y = y;
         }
-        if ((flags & SWP_NOSIZE) == 0)
-        {
-            window.Width = cx;
-            window.Height = cy;
-        }
+        window.Width = cx;
+        window.Height = cy;
         return 1;
     }
 }
