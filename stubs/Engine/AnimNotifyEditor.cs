@@ -296,18 +296,6 @@ internal static unsafe partial class Engine
         return obj;
     }
 
-    public static bool IsChildOf(UClass* objectClass, UClass* someBase)
-    {
-        for (UClass* c = objectClass; c != null; c = GetClassRecord(c).Super)
-        {
-            if (c == someBase)
-            {
-                return true;
-            }
-        }
-        return false;
-    }
-
     /// <summary>The objects of the class or of classes derived from it, in the order they were made.</summary>
     public static List<IntPtr> GetObjectsOfClass(UClass* objectClass)
     {

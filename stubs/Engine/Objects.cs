@@ -145,14 +145,19 @@ internal static unsafe partial class Engine
     /// </summary>
     public static bool IsA(UObject* obj, UClass* someClass)
     {
-        if (obj != null)
+        return obj != null && IsChildOf(GetClass(obj), someClass);
+    }
+
+    /// <summary>
+    /// True when the class is the given base class or derives from it.
+    /// </summary>
+    public static bool IsChildOf(UClass* objectClass, UClass* someBase)
+    {
+        for (UClass* c = objectClass; c != null; c = GetClassRecord(c).Super)
         {
-            for (UClass* c = GetClass(obj); c != null; c = GetClassRecord(c).Super)
+            if (c == someBase)
             {
-                if (c == someClass)
-                {
-                    return true;
-                }
+                return true;
             }
         }
         return false;
