@@ -204,6 +204,30 @@ namespace JalraRia.Tests
         }
 
         [Fact]
+        public void ALayerAddedAgainAfterAnUndoneAddAndARenameTakesAnIdNoLayerHolds()
+        {
+            TransactionStack stack = m_control.TransactionStack;
+            stack.Do(new AddLayerTransaction("New Layer", m_sequence));
+            stack.Undo();
+            stack.Do(new AddLayerTransaction("New Layer", m_sequence));
+            stack.Do(new RenameLayerTransaction("Hands", "New Layer", m_sequence));
+            stack.Do(new AddLayerTransaction("New Layer", m_sequence));
+            Assert.Equal(new[] { "Feet:1", "Voice:2", "Hands:3", "New Layer:4" }, NativeLayers());
+        }
+
+        [Fact]
+        public void ANameAddedForTheUnnamedLayerOfNotifiesNamesThatLayer()
+        {
+            IAnimNotify footstep = m_sequence.AnimNotifies[0];
+            SetValue((UObject*)Actual(footstep), "LayerId", "5");
+            Assert.Equal("", m_sequence.GetLayerName(5));
+
+            // As the timeline names each unnamed layer that notifies use when it shows the sequence.
+            m_sequence.LayerNames.Add("New Layer");
+            Assert.Equal("New Layer", m_sequence.GetLayerName(footstep.LayerId));
+        }
+
+        [Fact]
         public void PreviewViewportKeysPlayAndStopThePreviewAndItsCameraIsKeptInTheViewport()
         {
             var client = (NTAnimPreviewViewportClient*)Module1.@new((uint)sizeof(NTAnimPreviewViewportClient));

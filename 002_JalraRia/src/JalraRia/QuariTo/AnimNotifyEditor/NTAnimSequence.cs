@@ -458,16 +458,17 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 
 	/// <summary>
 	/// Writes each added name into the sequence with a layer id: the one the name had when it was
-	/// removed (so undoing a removal finds the layer's notifies again), else an unused one.
+	/// removed, while no layer holds it (so undoing a removal finds the layer's notifies again),
+	/// else one that notifies use and no name holds, else an unused one.
 	/// </summary>
 	private unsafe void HandleLayerNamesAdded(IList addedNames)
 	{
 		foreach (string name in addedNames)
 		{
 			int layerId;
-			if (!this.m_removedLayerIds.TryGetValue(name, out layerId))
+			if (!this.m_removedLayerIds.TryGetValue(name, out layerId) || !string.IsNullOrEmpty(GetLayerName(layerId)))
 			{
-				layerId = GetUnusedLayerId();
+				layerId = GetUnnamedNotifyLayerId();
 			}
 			FString.Assign(Module1.fcb(&this.m_actualAnimSequence->LayerNames, TArray.Add(&this.m_actualAnimSequence->LayerNames.Array, 1, sizeof(FString))), name);
 			*Module1.eju(&this.m_actualAnimSequence->LayerIds, TArray.Add(&this.m_actualAnimSequence->LayerIds.Array, 1, sizeof(int))) = layerId;
@@ -515,6 +516,22 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 			}
 		}
 		return -1;
+	}
+
+	/// <summary>
+	/// The first positive layer id that notifies use and no name holds, as the timeline shows
+	/// unnamed; else an unused one.
+	/// </summary>
+	private int GetUnnamedNotifyLayerId()
+	{
+		foreach (IAnimNotify notify in AnimNotifies)
+		{
+			if (notify.LayerId > 0 && string.IsNullOrEmpty(GetLayerName(notify.LayerId)))
+			{
+				return notify.LayerId;
+			}
+		}
+		return GetUnusedLayerId();
 	}
 
 	/// <summary>
