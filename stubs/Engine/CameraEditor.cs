@@ -4,7 +4,11 @@
 // control points, current point, scrub progress and auto update, and the one selected; the
 // FNTEdModeCamera_* natives, which act on the selected camera. A control point or a static
 // camera's view is the editor viewport's view when it is taken, and while a camera auto-updates,
-// moving the viewport carries its current point along. Also the camera editor's host window (a
+// moving the viewport carries its current point along. As the host's mode does, each change of the
+// selected camera, its control points, its current point or its scrub progress is told to the
+// camera editor, while one is open, through the plug-in's exported
+// Module1.CameraEditor_On*ChangedExternally. Also the
+// camera editor's host window (a
 // docked frame with its host panel) and its callback handler, which hands each event the host
 // sends to the plug-in's exported function.
 using System;
@@ -130,6 +134,7 @@ internal static unsafe partial class Engine
         if (camera != null && camera.AutoUpdate && camera.CurrentControlPoint != -1)
         {
             camera.ControlPoints[camera.CurrentControlPoint] = view;
+            Engine.TellCameraEditor(Module1.CameraEditor_OnControlPointsChangedExternally);
         }
     }
 
@@ -140,12 +145,22 @@ internal static unsafe partial class Engine
         var camera = new EdModeCamera { Name = name, Kind = kind, NameChars = Marshal.StringToHGlobalUni(name), StaticView = record.Viewport };
         record.Cameras.Add(camera);
         record.Selected = camera;
+        Engine.TellCameraEditor(Module1.CameraEditor_OnCameraSelectionChangedExternally);
     }
 
     internal static IntPtr GetSelectedCameraName(FNTEdModeCamera* mode)
     {
         EdModeCamera camera = GetCameraMode(mode).Selected;
         return camera == null ? s_noCameraName : camera.NameChars;
+    }
+
+    /// <summary>Tells an open camera editor (its callback handler is registered) of a change.</summary>
+    internal static void TellCameraEditor(Action export)
+    {
+        if (s_cameraEditorHandlers.Count > 0)
+        {
+            export();
+        }
     }
 
     internal static void RegisterCameraEditorHandler(CameraEditorCallbackHandler* handler)
@@ -228,6 +243,7 @@ unsafe internal partial class Module1
         if (camera != null && index >= -1 && index < camera.ControlPoints.Count)
         {
             camera.CurrentControlPoint = index;
+            Engine.TellCameraEditor(Module1.CameraEditor_OnControlPointSelectionChangedExternally);
         }
     }
 
@@ -244,6 +260,7 @@ unsafe internal partial class Module1
         if (camera != null)
         {
             camera.ScrubProgress = Math.Max(0.0, Math.Min(1.0, progress));
+            Engine.TellCameraEditor(Module1.CameraEditor_OnScrubProgressChangedExternally);
         }
     }
 
@@ -256,6 +273,8 @@ unsafe internal partial class Module1
             int index = camera.CurrentControlPoint == -1 ? camera.ControlPoints.Count : camera.CurrentControlPoint + 1;
             camera.ControlPoints.Insert(index, Engine.GetCameraMode(mode).Viewport);
             camera.CurrentControlPoint = index;
+            Engine.TellCameraEditor(Module1.CameraEditor_OnControlPointsChangedExternally);
+            Engine.TellCameraEditor(Module1.CameraEditor_OnControlPointSelectionChangedExternally);
         }
     }
 
@@ -265,6 +284,7 @@ unsafe internal partial class Module1
         if (camera != null && camera.CurrentControlPoint != -1)
         {
             camera.ControlPoints[camera.CurrentControlPoint] = Engine.GetCameraMode(mode).Viewport;
+            Engine.TellCameraEditor(Module1.CameraEditor_OnControlPointsChangedExternally);
         }
     }
 
@@ -276,6 +296,8 @@ unsafe internal partial class Module1
         {
             camera.ControlPoints.RemoveAt(camera.CurrentControlPoint);
             camera.CurrentControlPoint = -1;
+            Engine.TellCameraEditor(Module1.CameraEditor_OnControlPointsChangedExternally);
+            Engine.TellCameraEditor(Module1.CameraEditor_OnControlPointSelectionChangedExternally);
         }
     }
 
@@ -309,6 +331,7 @@ unsafe internal partial class Module1
         CameraModeRecord record = Engine.GetCameraMode(mode);
         record.Cameras.Remove(record.Selected);
         record.Selected = null;
+        Engine.TellCameraEditor(Module1.CameraEditor_OnCameraSelectionChangedExternally);
     }
 
     /// <summary>Sends the selected camera to the running game.</summary>

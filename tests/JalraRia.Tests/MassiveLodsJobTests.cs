@@ -49,13 +49,29 @@ namespace JalraRia.Tests
             Assert.Equal(new[] { 5f, 2f }, Row.ChildComponents.Select(x => x.DistanceColumn));
             Assert.Equal("Forest", Row.ChildComponents[0].LevelColumn);
 
-            MassiveLodRow kept = Row;
+            Row.ChildComponents[1].IsSelected = true;
             UPrimitiveComponent* reeds = Engine.AddPrimitiveComponent(Engine.AddStreamingLevel("Lake"), "ReedsLod", 0, 0, 0);
             reeds->bMassiveLod = 1;
             m_page.RefreshAll();
-            Assert.Same(kept, m_page.MassiveLods[0]);
+            Assert.Equal(new[] { "Bush" }, Row.Selection.Select(x => x.NameColumn));
             Assert.Equal(new[] { "Forest", "Lake" }, m_page.MassiveLods.Select(x => x.LevelColumn));
             Assert.Equal(0, m_page.MassiveLods[1].ChildCountColumn);
+        }
+
+        [Fact]
+        public void AfterAMapReloadTheRowsShowAndEditTheNewMapsComponents()
+        {
+            Engine.UnloadLevels();
+            ULevel* level = Engine.CreateWorld("Forest")->PersistentLevel;
+            UPrimitiveComponent* lod = Engine.AddPrimitiveComponent(level, "TreesLod", 0, 0, 0);
+            lod->bMassiveLod = 1;
+            lod->MassiveLodTag = new FName("New");
+            Module1.SetMassiveLodParent(Engine.AddPrimitiveComponent(level, "Tree", 3, 4, 0), lod);
+            m_page.RefreshAll();
+
+            Assert.Equal(new object[] { "New", 1 }, new object[] { Row.TagColumn, Row.ChildCountColumn });
+            Row.TagColumn = "Near";
+            Assert.Equal(new[] { "Near", "Far" }, new[] { lod->MassiveLodTag.ToString(), m_lod->MassiveLodTag.ToString() });
         }
 
         [Fact]

@@ -40,20 +40,17 @@ namespace JalraRia.SybeRel.MassiveLods.ViewModel
         }
 
         /// <summary>
-        /// Finds the massive LODs again. A row that was already listed (same FullyQualifiedName)
-        /// is kept with its selection and re-reads its children.
+        /// Finds the massive LODs again. Every row wraps the component found now; a row that was
+        /// already listed (same FullyQualifiedName) keeps its children's selection.
         /// </summary>
         public void RefreshAll()
         {
             var rows = this.Manager.MassiveLods.Select(x => new MassiveLodRow(x, this.DialogFactory)).ToList();
-            for (int i = 0; i < rows.Count; i++)
+            foreach (MassiveLodRow row in rows)
             {
-                int oldIndex = this.MassiveLods.IndexOf(rows[i]);
+                int oldIndex = this.MassiveLods.IndexOf(row);
                 if (oldIndex >= 0)
-                {
-                    rows[i] = this.MassiveLods[oldIndex];
-                    rows[i].RefreshAll();
-                }
+                    row.ResetSelection(row.ChildComponents.Intersect(this.MassiveLods[oldIndex].Selection));
             }
             this.MassiveLods = rows.AsReadOnly();
 
