@@ -9,6 +9,7 @@
 // Module1 part holds the natives the plug-in calls.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 internal struct UObject
 {
@@ -140,6 +141,12 @@ internal static unsafe partial class Engine
         return GetRecord(obj).Outer;
     }
 
+    private static string GetPathName(UObject* obj)
+    {
+        UObject* outer = GetOuter(obj);
+        return outer == null ? GetName(obj) : GetPathName(outer) + "." + GetName(obj);
+    }
+
     /// <summary>
     /// True when the object's class is the given class or derives from it; false for null.
     /// </summary>
@@ -203,13 +210,15 @@ internal static unsafe partial class Engine
     }
 
     /// <summary>
-    /// The first object of that name (case ignored); null if none.
+    /// The newest object of that name, or of that path: its outers' names, outermost first, and its
+    /// own, joined by dots (case ignored); null if none. Newest first, since a world opened later
+    /// replaces the objects of the one before.
     /// </summary>
     public static UObject* FindObject(string name)
     {
-        foreach (KeyValuePair<IntPtr, ObjectRecord> entry in s_records)
+        foreach (KeyValuePair<IntPtr, ObjectRecord> entry in s_records.Reverse())
         {
-            if (string.Equals(entry.Value.Name, name, StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(name.Contains(".") ? GetPathName((UObject*)entry.Key) : entry.Value.Name, name, StringComparison.OrdinalIgnoreCase))
             {
                 return (UObject*)entry.Key;
             }

@@ -241,7 +241,7 @@ unsafe internal partial class Module1
         return Engine.GetName(obj);
     }
 
-    /// <summary>The object of that name (case ignored); null if none.</summary>
+    /// <summary>The object of that name or path (see Engine.FindObject); null if none.</summary>
     internal static unsafe UObject* FindObject(string name)
     {
         return Engine.FindObject(name);

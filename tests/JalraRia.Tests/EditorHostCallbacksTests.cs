@@ -34,7 +34,8 @@ namespace JalraRia.Tests
         public void MiningTheWorldWalksItsLevels()
         {
             Engine.CreateWorld("Map02");
-            Engine.AddStreamingLevel("Map02_Audio");
+            UObject* soul = Engine.AddToLevel(Engine.AddStreamingLevel("Map02_Audio"), "LostSoul", "Soul_0");
+            Assert.True(Engine.SetValue(soul, Engine.FindProperty(Engine.GetClass(soul), "SoundEvent"), "Play_Wail"));
             Assert.Equal(1u, Module1.MineCurrentWorldSoundBanks());
         }
     }

@@ -23,6 +23,8 @@ namespace JalraRia.Tests
     public unsafe class SoundBankMinerJobTests : IDisposable
     {
         readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        readonly UObject* crow;
+        readonly UObject* audioCrow;
 
         public SoundBankMinerJobTests()
         {
@@ -35,7 +37,8 @@ namespace JalraRia.Tests
 
             UWorld* world = Engine.CreateWorld("Map01");
             ULevel* map = world->PersistentLevel;
-            Set(Engine.AddToLevel(map, "Critter", "Crow_0"), "SoundEvent", "Play_Chirp");
+            crow = Engine.AddToLevel(map, "Critter", "Crow_0");
+            Set(crow, "SoundEvent", "Play_Chirp");
             Set(Engine.AddToLevel(map, "AmbientSound", "Wind_0"), "SoundEvent", "Play_Wind");
             UObject* guard = Engine.CreateObject(Engine.WorldClass("CharacterTemplate"), "GuardTemplate");
             Set(guard, "SoundEvent", "Play_Hello");
@@ -53,6 +56,9 @@ namespace JalraRia.Tests
 
             ULevel* audio = Engine.AddStreamingLevel("Map01_Audio");
             Set(Engine.AddToLevel(audio, "LostSoul", "Soul_0"), "SoundEvent", "Play_Wail");
+            // Object names are unique within their outer only.
+            audioCrow = Engine.AddToLevel(audio, "Critter", "Crow_0");
+            Set(audioCrow, "SoundEvent", "Play_Chirp");
             Set(Engine.AddToLevel(audio, "Emitter", "Emitter_2"), "Template", "P_Fire");
         }
 
@@ -92,11 +98,8 @@ namespace JalraRia.Tests
             }
             miner.ProgressChanged += (Action<string>)Delegate.CreateDelegate(typeof(Action<string>), viewModel, "Miner_ProgressChanged");
             typeof(MainWindow_ViewModel).GetMethod("CreateCommands", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(viewModel, null);
-            // All but the environment.
-            foreach (PropertyInfo option in typeof(MineOptions).GetProperties())
-            {
-                option.SetValue(viewModel.MineOptions, option.Name != "MineEnvironment");
-            }
+            // New options mine every kind; all but the environment.
+            viewModel.MineOptions.MineEnvironment = false;
 
             // Find's work after it stores the options (their DataContractSerializer reads SybeRel's
             // assembly attributes, and Mono cannot load ThemeInfo's).
@@ -125,14 +128,16 @@ namespace JalraRia.Tests
                 "      GuardTemplate - Guard_1",
                 "  Creatures",
                 "    Play_Chirp",
-                "      Crow_0 - ",
+                "      Map01.Crow_0 - ",
                 "  Effects",
                 "    Play_Burn",
                 "      P_Fire - Emitter_0",
                 "Map01_Audio",
                 "  Creatures",
+                "    Play_Chirp",
+                "      Map01_Audio.Crow_0 - ",
                 "    Play_Wail",
-                "      Soul_0 - ",
+                "      Map01_Audio.Soul_0 - ",
                 "  Effects",
                 "    Play_Burn",
                 "      P_Fire - Emitter_2",
@@ -141,8 +146,17 @@ namespace JalraRia.Tests
             Assert.Equal(3072 + 1024 + 2048, ((LevelResultTreeViewItem_ViewModel)viewModel.Results[0]).SizeInBytes);
 
             viewModel.Results[0].Children[2].Children[0].Children[0].ShowPropertiesCommand.Execute(null);
-            // Each test's world has a P_Fire; the host finds objects by name.
             Assert.Equal("P_Fire", Engine.GetName((UObject*)Engine.ShownObjects.Last()));
+            viewModel.Results[0].Children[1].Children[0].Children[0].ShowPropertiesCommand.Execute(null);
+            viewModel.Results[1].Children[0].Children[0].Children[0].ShowPropertiesCommand.Execute(null);
+            Assert.Equal(new[] { (IntPtr)crow, (IntPtr)audioCrow }, Engine.ShownObjects.Skip(Engine.ShownObjects.Count - 2));
+        }
+
+        [Fact]
+        public void AnUnsetBanksFolderHoldsNoBanksAndFindCompletes()
+        {
+            Engine.SetEditorSetting("Wwise", "GeneratedSoundBanksPath", "");
+            Assert.Equal(new[] { "Map01", "Map01_Audio" }, Find(new Miner(), new UnrealEdProxy()).Results.SelectMany(x => Lines(x)));
         }
 
         [Fact]
@@ -161,6 +175,7 @@ namespace JalraRia.Tests
                 "Character_Map01\t\"Play_Hello\"",
                 "Critter_Map01\t\"Play_Chirp\"",
                 "ParticleSystem_Map01\t\"Play_Burn\"",
+                "Critter_Map01_Audio\t\"Play_Chirp\"",
                 "LostSoul_Map01_Audio\t\"Play_Wail\"",
                 "ParticleSystem_Map01_Audio\t\"Play_Burn\"",
             }, File.ReadAllLines(path));

@@ -17,6 +17,9 @@ namespace JalraRia.SybeRel.SoundBankMiner.Model
             string folder = unrealEd.WwiseGeneratedSoundBanksPath;
             // The tree's bank items find the bank files in the folder the definitions came from.
             SoundBankFileFinder.GeneratedSoundBanksPath = folder;
+            // An unset or missing folder holds no definitions.
+            if (!Directory.Exists(folder))
+                return new List<ISoundBank>();
 
             return Directory.GetFiles(folder, "*" + InfoFileExtension).OrderBy(x => x)
                 .Select(x => (ISoundBank)new SoundBank(Path.GetFileNameWithoutExtension(x),

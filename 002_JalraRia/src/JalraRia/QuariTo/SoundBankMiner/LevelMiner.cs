@@ -102,13 +102,26 @@ namespace JalraRia.QuariTo.SoundBankMiner
 
         /// <summary>
         /// Adds the event under the current mine type; an empty event name (no sound set) adds
-        /// nothing.
+        /// nothing. The referencer is named through its outers, so that viewing it finds that very
+        /// object.
         /// </summary>
         unsafe void AddEventToResults(ILevelResult result, String eventName, String extraInfo, UObject* referencer)
         {
             if (!String.IsNullOrEmpty(eventName)) {
-                result.AddEvent(eventName, Module1.GetObjectName(referencer), extraInfo, m_currentMineType);
+                result.AddEvent(eventName, GetPathName(referencer), extraInfo, m_currentMineType);
             }
+        }
+
+        /// <summary>
+        /// The names of the object's outers, outermost first, and its own, joined by dots.
+        /// </summary>
+        static unsafe String GetPathName(UObject* obj)
+        {
+            String name = Module1.GetObjectName(obj);
+            for (UObject* outer = Module1.dpc(obj); outer != null; outer = Module1.dpc(outer)) {
+                name = Module1.GetObjectName(outer) + "." + name;
+            }
+            return name;
         }
     }
 }

@@ -321,7 +321,8 @@ namespace JalraRia.QuariTo.SoundBankMiner
         }
 
         /// <summary>
-        /// Shows the properties of the object of that name; a name no object has shows nothing.
+        /// Shows the properties of the object of that name, or of that path through its outers; a
+        /// name no object has shows nothing.
         /// </summary>
         public unsafe void ViewObject(String objectName)
         {
