@@ -2,7 +2,8 @@
 // kernel with the members the graph editor's composition root needs. A type is bound to an
 // implementation, to itself or to a given instance, transient, single per kernel or single per
 // scope object; Get builds the implementation through its public constructor with the most
-// parameters, getting each argument from the bindings.
+// parameters, getting each argument from the bindings. As in Ninject, a type may be bound more
+// than once, and a request that more than one binding answers is refused.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +12,7 @@ namespace Ninject
 {
     public class StandardKernel : IDisposable
     {
-        private readonly Dictionary<Type, Binding> bindings = new Dictionary<Type, Binding>();
+        private readonly Dictionary<Type, List<Binding>> bindings = new Dictionary<Type, List<Binding>>();
 
         /// <summary>Single instances, by implementation type and scope: bindings to one type share it.</summary>
         private readonly Dictionary<Tuple<Type, object>, object> singletons = new Dictionary<Tuple<Type, object>, object>();
@@ -19,7 +20,12 @@ namespace Ninject
         public Binding<T> Bind<T>()
         {
             var binding = new Binding<T>();
-            bindings[typeof(T)] = binding;
+            List<Binding> bound;
+            if (!bindings.TryGetValue(typeof(T), out bound))
+            {
+                bindings.Add(typeof(T), bound = new List<Binding>());
+            }
+            bound.Add(binding);
             return binding;
         }
 
@@ -35,11 +41,16 @@ namespace Ninject
 
         private object Get(Type service)
         {
-            Binding binding;
-            if (!bindings.TryGetValue(service, out binding))
+            List<Binding> bound;
+            if (!bindings.TryGetValue(service, out bound))
             {
                 throw new InvalidOperationException("No binding for " + service.FullName);
             }
+            if (bound.Count > 1)
+            {
+                throw new InvalidOperationException("More than one binding for " + service.FullName);
+            }
+            Binding binding = bound[0];
             if (binding.Constant != null)
             {
                 return binding.Constant;

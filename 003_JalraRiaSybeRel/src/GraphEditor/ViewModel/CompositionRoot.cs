@@ -44,6 +44,8 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
         public void RegisterEditor(IEditor editor)
         {
             this.CurrentEditorScope = editor;
+            // The editor registered last replaces the one before, so one binding answers IEditor.
+            this.NinjectKernel.Unbind<IEditor>();
             this.NinjectKernel.Bind<IEditor>().ToConstant(editor);
         }
 
@@ -56,12 +58,14 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
         }
 
         /// <summary>
-        /// Binds the service and its implementation to one instance per registered editor.
+        /// Binds the service and its implementation to one instance per registered editor; a service
+        /// that is its own implementation is bound once.
         /// </summary>
         private void BindInEditorScope<TService, TImplementation>() where TImplementation : TService
         {
             this.NinjectKernel.Bind<TService>().To<TImplementation>().InScope(x => this.CurrentEditorScope);
-            this.NinjectKernel.Bind<TImplementation>().ToSelf().InScope(x => this.CurrentEditorScope);
+            if (typeof(TService) != typeof(TImplementation))
+                this.NinjectKernel.Bind<TImplementation>().ToSelf().InScope(x => this.CurrentEditorScope);
         }
 
         /// <summary>
