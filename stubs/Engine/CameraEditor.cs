@@ -7,10 +7,9 @@
 // moving the viewport carries its current point along. As the host's mode does, each change of the
 // selected camera, its control points, its current point or its scrub progress is told to the
 // camera editor, while one is open, through the plug-in's exported
-// Module1.CameraEditor_On*ChangedExternally. Also the
-// camera editor's host window (a
-// docked frame with its host panel) and its callback handler, which hands each event the host
-// sends to the plug-in's exported function.
+// Module1.CameraEditor_On*ChangedExternally. Also the camera editor's host window (a docked frame
+// with its host panel) and its callback handler, which hands each event the host sends to the
+// plug-in's exported function.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;

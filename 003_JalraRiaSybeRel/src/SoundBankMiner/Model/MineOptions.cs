@@ -1,8 +1,9 @@
 namespace JalraRia.SybeRel.SoundBankMiner.Model
 {
     /// <summary>
-    /// Which kinds of referencers the miner looks at; new options look at every kind. Stored in the settings with the
-    /// DataContractSerializer, so the names of the class, its namespace and its properties stay.
+    /// Which kinds of referencers the miner looks at; new options look at every kind. Stored in the
+    /// settings with the DataContractSerializer, so the names of the class, its namespace and its
+    /// properties stay.
     /// </summary>
     public class MineOptions
     {
