@@ -808,9 +808,9 @@ internal partial class Module1
         if (GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)) != null)
         {
             GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).SetFocus();
+            // The page is refreshed after focus is set, so the focused page shows current data.
+            GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).Refresh();
         }
-        // The page is refreshed after focus is set, so the focused page shows current data.
-        GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).Refresh();
     }
 
     internal static unsafe void OnMassiveLodsPageCallback(NTMassiveLodsPage* e, ECallbackEventType Event)

@@ -277,6 +277,12 @@ namespace JalraRia.Tests
             Assert.Equal(3, view.Edges.Count(x => x.Source == View(added)));
             Assert.True(View(graph.DummyNode).IsHidden);
 
+            // D's link to itself is both incoming and outgoing: selected once, so one deselect clears it.
+            view.SelectIncomingAndOutgoingLinksCommand.Execute(null);
+            ILinkViewModel toSelf = view.Edges.Single(x => x.Source == View(added) && x.Target == View(added));
+            view.Deselect(toSelf);
+            Assert.DoesNotContain(toSelf, view.SelectedObjects);
+
             view.RemoveLinksCommand.Execute(view.Edges.Where(x => x.Source == View(added) && x.Target == View(added)).ToList());
             Assert.Equal("A>B,B>C,C>,D>A,D>,Door>", NativeLinks());
             screen.UndoCommand.Execute(null);
@@ -377,6 +383,11 @@ namespace JalraRia.Tests
             screen.UndoCommand.Execute(null);
             Assert.Equal(1, *(int*)b->Object);
             Assert.Equal("B", Module1.cjb(&b->FriendlyName));
+
+            // A group holds no model object to paste onto.
+            view.AddGroupFromSelectedCommand.Execute(null);
+            view.Select(view.Vertices.OfType<IGroupViewModel>().Single());
+            Assert.False(editor.PasteOntoCommand.CanExecute(null));
         }
 
         [Fact]

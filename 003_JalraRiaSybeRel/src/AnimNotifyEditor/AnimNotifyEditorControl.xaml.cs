@@ -424,7 +424,10 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             LayeredTimeline.EventHighlightChanged -= LayeredTimeline_EventHighlightChanged;
             NotifyTable.Dispose();
             LayeredTimeline.Dispose();
-            AnimPreviewer.Dispose();
+            if (AnimPreviewer != null)
+            {
+                AnimPreviewer.Dispose();
+            }
         }
 
         // ----------------------------------------------------------------------------

@@ -120,8 +120,11 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
                 editableTextBlockControl.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
                 e.Handled = true;
             }
-            else if (editableTextBlockControl.MaxLength > 0 && editableTextBlockControl.Text.Length > editableTextBlockControl.MaxLength)
+            else if (editableTextBlockControl.MaxLength > 0 && editableTextBlockControl.Text.Length >= editableTextBlockControl.MaxLength
+                && e.Key != Key.Back && e.Key != Key.Delete
+                && e.Key != Key.Left && e.Key != Key.Right && e.Key != Key.Home && e.Key != Key.End)
             {
+                // At the limit only deletion and caret keys pass, so the text can still be shortened.
                 e.Handled = true;
             }
         }

@@ -210,13 +210,12 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
 				allLayerIds = new int[] { 0 };
 			}
 
-            // Positive ids that have no name get a generated one. Id 0 is never named here.
-            foreach (int id in allLayerIds.Where(x => x > 0))
+            // Positive ids that have no name get a generated one. Id 0 is never named here. The
+            // unnamed ids are listed before any name is added, because the sequence gives an added
+            // name the first unnamed id its notifies use, which need not be the id at hand.
+            foreach (int id in allLayerIds.Where(x => x > 0 && String.IsNullOrEmpty(AnimSequence.GetLayerName(x))).ToList())
             {
-                if (String.IsNullOrEmpty(AnimSequence.GetLayerName(id)))
-                {
-                    AnimSequence.LayerNames.Add(GetUniqueNewLayerName());
-                }
+                AnimSequence.LayerNames.Add(GetUniqueNewLayerName());
             }
 
             AnimLayer[] animLayerArray = allLayerIds.Select(x => new AnimLayer(x, AnimSequence, ParentControl.TransactionStack)).ToArray();
@@ -327,7 +326,9 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
         {
             string layerName = "New Layer";
             uint suffix = 0;
-            while (AnimLayersPrivate.FirstOrDefault(x => String.Equals(x.LayerName, layerName, StringComparison.CurrentCultureIgnoreCase)) != null)
+            // The sequence's names are read, not the layer rows, because PopulateLayers names
+            // several layers before the rows are rebuilt.
+            while (AnimSequence.LayerNames.Any(x => String.Equals(x, layerName, StringComparison.CurrentCultureIgnoreCase)))
             {
                 // Numbers count up until a name is free. For example, with "New Layer" and "New
                 // Layer 1" taken, this yields "New Layer 2".

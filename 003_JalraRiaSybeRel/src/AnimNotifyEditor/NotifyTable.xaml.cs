@@ -235,6 +235,10 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
 		public void Dispose()
 		{
 			DeletePropertyChangedNotifications();
+			if (AnimSequence != null)
+			{
+				AnimSequence.AnimNotifies.CollectionChanged -= AnimNotifies_CollectionChanged;
+			}
 			// Handlers are removed before the reference is cleared, since the removal reads
 			// AnimSequence.
 			AnimSequence = null;

@@ -115,7 +115,8 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
         #region Disposable
 
         /// <summary>
-        /// Handlers are detached, so the timeline stops reacting to input and drop events.
+        /// Handlers are detached, so the timeline stops reacting to input, drop and sequence
+        /// events.
         /// </summary>
         public override void Dispose()
         {
@@ -130,6 +131,10 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             OnQueryEventTooltipDetails -= NotifyTimeline_OnQueryEventTooltipDetails;
             DragStarted -= NotifyTimeline_DragStarted;
             DragStopped -= NotifyTimeline_DragStopped;
+            if (animSequence != null)
+            {
+                animSequence.AnimNotifies.CollectionChanged -= AnimNotifies_CollectionChanged;
+            }
 
             base.Dispose();
         }
@@ -637,6 +642,8 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             if (dlg.ShowDialog() == true)
             {
                 // The new notify is placed at the last clicked or playhead time, on this layer.
+                // No name was dropped for it, so an earlier drop's name is not applied.
+                LastDragDropString = null;
                 DragDropNewNotify(dlg.ChosenType, (float)LastIndicatedLocation, false);
             }
         }

@@ -18,12 +18,16 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             get { return animPreviewer; }
             set 
             { 
+                if (null != animPreviewer)
+                {
+                    animPreviewer.Stopped -= RefreshPlaybackState;
+                }
                 animPreviewer = value;
                 if (null != animPreviewer)
                 {
                     // Lets playback that stops by itself refresh bindings on IsPlaying and
-                    // IsStopped through RefreshPlaybackState. Assigning a new previewer does not
-                    // detach this handler from the previous one.
+                    // IsStopped through RefreshPlaybackState. Assigning a new previewer detaches
+                    // this handler from the previous one first.
                     animPreviewer.Stopped += RefreshPlaybackState;
                 }
 

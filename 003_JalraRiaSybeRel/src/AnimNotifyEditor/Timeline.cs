@@ -133,8 +133,8 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             // Average tick space
             int averageTickSpace = 100;
             // The cast applies to actualWidth before the division, so this is integer division and
-            // any pixels beyond a whole 100 are dropped.
-            int averageNumTicks = (int)actualWidth / averageTickSpace;
+            // any pixels beyond a whole 100 are dropped. A width below 100 still gets one tick.
+            int averageNumTicks = Math.Max(1, (int)actualWidth / averageTickSpace);
 
             var tickOverflow = (maximum - minimum) / averageNumTicks;
 
@@ -142,10 +142,10 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             int numberDecimalPlaces = 0;
 
             // Counts how many times maximum must be multiplied by 10 to reach 10. That count is
-            // the number of decimal places kept. A maximum of 10 or more keeps none, so width 800
-            // with range 0..120 gives 8 ticks and a spacing of 15.
+            // the number of decimal places kept. A maximum of 10 or more, or of 0 or less, keeps
+            // none, so width 800 with range 0..120 gives 8 ticks and a spacing of 15.
             var digits = maximum;
-            while (digits < 10)
+            while (digits > 0 && digits < 10)
             {
                 digits *= 10;
                 numberDecimalPlaces++;
@@ -191,9 +191,10 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
                 return this.track;
             }
             // Moves the event visuals from the old track to the new one. Only the added events are
-            // moved in the loops. The slider is not in InternalTimelineEvents, so it is assigned
-            // to itself further down so that its setter adds it to the new track. Setting null
-            // detaches every visual from the old track.
+            // moved in the loops. The slider and the drop placeholder are not in
+            // InternalTimelineEvents, so they are taken off the old track and assigned to
+            // themselves further down so that their setters add them to the new track. Setting
+            // null detaches every visual from the old track.
             private set
             {
                 // Remove old track
@@ -205,6 +206,14 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
                     foreach (var tlEvent in this.InternalTimelineEvents)
                     {
                         this.track.RemoveVisualChildInternal(tlEvent);
+                    }
+                    if (this.sliderTimelineEvent != null)
+                    {
+                        this.track.RemoveVisualChildInternal(this.sliderTimelineEvent);
+                    }
+                    if (this.dndTimelineEvent != null)
+                    {
+                        this.track.RemoveVisualChildInternal(this.dndTimelineEvent);
                     }
                 }
 
@@ -223,6 +232,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
 
                     // SliderTimelineEvent
                     this.SliderTimelineEvent = this.SliderTimelineEvent;
+                    this.DnDTimelineEvent = this.DnDTimelineEvent;
                 }
             }
         }
@@ -331,6 +341,15 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             set
             {
                 // Remove old
+                if (this.sliderTimelineEvent != null)
+                {
+                    this.sliderTimelineEvent.PreviewMouseLeftButtonDown -= new MouseButtonEventHandler(TimelineEvent_PreviewMouseLeftButtonDown);
+                    this.sliderTimelineEvent.PreviewMouseRightButtonDown -= new MouseButtonEventHandler(TimelineEvent_PreviewMouseRightButtonDown);
+                    this.sliderTimelineEvent.PreviewMouseLeftButtonUp -= new MouseButtonEventHandler(TimelineEvent_PreviewMouseLeftButtonUp);
+                    this.sliderTimelineEvent.SelectionChanged -= new RoutedEventHandler(TimelineEvent_SelectionChanged);
+                    this.sliderTimelineEvent.HighlightChanged -= new RoutedEventHandler(TimelineEvent_HighlightChanged);
+                    this.sliderTimelineEvent.ValueChanged -= TimelineEvent_ValueChanged;
+                }
                 if (this.Track != null && this.sliderTimelineEvent != null)
                 {
                     this.Track.RemoveVisualChildInternal(this.sliderTimelineEvent);

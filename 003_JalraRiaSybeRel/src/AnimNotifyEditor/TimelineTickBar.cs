@@ -99,9 +99,9 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
                 UpdateGlyph(Minimum, drawingContext);
                 UpdateGlyph(Maximum, drawingContext);
 
-                // A zero or negative frequency would loop forever, and a zero maximum would divide
+                // A zero or negative frequency would loop forever, and an empty range would divide
                 // by zero in the position maths.
-                if (ActualWidth > 0 && Maximum > 0 && TickFrequency > 0)
+                if (ActualWidth > 0 && Maximum > Minimum && TickFrequency > 0)
                 {
                     // Ticks start at the minimum, so that label is drawn twice; the loop stops
                     // short of the maximum, which is drawn separately.
@@ -132,9 +132,11 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
 
             const double glyphYPos = 8d;
 
-            // Position is scaled from zero, not from the minimum: value 2 with maximum 4 on a
-            // 200-wide bar gives x 100.
-            double xPos = ((value / Maximum) * ActualWidth);
+            // Position is scaled across the range from the minimum, as the base bar places its
+            // ticks: value 2 in range 0..4 on a 200-wide bar gives x 100, and in range 1..5 gives
+            // x 50. An empty range puts every label at x 0.
+            double range = Maximum - Minimum;
+            double xPos = range > 0 ? (((value - Minimum) / range) * ActualWidth) : 0;
             // Shifting left by half the text width centres the label on its tick; a 30-wide label
             // starts at x 85 for a tick at 100.
             double textXPos = (ft.Width / -2d);

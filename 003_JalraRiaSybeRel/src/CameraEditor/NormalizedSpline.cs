@@ -65,14 +65,18 @@ namespace JalraRia.SybeRel.CameraEditor
             }
             private set
             {
-                // Visual children belong to one parent, so the points are taken out of the old
-                // track before they are added to the new one.
+                // Visual children belong to one parent, so the points and the slider are taken out
+                // of the old track before they are added to the new one.
                 if (track != null)
                 {
                     track.ParentSpline = null;
                     foreach (var sp in InternalSplinePoints)
                     {
                         track.RemoveVisualChildInternal(sp);
+                    }
+                    if (sliderPoint != null)
+                    {
+                        track.RemoveVisualChildInternal(sliderPoint);
                     }
                 }
 

@@ -199,8 +199,8 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
 
         private void PasteOnto()
         {
-            // CanPasteOnto ensures exactly one selected object; only its first model object is the
-            // paste target.
+            // CanPasteOnto ensures exactly one selected object with a model object; only its first
+            // model object is the paste target.
             IGraphObject graphObject = this.GraphViewModel.SelectedObjects[0].GraphObjectModels.First();
             
             this.GraphViewModel.TransactionExecutor.PasteOntoGraphObject(
@@ -212,8 +212,9 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
 
         private bool CanPasteOnto()
         {
-            // Paste-onto needs exactly one target, so zero or several selected objects disable it.
-            return this.ClipboardProxy.HasData && this.GraphViewModel.SelectedObjects.Count == 1;
+            // Paste-onto needs exactly one target, so zero or several selected objects, or one with
+            // no model object, disable it.
+            return this.ClipboardProxy.HasData && this.GraphViewModel.SelectedObjects.Count == 1 && this.GraphViewModel.SelectedObjects[0].GraphObjectModels.Any();
         }
 
         #endregion

@@ -797,8 +797,9 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
                 }
 
                 // After a replacing Clear nothing is still contained, so every requested object is
-                // added. The filter only matters when adding to an existing selection.
-                List<IInteractableObject> selectedObjects = objects.Where(x => !this.SelectedObjects.Contains(x)).ToList();
+                // added, once even when it is requested twice. The filter only matters when adding
+                // to an existing selection.
+                List<IInteractableObject> selectedObjects = objects.Where(x => !this.SelectedObjects.Contains(x)).Distinct().ToList();
                 foreach (IInteractableObject selectedObject in selectedObjects)
                 {
                     SelectedObjects.Add(selectedObject);

@@ -239,9 +239,13 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
 			return String.Equals(Name, (other as GroupViewModel).Name);
 		}
 
+		/// <summary>
+		/// Equal groups share a name, which a rename changes while the group is a vertex of the
+		/// graph, so every group gives the same hash.
+		/// </summary>
 		public override int GetHashCode()
 		{
-			return ChildNodeViewModelsInternal.Count == 0 ? 0 : ChildNodeViewModelsInternal.First().GetHashCode();
+			return 0;
 		}
 
 		/// <summary>

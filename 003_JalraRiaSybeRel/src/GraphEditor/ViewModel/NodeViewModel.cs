@@ -197,6 +197,12 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
 
         public virtual void Dispose()
         {
+            if (nodeModel != null)
+            {
+                nodeModel.FriendlyNameChanged -= OnFriendlyNameChanged;
+                nodeModel.XChanged -= OnXChanged;
+                nodeModel.YChanged -= OnYChanged;
+            }
         }
 
         protected override void ExecuteRenameTransaction(string newFriendlyName)

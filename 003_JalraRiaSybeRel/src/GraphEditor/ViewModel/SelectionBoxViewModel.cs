@@ -135,12 +135,12 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
             {
                 var src = new Point(linkViewModel.Source.X, linkViewModel.Source.Y);
                 var dst = new Point(linkViewModel.Target.X, linkViewModel.Target.Y);
-                // The bounding rectangle of the link's end points; a link is picked only when that
-                // whole rectangle fits inside the box.
+                // The bounding rectangle of the link's end points; a link is picked when that
+                // rectangle overlaps the box.
                 var linkRect = new Rect(src, dst);
 
                 // Note: BBox collision isn't great, but selection boxes are usually VERY small so we can ignore this minor issue.
-                if (selectionRect.Contains(linkRect))
+                if (selectionRect.IntersectsWith(linkRect))
                 {
                     selectedObjects.Add(linkViewModel);
                 }

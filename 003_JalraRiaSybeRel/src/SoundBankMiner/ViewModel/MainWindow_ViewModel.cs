@@ -234,6 +234,12 @@ namespace JalraRia.SybeRel.SoundBankMiner.ViewModel
 		{
 			e.Handled = true;
 			ErrorUtils.ReportError( e.Exception );
+
+			// A run that threw has ended, so Find can be run again.
+			RunOnDispatcher( WindowDispatcher, () =>
+			{
+				IsMining = false;
+			} );
 		}
 
 		delegate void RunOnDispatcherDelegate();

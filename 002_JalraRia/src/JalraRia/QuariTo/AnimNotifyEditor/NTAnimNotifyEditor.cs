@@ -133,14 +133,21 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
         }
 
         /// <summary>
-        /// Changes this process makes itself are ignored. Others are deferred until the host window
-        /// is next activated.
+        /// Changes this process makes itself are ignored. Others refresh the editor at once while its
+        /// host window is active, and are deferred until the window is next activated otherwise.
         /// </summary>
         public void OnDataChangedExternally()
         {
             if ( !NTUtils.IsChangingGameData() )
             {
-                m_bPendingExternalUpdate = true;
+                if ( m_bHostWindowActive )
+                {
+                    RefreshAfterDataChangedExternally();
+                }
+                else
+                {
+                    m_bPendingExternalUpdate = true;
+                }
             }
         }
 

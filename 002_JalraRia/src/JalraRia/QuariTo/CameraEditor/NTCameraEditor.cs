@@ -232,16 +232,12 @@ namespace JalraRia.QuariTo.CameraEditor
 		[HandleProcessCorruptedStateExceptions]
 		protected virtual void Dispose(bool disposing)
 		{
-			// Only the control is disposed on the managed path; Dispose_Native runs just on the
-			// finalizer path.
+			// The control is disposed on the managed path only; Dispose_Native runs on both paths.
 			if (disposing)
 			{
 				(m_control as IDisposable)?.Dispose();
 			}
-			else
-			{
-				Dispose_Native();
-			}
+			Dispose_Native();
 
 		}
 
