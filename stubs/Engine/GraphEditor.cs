@@ -1,7 +1,7 @@
 // Stand-in of the native host's side of the graph editor (not the host's code): the native graphs
 // behind INTGraphEditor_Graph_Interface, INTGraphEditor_Node_Interface and
 // INTGraphEditor_Link_Interface, each holding its UObject; the natives the plug-in calls on them
-// (the calls the 001 Stub* functions show, plus making, adding and removing nodes and links, and
+// (the calls Module1's Stub* functions show, plus making, adding and removing nodes and links, and
 // the host's checks and rebuild); the editor's host window with its panel and property window,
 // and its data-changed callback handler. A graph lists its nodes and its root; a node its
 // outgoing links, X, Y, friendly and group name; a link its target (null for an empty link) and
@@ -71,7 +71,7 @@ internal struct WxPropertyWindowHost
 
 /// <summary>
 /// The graph editor's host frame (in the stand-in, its own window): the panel that holds the
-/// editor's view and the property window beside it, at the offsets 001 reads (the main window's
+/// editor's view and the property window beside it, at the offsets Module1 reads (the main window's
 /// slot at 0x1b4 falls inside the 8-byte panel pointer on these machines and is not kept).
 /// </summary>
 [StructLayout(LayoutKind.Explicit, Size = 0x1c0)]
@@ -87,7 +87,7 @@ internal unsafe struct WxNTGraphEditorHostWindow
     public WxPropertyWindowHost* PropertyWindow;
 }
 
-/// <summary>Registered for property changes; the editor id sits at offset 4, where 001 reads it.</summary>
+/// <summary>Registered for property changes; the editor id sits at offset 4, where Module1 reads it.</summary>
 [StructLayout(LayoutKind.Explicit, Size = 8)]
 internal struct NTGraphEditorCallbackHandler
 {

@@ -12,7 +12,7 @@ using System.Runtime.InteropServices;
 
 /// <summary>
 /// The native half of the massive LODs page, which holds the managed page: its gcroot after the
-/// vtable pointer, where 001's Module1 reads it.
+/// vtable pointer, where Module1 reads it.
 /// </summary>
 [StructLayout(LayoutKind.Explicit, Size = 12)]
 internal struct NTMassiveLodsPage
