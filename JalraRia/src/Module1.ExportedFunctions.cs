@@ -51,8 +51,8 @@ unsafe internal partial class Module1
     {
         if (LandscapeEditWindowRoot_Get(&e->WindowControl) != null)
         {
-            // The native FString is converted by cjb before crossing into managed code.
-            LandscapeEditWindowRoot_Get(&e->WindowControl).NotifyCurrentToolChanged(cjb(ToolSetName));
+            // The native FString is converted by FStringToString before crossing into managed code.
+            LandscapeEditWindowRoot_Get(&e->WindowControl).NotifyCurrentToolChanged(FStringToString(ToolSetName));
         }
     }
 
@@ -103,7 +103,7 @@ unsafe internal partial class Module1
     /// </summary>
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecuritySafeCritical]
-    internal static unsafe lr* ConsolidateObjectsPanelRoot_Construct(lr* root)
+    internal static unsafe ConsolidateObjectsPanelRoot* ConsolidateObjectsPanelRoot_Construct(ConsolidateObjectsPanelRoot* root)
     {
         // GCHandle.Alloc without a type gives a normal (non-pinned) handle: it keeps the managed
         // object alive but does not fix its address, which is all a native owner needs here.
@@ -114,7 +114,7 @@ unsafe internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe void ConsolidateObjectsPanelRoot_Destruct(lr* root)
+    internal static unsafe void ConsolidateObjectsPanelRoot_Destruct(ConsolidateObjectsPanelRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         handle.Free();
@@ -124,7 +124,7 @@ unsafe internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe lr* ConsolidateObjectsPanelRoot_Assign(lr* root, MConsolidateObjectsPanel panel)
+    internal static unsafe ConsolidateObjectsPanelRoot* ConsolidateObjectsPanelRoot_Assign(ConsolidateObjectsPanelRoot* root, MConsolidateObjectsPanel panel)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         // Replacing the target does not dispose or release the previous object; callers that own
@@ -134,7 +134,7 @@ unsafe internal partial class Module1
     }
 
     [System.Security.SecuritySafeCritical]
-    internal static unsafe MConsolidateObjectsPanel ConsolidateObjectsPanelRoot_Get(lr* root)
+    internal static unsafe MConsolidateObjectsPanel ConsolidateObjectsPanelRoot_Get(ConsolidateObjectsPanelRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         // The cast throws InvalidCastException if the handle holds an object of another type; a
@@ -146,7 +146,7 @@ unsafe internal partial class Module1
     /// Deref behaves exactly like Get; both names are kept for callers that use either.
     /// </summary>
     [System.Security.SecuritySafeCritical]
-    internal static unsafe MConsolidateObjectsPanel ConsolidateObjectsPanelRoot_Deref(lr* root)
+    internal static unsafe MConsolidateObjectsPanel ConsolidateObjectsPanelRoot_Deref(ConsolidateObjectsPanelRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         return (MConsolidateObjectsPanel)handle.Target;
@@ -154,7 +154,7 @@ unsafe internal partial class Module1
 
     [System.Security.SecuritySafeCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe lu* FileSystemNotificationRoot_Construct(lu* root)
+    internal static unsafe FileSystemNotificationRoot* FileSystemNotificationRoot_Construct(FileSystemNotificationRoot* root)
     {
         IntPtr handle = GCHandle.ToIntPtr(GCHandle.Alloc(null));
         root->_handle = handle.ToPointer();
@@ -163,7 +163,7 @@ unsafe internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe void FileSystemNotificationRoot_Destruct(lu* root)
+    internal static unsafe void FileSystemNotificationRoot_Destruct(FileSystemNotificationRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         handle.Free();
@@ -172,7 +172,7 @@ unsafe internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe lu* FileSystemNotificationRoot_Assign(lu* root, MFileSystemNotificationWrapper wrapper)
+    internal static unsafe FileSystemNotificationRoot* FileSystemNotificationRoot_Assign(FileSystemNotificationRoot* root, MFileSystemNotificationWrapper wrapper)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         handle.Target = wrapper;
@@ -180,14 +180,14 @@ unsafe internal partial class Module1
     }
 
     [System.Security.SecuritySafeCritical]
-    internal static unsafe MFileSystemNotificationWrapper FileSystemNotificationRoot_Get(lu* root)
+    internal static unsafe MFileSystemNotificationWrapper FileSystemNotificationRoot_Get(FileSystemNotificationRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         return (MFileSystemNotificationWrapper)handle.Target;
     }
 
     [System.Security.SecuritySafeCritical]
-    internal static unsafe MFileSystemNotificationWrapper FileSystemNotificationRoot_Deref(lu* root)
+    internal static unsafe MFileSystemNotificationWrapper FileSystemNotificationRoot_Deref(FileSystemNotificationRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         return (MFileSystemNotificationWrapper)handle.Target;
@@ -198,7 +198,7 @@ unsafe internal partial class Module1
     /// one is disposed before the handle is retargeted. Passing the same instance does nothing, so
     /// an object is never disposed while it remains assigned.
     /// </summary>
-    internal static unsafe void LightingToolsWindowHandle_Reset(msclr.lv* autoHandle, MLightingToolsWindow _new_ptr)
+    internal static unsafe void LightingToolsWindowHandle_Reset(msclr.LightingToolsWindowHandle* autoHandle, MLightingToolsWindow _new_ptr)
     {
         if (!object.ReferenceEquals(LightingToolsWindowRoot_Get(&autoHandle->m_handle), _new_ptr))
         {
@@ -218,7 +218,7 @@ unsafe internal partial class Module1
         }
     }
 
-    internal static unsafe void LandscapeEditWindowHandle_Reset(msclr.lw* autoHandle, MLandscapeEditWindow _new_ptr)
+    internal static unsafe void LandscapeEditWindowHandle_Reset(msclr.LandscapeEditWindowHandle* autoHandle, MLandscapeEditWindow _new_ptr)
     {
         if (!object.ReferenceEquals(LandscapeEditWindowRoot_Get(&autoHandle->m_handle), _new_ptr))
         {
@@ -238,7 +238,7 @@ unsafe internal partial class Module1
     /// Same rule as Reset, but returns the auto-handle so assignments can be chained as in a C++
     /// operator=.
     /// </summary>
-    internal static unsafe msclr.lv* LightingToolsWindowHandle_Assign(msclr.lv* autoHandle, MLightingToolsWindow _right)
+    internal static unsafe msclr.LightingToolsWindowHandle* LightingToolsWindowHandle_Assign(msclr.LightingToolsWindowHandle* autoHandle, MLightingToolsWindow _right)
     {
         if (!object.ReferenceEquals(LightingToolsWindowRoot_Get(&autoHandle->m_handle), _right))
         {
@@ -257,7 +257,7 @@ unsafe internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe void LightingToolsWindowRoot_Destruct(me* root)
+    internal static unsafe void LightingToolsWindowRoot_Destruct(LightingToolsWindowRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         handle.Free();
@@ -266,7 +266,7 @@ unsafe internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe me* LightingToolsWindowRoot_Assign(me* root, MLightingToolsWindow window)
+    internal static unsafe LightingToolsWindowRoot* LightingToolsWindowRoot_Assign(LightingToolsWindowRoot* root, MLightingToolsWindow window)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         handle.Target = window;
@@ -274,13 +274,13 @@ unsafe internal partial class Module1
     }
 
     [System.Security.SecuritySafeCritical]
-    internal static unsafe MLightingToolsWindow LightingToolsWindowRoot_Get(me* root)
+    internal static unsafe MLightingToolsWindow LightingToolsWindowRoot_Get(LightingToolsWindowRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         return (MLightingToolsWindow)handle.Target;
     }
 
-    internal static unsafe msclr.lw* LandscapeEditWindowHandle_Assign(msclr.lw* autoHandle, MLandscapeEditWindow _right)
+    internal static unsafe msclr.LandscapeEditWindowHandle* LandscapeEditWindowHandle_Assign(msclr.LandscapeEditWindowHandle* autoHandle, MLandscapeEditWindow _right)
     {
         if (!object.ReferenceEquals(LandscapeEditWindowRoot_Get(&autoHandle->m_handle), _right))
         {
@@ -299,7 +299,7 @@ unsafe internal partial class Module1
 
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe void LandscapeEditWindowRoot_Destruct(mf* root)
+    internal static unsafe void LandscapeEditWindowRoot_Destruct(LandscapeEditWindowRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         handle.Free();
@@ -308,7 +308,7 @@ unsafe internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe mf* LandscapeEditWindowRoot_Assign(mf* root, MLandscapeEditWindow window)
+    internal static unsafe LandscapeEditWindowRoot* LandscapeEditWindowRoot_Assign(LandscapeEditWindowRoot* root, MLandscapeEditWindow window)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         handle.Target = window;
@@ -316,7 +316,7 @@ unsafe internal partial class Module1
     }
 
     [System.Security.SecuritySafeCritical]
-    internal static unsafe MLandscapeEditWindow LandscapeEditWindowRoot_Get(mf* root)
+    internal static unsafe MLandscapeEditWindow LandscapeEditWindowRoot_Get(LandscapeEditWindowRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         return (MLandscapeEditWindow)handle.Target;
@@ -337,12 +337,12 @@ unsafe internal partial class Module1
 
     internal static unsafe void ShowWelcomeScreen()
     {
-        // The welcome screen is created once on first call and cached in arr; later calls reuse it
-        // and only re-show the panel, so the screen is never rebuilt.
-        if (arr == null)
+        // The welcome screen is created once on first call and cached in WelcomeScreen; later calls
+        // reuse it and only re-show the panel, so the screen is never rebuilt.
+        if (WelcomeScreen == null)
         {
-            // Raw native allocation of 12 bytes; the constructor cof runs on this memory
-            // separately, so the size must match the native FWelcomeScreen layout.
+            // Raw native allocation of 12 bytes; the constructor FWelcomeScreen_Construct runs on this
+            // memory separately, so the size must match the native FWelcomeScreen layout.
             FWelcomeScreen* memory = (FWelcomeScreen*)@new(12u);
             bool constructed = false;
             FWelcomeScreen* newScreen;
@@ -352,24 +352,24 @@ unsafe internal partial class Module1
             {
                 // A null allocation is passed through as a null screen rather than calling the
                 // constructor on null memory.
-                newScreen = memory != null ? cof(memory) : null;
+                newScreen = memory != null ? FWelcomeScreen_Construct(memory) : null;
                 constructed = true;
             }
             finally
             {
-                // constructed stays false only when cof threw, so memory is freed only on that
-                // path; on success ownership passes to arr.
+                // constructed stays false only when FWelcomeScreen_Construct threw, so memory is freed
+                // only on that path; on success ownership passes to WelcomeScreen.
                 if (!constructed)
                 {
                     delete((void*)memory);
                 }
             }
-            arr = newScreen;
+            WelcomeScreen = newScreen;
         }
-        FWelcomeScreen* screen = arr;
+        FWelcomeScreen* screen = WelcomeScreen;
         // Shows the panel currently held by the screen's handle; if the panel target is null,
         // SetContentAndShow receives null.
-        cdj(&screen->HostFrame).SetContentAndShow(WelcomeScreenPanelRoot_Get(&screen->WelcomeScreenPanel));
+        HostFrameRoot_Get(&screen->HostFrame).SetContentAndShow(WelcomeScreenPanelRoot_Get(&screen->WelcomeScreenPanel));
     }
 
     /// <summary>
@@ -382,37 +382,37 @@ unsafe internal partial class Module1
         {
             if (Event == ECallbackEventType.CALLBACK_EditorPostModal)
             {
-                EnableWindow(cdj(&e->HostFrame).GetWindowHandle(), 1);
+                EnableWindow(HostFrameRoot_Get(&e->HostFrame).GetWindowHandle(), 1);
             }
         }
         else
         {
-            EnableWindow(cdj(&e->HostFrame).GetWindowHandle(), 0);
+            EnableWindow(HostFrameRoot_Get(&e->HostFrame).GetWindowHandle(), 0);
         }
     }
 
     /// <summary>
     /// Tears down the cached new-map screen: runs its native destructor, frees its memory, then
-    /// clears aro so a later call is a no-op.
+    /// clears NewMapScreen so a later call is a no-op.
     /// </summary>
     internal static unsafe void DestroyNewMapScreen()
     {
-        // The pointer is copied before cou runs so the same address is handed to delete
-        // afterwards.
-        FNewMapScreen* screen = aro;
-        if (aro != null)
+        // The pointer is copied before FNewMapScreen_Destruct runs so the same address is handed to
+        // delete afterwards.
+        FNewMapScreen* screen = NewMapScreen;
+        if (NewMapScreen != null)
         {
-            cou(aro);
+            FNewMapScreen_Destruct(NewMapScreen);
             delete((void*)screen);
         }
-        // aro is cleared on both paths, so calling this twice never destroys or frees the same
-        // screen twice.
-        aro = null;
+        // NewMapScreen is cleared on both paths, so calling this twice never destroys or frees the
+        // same screen twice.
+        NewMapScreen = null;
     }
 
     [System.Security.SecuritySafeCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe mz* WelcomeScreenPanelRoot_Construct(mz* root)
+    internal static unsafe WelcomeScreenPanelRoot* WelcomeScreenPanelRoot_Construct(WelcomeScreenPanelRoot* root)
     {
         IntPtr handle = GCHandle.ToIntPtr(GCHandle.Alloc(null));
         root->_handle = handle.ToPointer();
@@ -421,7 +421,7 @@ unsafe internal partial class Module1
 
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe void WelcomeScreenPanelRoot_Destruct(mz* root)
+    internal static unsafe void WelcomeScreenPanelRoot_Destruct(WelcomeScreenPanelRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         handle.Free();
@@ -430,7 +430,7 @@ unsafe internal partial class Module1
 
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe mz* WelcomeScreenPanelRoot_Assign(mz* root, MWelcomeScreenPanel panel)
+    internal static unsafe WelcomeScreenPanelRoot* WelcomeScreenPanelRoot_Assign(WelcomeScreenPanelRoot* root, MWelcomeScreenPanel panel)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         handle.Target = panel;
@@ -438,7 +438,7 @@ unsafe internal partial class Module1
     }
 
     [System.Security.SecuritySafeCritical]
-    internal static unsafe MWelcomeScreenPanel WelcomeScreenPanelRoot_Get(mz* root)
+    internal static unsafe MWelcomeScreenPanel WelcomeScreenPanelRoot_Get(WelcomeScreenPanelRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         return (MWelcomeScreenPanel)handle.Target;
@@ -446,7 +446,7 @@ unsafe internal partial class Module1
 
     [System.Security.SecuritySafeCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe nb* NewMapPanelRoot_Construct(nb* root)
+    internal static unsafe NewMapPanelRoot* NewMapPanelRoot_Construct(NewMapPanelRoot* root)
     {
         IntPtr handle = GCHandle.ToIntPtr(GCHandle.Alloc(null));
         root->_handle = handle.ToPointer();
@@ -455,7 +455,7 @@ unsafe internal partial class Module1
 
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe void NewMapPanelRoot_Destruct(nb* root)
+    internal static unsafe void NewMapPanelRoot_Destruct(NewMapPanelRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         handle.Free();
@@ -464,7 +464,7 @@ unsafe internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe nb* NewMapPanelRoot_Assign(nb* root, MNewMapPanel panel)
+    internal static unsafe NewMapPanelRoot* NewMapPanelRoot_Assign(NewMapPanelRoot* root, MNewMapPanel panel)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         handle.Target = panel;
@@ -472,14 +472,14 @@ unsafe internal partial class Module1
     }
 
     [System.Security.SecuritySafeCritical]
-    internal static unsafe MNewMapPanel NewMapPanelRoot_Get(nb* root)
+    internal static unsafe MNewMapPanel NewMapPanelRoot_Get(NewMapPanelRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         return (MNewMapPanel)handle.Target;
     }
 
     [System.Security.SecuritySafeCritical]
-    internal static unsafe MNewMapPanel NewMapPanelRoot_Deref(nb* root)
+    internal static unsafe MNewMapPanel NewMapPanelRoot_Deref(NewMapPanelRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         return (MNewMapPanel)handle.Target;
@@ -534,7 +534,7 @@ unsafe internal partial class Module1
         FoliageEditWindowRoot_Get(&e->WindowControl).FoliageMeshesValue.NotifyChanged();
     }
 
-    internal static unsafe void FoliageEditWindowHandle_Reset(msclr.na* autoHandle, MFoliageEditWindow _new_ptr)
+    internal static unsafe void FoliageEditWindowHandle_Reset(msclr.FoliageEditWindowHandle* autoHandle, MFoliageEditWindow _new_ptr)
     {
         if (!object.ReferenceEquals(FoliageEditWindowRoot_Get(&autoHandle->m_handle), _new_ptr))
         {
@@ -550,7 +550,7 @@ unsafe internal partial class Module1
         }
     }
 
-    internal static unsafe msclr.na* FoliageEditWindowHandle_Assign(msclr.na* autoHandle, MFoliageEditWindow _right)
+    internal static unsafe msclr.FoliageEditWindowHandle* FoliageEditWindowHandle_Assign(msclr.FoliageEditWindowHandle* autoHandle, MFoliageEditWindow _right)
     {
         if (!object.ReferenceEquals(FoliageEditWindowRoot_Get(&autoHandle->m_handle), _right))
         {
@@ -569,7 +569,7 @@ unsafe internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe void FoliageEditWindowRoot_Destruct(nc* root)
+    internal static unsafe void FoliageEditWindowRoot_Destruct(FoliageEditWindowRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         handle.Free();
@@ -578,7 +578,7 @@ unsafe internal partial class Module1
 
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe nc* FoliageEditWindowRoot_Assign(nc* root, MFoliageEditWindow window)
+    internal static unsafe FoliageEditWindowRoot* FoliageEditWindowRoot_Assign(FoliageEditWindowRoot* root, MFoliageEditWindow window)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         handle.Target = window;
@@ -586,7 +586,7 @@ unsafe internal partial class Module1
     }
 
     [System.Security.SecuritySafeCritical]
-    internal static unsafe MFoliageEditWindow FoliageEditWindowRoot_Get(nc* root)
+    internal static unsafe MFoliageEditWindow FoliageEditWindowRoot_Get(FoliageEditWindowRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         return (MFoliageEditWindow)handle.Target;
@@ -684,7 +684,7 @@ unsafe internal partial class Module1
 
     [System.Security.SecuritySafeCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe nd* SwarmInterfaceManagedImplRoot_Construct(nd* root)
+    internal static unsafe SwarmInterfaceManagedImplRoot* SwarmInterfaceManagedImplRoot_Construct(SwarmInterfaceManagedImplRoot* root)
     {
         IntPtr handle = GCHandle.ToIntPtr(GCHandle.Alloc(null));
         root->_handle = handle.ToPointer();
@@ -693,7 +693,7 @@ unsafe internal partial class Module1
 
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe void SwarmInterfaceManagedImplRoot_Destruct(nd* root)
+    internal static unsafe void SwarmInterfaceManagedImplRoot_Destruct(SwarmInterfaceManagedImplRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         handle.Free();
@@ -702,7 +702,7 @@ unsafe internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe nd* SwarmInterfaceManagedImplRoot_Assign(nd* root, NSwarm.FSwarmInterfaceManagedImpl impl)
+    internal static unsafe SwarmInterfaceManagedImplRoot* SwarmInterfaceManagedImplRoot_Assign(SwarmInterfaceManagedImplRoot* root, NSwarm.FSwarmInterfaceManagedImpl impl)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         handle.Target = impl;
@@ -710,7 +710,7 @@ unsafe internal partial class Module1
     }
 
     [System.Security.SecuritySafeCritical]
-    internal static unsafe NSwarm.FSwarmInterfaceManagedImpl SwarmInterfaceManagedImplRoot_Get(nd* root)
+    internal static unsafe NSwarm.FSwarmInterfaceManagedImpl SwarmInterfaceManagedImplRoot_Get(SwarmInterfaceManagedImplRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(root->_handle));
         return (NSwarm.FSwarmInterfaceManagedImpl)handle.Target;
@@ -729,24 +729,26 @@ unsafe internal partial class Module1
 unsafe internal partial class Module1
 {
 
-    // The constants filled below; 001's InitVector* and InitSdkVersion* fill the same values under
-    // their own names.
-    internal static VectorRegister bce, bdr, bae, baw, bdv, bbc, bcz, bdu, bcn;
+    // The constants filled below; the InitVector* and InitSdkVersion* of Module1.NativeHelpers.cs fill
+    // the same values under their own names.
+    internal static VectorRegister VectorUnitW, VectorTinySmallNumber, VectorSignFlipW, VectorSignFlipXYZ, VectorSignFlipYW,
+        VectorSignFlipZW, VectorSignFlipXW, VectorKindaSmallNumber, VectorOneSecondary;
 
-    internal static Version ayp, bay, azk, bcw, ayr, ayn, axm;
+    internal static Version Version2_3_3_1, Version2_3_3_0, Version2_2_0_0, Version2_3_3_1Secondary, Version2_3_0_0,
+        Version2_3_1_32, Version2_3_2_32;
 
     internal static void InitVectorUnitW()
     {
-        bce = MakeVectorRegister(0f, 0f, 0f, 1f);
+        VectorUnitW = MakeVectorRegister(0f, 0f, 0f, 1f);
     }
 
     /// <summary>
-    /// Small-number epsilon of 1e-8 in every lane. (001's InitVectorSmallNumber is the 1e-5 one,
+    /// Small-number epsilon of 1e-8 in every lane. (InitVectorSmallNumber is the 1e-5 one,
     /// InitVectorKindaSmallNumber here.)
     /// </summary>
     internal static void InitVectorTinySmallNumber()
     {
-        bdr = MakeVectorRegister(1e-08f, 1e-08f, 1e-08f, 1e-08f);
+        VectorTinySmallNumber = MakeVectorRegister(1e-08f, 1e-08f, 1e-08f, 1e-08f);
     }
 
     /// <summary>
@@ -754,7 +756,7 @@ unsafe internal partial class Module1
     /// </summary>
     internal static void InitVectorSignFlipW()
     {
-        bae = MakeVectorRegister(1f, 1f, 1f, -1f);
+        VectorSignFlipW = MakeVectorRegister(1f, 1f, 1f, -1f);
     }
 
     /// <summary>
@@ -762,27 +764,27 @@ unsafe internal partial class Module1
     /// </summary>
     internal static void InitVectorSignFlipXYZ()
     {
-        baw = MakeVectorRegister(-1f, -1f, -1f, 1f);
+        VectorSignFlipXYZ = MakeVectorRegister(-1f, -1f, -1f, 1f);
     }
 
     internal static void InitVectorSignFlipYW()
     {
-        bdv = MakeVectorRegister(1f, -1f, 1f, -1f);
+        VectorSignFlipYW = MakeVectorRegister(1f, -1f, 1f, -1f);
     }
 
     internal static void InitVectorSignFlipZW()
     {
-        bbc = MakeVectorRegister(1f, 1f, -1f, -1f);
+        VectorSignFlipZW = MakeVectorRegister(1f, 1f, -1f, -1f);
     }
 
     internal static void InitVectorSignFlipXW()
     {
-        bcz = MakeVectorRegister(-1f, 1f, 1f, -1f);
+        VectorSignFlipXW = MakeVectorRegister(-1f, 1f, 1f, -1f);
     }
 
     internal static void InitVectorKindaSmallNumber()
     {
-        bdu = MakeVectorRegister(1e-05f, 1e-05f, 1e-05f, 1e-05f);
+        VectorKindaSmallNumber = MakeVectorRegister(1e-05f, 1e-05f, 1e-05f, 1e-05f);
     }
 
     /// <summary>
@@ -791,46 +793,46 @@ unsafe internal partial class Module1
     /// </summary>
     internal static void InitVectorOneSecondary()
     {
-        bcn = MakeVectorRegister(1f, 1f, 1f, 1f);
+        VectorOneSecondary = MakeVectorRegister(1f, 1f, 1f, 1f);
     }
 
     /// <summary>
-    /// Version tuples are passed as four parts in order; constants 1 and 4 hold the same value but
-    /// are separate globals.
+    /// Version tuples are passed as four parts in order; Version2_3_3_1 and Version2_3_3_1Secondary
+    /// hold the same value but are separate globals.
     /// </summary>
-    internal static void InitVersionConstant1()
+    internal static void InitVersion2_3_3_1()
     {
-        ayp = MakeVersion(2, 3, 3, 1);
+        Version2_3_3_1 = MakeVersion(2, 3, 3, 1);
     }
 
-    internal static void InitVersionConstant2()
+    internal static void InitVersion2_3_3_0()
     {
-        bay = MakeVersion(2, 3, 3, 0);
+        Version2_3_3_0 = MakeVersion(2, 3, 3, 0);
     }
 
-    internal static void InitVersionConstant3()
+    internal static void InitVersion2_2_0_0()
     {
-        azk = MakeVersion(2, 2, 0, 0);
+        Version2_2_0_0 = MakeVersion(2, 2, 0, 0);
     }
 
-    internal static void InitVersionConstant4()
+    internal static void InitVersion2_3_3_1Secondary()
     {
-        bcw = MakeVersion(2, 3, 3, 1);
+        Version2_3_3_1Secondary = MakeVersion(2, 3, 3, 1);
     }
 
-    internal static void InitVersionConstant5()
+    internal static void InitVersion2_3_0_0()
     {
-        ayr = MakeVersion(2, 3, 0, 0);
+        Version2_3_0_0 = MakeVersion(2, 3, 0, 0);
     }
 
-    internal static void InitVersionConstant6()
+    internal static void InitVersion2_3_1_32()
     {
-        ayn = MakeVersion(2, 3, 1, 32);
+        Version2_3_1_32 = MakeVersion(2, 3, 1, 32);
     }
 
-    internal static void InitVersionConstant7()
+    internal static void InitVersion2_3_2_32()
     {
-        axm = MakeVersion(2, 3, 2, 32);
+        Version2_3_2_32 = MakeVersion(2, 3, 2, 32);
     }
 
 }
@@ -1071,12 +1073,12 @@ unsafe internal partial class Module1
 {
 
     /// <summary>
-    /// A graph editor opens only when ela returns a graph interface for the object; otherwise
-    /// nothing is created.
+    /// A graph editor opens only when GetGraphInterface returns a graph interface for the object;
+    /// otherwise nothing is created.
     /// </summary>
     internal static unsafe void NTGraphEditorFactory_CreateInstance(UObject * inObject)
     {
-        INTGraphEditor_Graph_Interface * nativeInterface = ela(inObject);
+        INTGraphEditor_Graph_Interface * nativeInterface = GetGraphInterface(inObject);
         if (nativeInterface != null)
         {
             JalraRia.QuariTo.GraphEditor.EditorFactory.CreateInstance(new JalraRia.QuariTo.GraphEditor.Graph(nativeInterface));
@@ -1131,7 +1133,7 @@ unsafe internal partial class Module1
     /// </summary>
     internal static unsafe void WxNTHostPanel_Destruct(WxNTHostPanel* panel)
     {
-        eni((wxPanel*)panel);
+        wxPanel_Destruct((wxPanel*)panel);
     }
 
     /// <summary>
@@ -1188,7 +1190,7 @@ unsafe internal partial class Module1
 
     internal static unsafe void FExportObjectInnerContext_Construct(FExportObjectInnerContext * context)
     {
-        ejd((br*)context);
+        ConstructExportObjectState((ExportObjectState*)context);
     }
 
 }
@@ -1209,7 +1211,7 @@ unsafe internal partial class Module1
     /// </summary>
     internal static unsafe void FObjectDuplicationParameters_Destruct(FObjectDuplicationParameters * parameters)
     {
-        ejf(&parameters->DuplicationSeed);
+        DestroyDuplicationState(&parameters->DuplicationSeed);
     }
 }
 #endregion // FObjectDuplicationParameters Wrappers

@@ -65,7 +65,7 @@ internal static unsafe class Program
                 s_received.Add(landscape.Received);
                 s_landscape = (FLandscapeEditWindow*)Module1.@new((uint)sizeof(FLandscapeEditWindow));
                 Engine.ConstructRoot(&s_landscape->WindowControl._handle);
-                Module1.LandscapeEditWindowHandle_Assign((msclr.lw*)&s_landscape->WindowControl, landscape);
+                Module1.LandscapeEditWindowHandle_Assign((msclr.LandscapeEditWindowHandle*)&s_landscape->WindowControl, landscape);
                 break;
             case "landscape tool":
                 FString tool = default(FString);
@@ -85,7 +85,7 @@ internal static unsafe class Program
                 Module1.LandscapeEditWindow_Send(s_landscape, Event(text));
                 break;
             case "landscape close":
-                Module1.LandscapeEditWindowHandle_Reset((msclr.lw*)&s_landscape->WindowControl, null);
+                Module1.LandscapeEditWindowHandle_Reset((msclr.LandscapeEditWindowHandle*)&s_landscape->WindowControl, null);
                 Module1.LandscapeEditWindowRoot_Destruct(&s_landscape->WindowControl);
                 Module1.delete(s_landscape);
                 break;
@@ -94,7 +94,7 @@ internal static unsafe class Program
                 s_received.Add(foliage.Received);
                 s_foliage = (FFoliageEditWindow*)Module1.@new((uint)sizeof(FFoliageEditWindow));
                 Engine.ConstructRoot(&s_foliage->WindowControl._handle);
-                Module1.FoliageEditWindowHandle_Assign((msclr.na*)&s_foliage->WindowControl, foliage);
+                Module1.FoliageEditWindowHandle_Assign((msclr.FoliageEditWindowHandle*)&s_foliage->WindowControl, foliage);
                 break;
             case "foliage event":
                 Module1.FoliageEditWindow_Send(s_foliage, Event(text));
@@ -106,17 +106,17 @@ internal static unsafe class Program
                 Module1.FoliageEditWindow_SaveWindowSettings(s_foliage);
                 break;
             case "foliage close":
-                Module1.FoliageEditWindowHandle_Reset((msclr.na*)&s_foliage->WindowControl, null);
+                Module1.FoliageEditWindowHandle_Reset((msclr.FoliageEditWindowHandle*)&s_foliage->WindowControl, null);
                 Module1.FoliageEditWindowRoot_Destruct(&s_foliage->WindowControl);
                 Module1.delete(s_foliage);
                 break;
             case "welcome show":
                 Module1.ShowWelcomeScreen();
-                PrintFrame(&Module1.arr->HostFrame);
+                PrintFrame(&Module1.WelcomeScreen->HostFrame);
                 break;
             case "welcome event":
-                Module1.WelcomeScreen_Send(Module1.arr, Event(text));
-                PrintFrame(&Module1.arr->HostFrame);
+                Module1.WelcomeScreen_Send(Module1.WelcomeScreen, Event(text));
+                PrintFrame(&Module1.WelcomeScreen->HostFrame);
                 break;
             case "swarm open":
                 var swarm = new NSwarm.FSwarmInterfaceManagedImpl();
@@ -153,7 +153,7 @@ internal static unsafe class Program
                 PrintFrame(&Engine.ShowNewMapScreen()->HostFrame);
                 break;
             case "newmap destroy":
-                HostFrameRoot frame = Module1.aro->HostFrame;
+                HostFrameRoot frame = Module1.NewMapScreen->HostFrame;
                 Module1.DestroyNewMapScreen();
                 PrintFrame(&frame);
                 break;
@@ -256,7 +256,7 @@ internal static unsafe class Program
 
     private static void PrintFrame(HostFrameRoot* root)
     {
-        MHostFrame frame = Module1.cdj(root);
+        MHostFrame frame = Module1.HostFrameRoot_Get(root);
         WindowRecord window = Engine.GetWindow(frame.GetWindowHandle());
         Console.WriteLine("  host frame shows " + (frame.Content ?? "nothing") + ", shown " + window.Shown + ", enabled " + window.Enabled);
     }

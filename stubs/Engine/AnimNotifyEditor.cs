@@ -47,20 +47,20 @@ internal unsafe struct AnimSequenceArray
 internal unsafe struct UAnimSequence
 {
     [FieldOffset(64)]
-    public ds Notifies;
+    public NotifyEventArray Notifies;
 
     [FieldOffset(100)]
     public float SequenceLength;
 
     [FieldOffset(308)]
-    public bp LayerNames;
+    public FStringArray LayerNames;
 
     [FieldOffset(320)]
-    public bv LayerIds;
+    public IntArray LayerIds;
 
     /// <summary>Each layer's colour as ARGB, parallel to LayerIds; 0 until one is set.</summary>
     [FieldOffset(332)]
-    public bv LayerColors;
+    public IntArray LayerColors;
 }
 
 [StructLayout(LayoutKind.Explicit, Size = 32)]
@@ -181,7 +181,7 @@ internal unsafe struct NTAnimPreviewViewportClient
 internal struct NTPropertyEditorFrame
 {
     public uint bShown;
-    public nh Objects;
+    public AnimNotifyArray Objects;
 }
 
 [StructLayout(LayoutKind.Explicit, Size = 8)]
@@ -329,7 +329,7 @@ internal static unsafe partial class Engine
     /// <summary>Appends an event that plays the notify at the time.</summary>
     public static FAnimNotifyEvent* AddNotifyEvent(UAnimSequence* sequence, UAnimNotify* notify, float time)
     {
-        FAnimNotifyEvent* notifyEvent = Module1.ekf(&sequence->Notifies, TArray.Add(&sequence->Notifies.Array, 1, sizeof(FAnimNotifyEvent)));
+        FAnimNotifyEvent* notifyEvent = Module1.GetArrayElement(&sequence->Notifies, TArray.Add(&sequence->Notifies.Array, 1, sizeof(FAnimNotifyEvent)));
         notifyEvent->Notify = notify;
         notifyEvent->Time = time;
         return notifyEvent;
@@ -337,8 +337,8 @@ internal static unsafe partial class Engine
 
     public static void AddLayer(UAnimSequence* sequence, string name, int id)
     {
-        FString.Assign(Module1.fcb(&sequence->LayerNames, TArray.Add(&sequence->LayerNames.Array, 1, sizeof(FString))), name);
-        *Module1.eju(&sequence->LayerIds, TArray.Add(&sequence->LayerIds.Array, 1, sizeof(int))) = id;
+        FString.Assign(Module1.GetArrayElement(&sequence->LayerNames, TArray.Add(&sequence->LayerNames.Array, 1, sizeof(FString))), name);
+        *Module1.GetArrayElement(&sequence->LayerIds, TArray.Add(&sequence->LayerIds.Array, 1, sizeof(int))) = id;
         TArray.Add(&sequence->LayerColors.Array, 1, sizeof(int));
     }
 
@@ -446,7 +446,7 @@ unsafe internal partial class Module1
     }
 
     /// <summary>The class of the conditional notifies.</summary>
-    internal static unsafe UClass* ejj()
+    internal static unsafe UClass* UNTAnimNotify_Conditional_StaticClass()
     {
         return Engine.ConditionalNotifyClass;
     }
@@ -582,12 +582,12 @@ unsafe internal partial class Module1
     }
 
     /// <summary>The window edits the objects in the array from now on.</summary>
-    internal static unsafe void NTPropertyEditorFrame_SetObjects(NTPropertyEditorFrame* frame, nh* objects)
+    internal static unsafe void NTPropertyEditorFrame_SetObjects(NTPropertyEditorFrame* frame, AnimNotifyArray* objects)
     {
         frame->Objects.Array.Num = 0;
         for (int i = 0; i < objects->Array.Num; i++)
         {
-            *ekr(&frame->Objects, TArray.Add(&frame->Objects.Array, 1, sizeof(UAnimNotify*))) = *ekr(objects, i);
+            *GetArrayElement(&frame->Objects, TArray.Add(&frame->Objects.Array, 1, sizeof(UAnimNotify*))) = *GetArrayElement(objects, i);
         }
     }
 

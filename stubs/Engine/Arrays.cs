@@ -4,8 +4,8 @@
 // the host's table of data blocks (unmanaged memory; the element size is set when the array
 // first grows), so element pointers are real. An FString is a TArray of UTF-16 chars whose count
 // includes the closing zero (an empty string has no data). An FName (8 bytes) indexes the host's
-// name table, where 0 is "None". The typed arrays of the decompiled code (bp, bv, ds, ck, nh,
-// FStringArray) are TArrays; the Module1 part holds the natives the code calls on them.
+// name table, where 0 is "None". The typed arrays (FStringArray, IntArray, NotifyEventArray,
+// AnimNotifyArray) are TArrays; the Module1 part holds the natives the code calls on them.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -180,37 +180,25 @@ internal struct FName
 }
 
 /// <summary>TArray of FString.</summary>
-internal struct bp
+internal struct FStringArray
 {
     public TArray Array;
 }
 
 /// <summary>TArray of int.</summary>
-internal struct bv
+internal struct IntArray
 {
     public TArray Array;
 }
 
 /// <summary>TArray of FAnimNotifyEvent.</summary>
-internal struct ds
-{
-    public TArray Array;
-}
-
-/// <summary>The same TArray of FAnimNotifyEvent, under the type its holder declares.</summary>
-internal struct ck
+internal struct NotifyEventArray
 {
     public TArray Array;
 }
 
 /// <summary>TArray of UAnimNotify*.</summary>
-internal struct nh
-{
-    public TArray Array;
-}
-
-/// <summary>TArray of FString.</summary>
-internal struct FStringArray
+internal struct AnimNotifyArray
 {
     public TArray Array;
 }
@@ -231,7 +219,7 @@ unsafe internal partial class Module1
     /// <summary>
     /// The characters of the string, zero-terminated; an empty string gives "".
     /// </summary>
-    internal static unsafe char* drj(FString* text)
+    internal static unsafe char* GetFStringChars(FString* text)
     {
         if (text->Chars.Num != 0)
         {
@@ -244,29 +232,14 @@ unsafe internal partial class Module1
         return s_emptyChars;
     }
 
-    internal static unsafe char* GetFStringChars(FString* text)
+    internal static unsafe string FStringToString(FString* text)
     {
-        return drj(text);
-    }
-
-    internal static unsafe string cjb(FString* text)
-    {
-        return new string(drj(text));
+        return new string(GetFStringChars(text));
     }
 
     internal static unsafe void AssignString(FString* target, FString* source)
     {
-        FString.Assign(target, cjb(source));
-    }
-
-    internal static unsafe int dqg(bp* strings)
-    {
-        return strings->Array.Num;
-    }
-
-    internal static unsafe FString* fcb(bp* strings, int index)
-    {
-        return (FString*)TArray.GetData(&strings->Array, index);
+        FString.Assign(target, FStringToString(source));
     }
 
     internal static unsafe int GetArrayNum(FStringArray* strings)
@@ -279,37 +252,37 @@ unsafe internal partial class Module1
         return (FString*)TArray.GetData(&strings->Array, index);
     }
 
-    internal static unsafe int ehu(bv* ints)
+    internal static unsafe int GetArrayNum(IntArray* ints)
     {
         return ints->Array.Num;
     }
 
-    internal static unsafe int* eju(bv* ints, int index)
+    internal static unsafe int* GetArrayElement(IntArray* ints, int index)
     {
         return (int*)TArray.GetData(&ints->Array, index);
     }
 
-    internal static unsafe int eke(ds* events)
+    internal static unsafe int GetArrayNum(NotifyEventArray* events)
     {
         return events->Array.Num;
     }
 
-    internal static unsafe FAnimNotifyEvent* ekf(ds* events, int index)
+    internal static unsafe FAnimNotifyEvent* GetArrayElement(NotifyEventArray* events, int index)
     {
         return (FAnimNotifyEvent*)TArray.GetData(&events->Array, index);
     }
 
-    internal static unsafe void ekg(ds* events, int index, int count)
+    internal static unsafe void RemoveArrayElements(NotifyEventArray* events, int index, int count)
     {
         TArray.Remove(&events->Array, index, count);
     }
 
-    internal static unsafe int ekq(nh* notifies)
+    internal static unsafe int GetArrayNum(AnimNotifyArray* notifies)
     {
         return notifies->Array.Num;
     }
 
-    internal static unsafe UAnimNotify** ekr(nh* notifies, int index)
+    internal static unsafe UAnimNotify** GetArrayElement(AnimNotifyArray* notifies, int index)
     {
         return (UAnimNotify**)TArray.GetData(&notifies->Array, index);
     }

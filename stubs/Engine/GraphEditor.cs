@@ -162,7 +162,7 @@ internal static unsafe partial class Engine
 unsafe internal partial class Module1
 {
     /// <summary>The native graph behind the object; null when the object is no graph.</summary>
-    internal static unsafe INTGraphEditor_Graph_Interface* ela(UObject* inObject)
+    internal static unsafe INTGraphEditor_Graph_Interface* GetGraphInterface(UObject* inObject)
     {
         IntPtr graph;
         return Engine.Graphs.TryGetValue((IntPtr)inObject, out graph) ? (INTGraphEditor_Graph_Interface*)graph : null;

@@ -57,12 +57,6 @@ internal struct ExportObjectState
     public TArray Objects;
 }
 
-/// <summary>The same context state, under the name 002 gives it.</summary>
-internal struct br
-{
-    public ExportObjectState State;
-}
-
 internal struct FExportObjectInnerContext
 {
     public ExportObjectState State;
@@ -152,20 +146,15 @@ unsafe internal partial class Module1
         TArray.Remove(&state->Pairs, 0, state->Pairs.Num);
     }
 
-    internal static unsafe void ejf(DuplicationState* state)
-    {
-        DestroyDuplicationState(state);
-    }
-
     internal static unsafe void DestroyExportObjectState(ExportObjectState* state)
     {
         TArray.Remove(&state->Objects, 0, state->Objects.Num);
     }
 
     /// <summary>The context's constructor: it starts with no objects.</summary>
-    internal static unsafe void ejd(br* context)
+    internal static unsafe void ConstructExportObjectState(ExportObjectState* state)
     {
-        context->State = default(ExportObjectState);
+        *state = default(ExportObjectState);
     }
 
     /// <summary>Lets go of the handle's reference.</summary>

@@ -12,43 +12,43 @@ using System.Runtime.InteropServices;
 // gcroot slots: one GCHandle, as a pointer, in a native struct.
 
 /// <summary>gcroot of MConsolidateObjectsPanel.</summary>
-internal unsafe struct lr
+internal unsafe struct ConsolidateObjectsPanelRoot
 {
     public void* _handle;
 }
 
 /// <summary>gcroot of MFileSystemNotificationWrapper.</summary>
-internal unsafe struct lu
+internal unsafe struct FileSystemNotificationRoot
 {
     public void* _handle;
 }
 
 /// <summary>gcroot of MLightingToolsWindow.</summary>
-internal unsafe struct me
+internal unsafe struct LightingToolsWindowRoot
 {
     public void* _handle;
 }
 
 /// <summary>gcroot of MLandscapeEditWindow.</summary>
-internal unsafe struct mf
+internal unsafe struct LandscapeEditWindowRoot
 {
     public void* _handle;
 }
 
 /// <summary>gcroot of MWelcomeScreenPanel.</summary>
-internal unsafe struct mz
+internal unsafe struct WelcomeScreenPanelRoot
 {
     public void* _handle;
 }
 
 /// <summary>gcroot of MNewMapPanel.</summary>
-internal unsafe struct nb
+internal unsafe struct NewMapPanelRoot
 {
     public void* _handle;
 }
 
 /// <summary>gcroot of MFoliageEditWindow.</summary>
-internal unsafe struct nc
+internal unsafe struct FoliageEditWindowRoot
 {
     public void* _handle;
 }
@@ -56,30 +56,30 @@ internal unsafe struct nc
 namespace msclr
 {
     // auto_gcroot slots: a gcroot whose holder disposes the object it lets go.
-    internal struct lv
+    internal struct LightingToolsWindowHandle
     {
-        public me m_handle;
+        public LightingToolsWindowRoot m_handle;
     }
 
-    internal struct lw
+    internal struct LandscapeEditWindowHandle
     {
-        public mf m_handle;
+        public LandscapeEditWindowRoot m_handle;
     }
 
-    internal struct na
+    internal struct FoliageEditWindowHandle
     {
-        public nc m_handle;
+        public FoliageEditWindowRoot m_handle;
     }
 }
 
 internal struct FLandscapeEditWindow
 {
-    public mf WindowControl;
+    public LandscapeEditWindowRoot WindowControl;
 }
 
 internal struct FFoliageEditWindow
 {
-    public nc WindowControl;
+    public FoliageEditWindowRoot WindowControl;
 }
 
 /// <summary>
@@ -98,13 +98,13 @@ internal struct FWelcomeScreen
     public HostFrameRoot HostFrame;
 
     [FieldOffset(4)]
-    public mz WelcomeScreenPanel;
+    public WelcomeScreenPanelRoot WelcomeScreenPanel;
 }
 
 internal struct FNewMapScreen
 {
     public HostFrameRoot HostFrame;
-    public nb NewMapPanel;
+    public NewMapPanelRoot NewMapPanel;
 }
 
 /// <summary>The generic host window of the plug-in's editors: its editor's id at 0x1a8.</summary>
@@ -270,8 +270,9 @@ internal static unsafe partial class Engine
     private static readonly List<MHostFrame> s_frames = new List<MHostFrame> { null };
 
     /// <summary>
-    /// A gcroot slot's construction, for the slots the plug-in has no Construct for (me, mf, nc):
-    /// a handle with no object.
+    /// A gcroot slot's construction, for the slots the plug-in has no Construct for
+    /// (LightingToolsWindowRoot, LandscapeEditWindowRoot, FoliageEditWindowRoot): a handle with no
+    /// object.
     /// </summary>
     public static void ConstructRoot(void** handle)
     {
@@ -305,7 +306,7 @@ internal static unsafe partial class Engine
     }
 
     /// <summary>
-    /// Opens the new-map screen as the host does: the plug-in's aro holds it until
+    /// Opens the new-map screen as the host does: the plug-in's NewMapScreen holds it until
     /// DestroyNewMapScreen.
     /// </summary>
     public static FNewMapScreen* ShowNewMapScreen()
@@ -314,8 +315,8 @@ internal static unsafe partial class Engine
         screen->HostFrame = CreateFrame();
         Module1.NewMapPanelRoot_Construct(&screen->NewMapPanel);
         Module1.NewMapPanelRoot_Assign(&screen->NewMapPanel, new MNewMapPanel());
-        Module1.cdj(&screen->HostFrame).SetContentAndShow(Module1.NewMapPanelRoot_Deref(&screen->NewMapPanel));
-        Module1.aro = screen;
+        Module1.HostFrameRoot_Get(&screen->HostFrame).SetContentAndShow(Module1.NewMapPanelRoot_Deref(&screen->NewMapPanel));
+        Module1.NewMapScreen = screen;
         return screen;
     }
 }
@@ -323,13 +324,13 @@ internal static unsafe partial class Engine
 unsafe internal partial class Module1
 {
     /// <summary>The welcome screen, made on the first ShowWelcomeScreen.</summary>
-    internal static FWelcomeScreen* arr;
+    internal static FWelcomeScreen* WelcomeScreen;
 
     /// <summary>The open new-map screen, or null.</summary>
-    internal static FNewMapScreen* aro;
+    internal static FNewMapScreen* NewMapScreen;
 
     /// <summary>FWelcomeScreen's constructor: a hidden frame, and the welcome panel in its gcroot.</summary>
-    internal static unsafe FWelcomeScreen* cof(FWelcomeScreen* screen)
+    internal static unsafe FWelcomeScreen* FWelcomeScreen_Construct(FWelcomeScreen* screen)
     {
         screen->HostFrame = Engine.CreateFrame();
         WelcomeScreenPanelRoot_Construct(&screen->WelcomeScreenPanel);
@@ -338,19 +339,19 @@ unsafe internal partial class Module1
     }
 
     /// <summary>FNewMapScreen's destructor: closes its frame and frees the panel's gcroot.</summary>
-    internal static unsafe void cou(FNewMapScreen* screen)
+    internal static unsafe void FNewMapScreen_Destruct(FNewMapScreen* screen)
     {
-        cdj(&screen->HostFrame).Close();
+        HostFrameRoot_Get(&screen->HostFrame).Close();
         NewMapPanelRoot_Destruct(&screen->NewMapPanel);
     }
 
-    internal static unsafe MHostFrame cdj(HostFrameRoot* frame)
+    internal static unsafe MHostFrame HostFrameRoot_Get(HostFrameRoot* frame)
     {
         return Engine.GetFrame(frame->Index);
     }
 
     /// <summary>wxPanel's destructor: the host forgets the panel's window.</summary>
-    internal static unsafe void eni(wxPanel* panel)
+    internal static unsafe void wxPanel_Destruct(wxPanel* panel)
     {
         Engine.ForgetWindow(panel);
     }

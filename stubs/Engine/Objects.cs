@@ -243,7 +243,7 @@ internal static unsafe partial class Engine
         case PropertyKind.Float:
             return (*(float*)value).ToString();
         case PropertyKind.String:
-            return Module1.cjb((FString*)value);
+            return Module1.FStringToString((FString*)value);
         case PropertyKind.Name:
             return (*(FName*)value).ToString();
         default:
@@ -336,7 +336,7 @@ unsafe internal partial class Module1
     /// <summary>
     /// IsA: 1 when the object is of the class or a class derived from it.
     /// </summary>
-    internal static unsafe int dnn(UObject* obj, UClass* someClass)
+    internal static unsafe int IsA(UObject* obj, UClass* someClass)
     {
         return Engine.IsA(obj, someClass) ? 1 : 0;
     }
@@ -344,69 +344,69 @@ unsafe internal partial class Module1
     /// <summary>
     /// The object's outer.
     /// </summary>
-    internal static unsafe UObject* dpc(UObject* obj)
+    internal static unsafe UObject* GetOuter(UObject* obj)
     {
         return Engine.GetOuter(obj);
     }
 
     // Casts to the property kinds: the property itself when it is of that kind, else null.
-    internal static unsafe UProperty* eiq(UObject* obj)
+    internal static unsafe UProperty* CastToBoolProperty(UObject* obj)
     {
         return CastProperty(obj, PropertyKind.Bool);
     }
 
-    internal static unsafe UProperty* eir(UObject* obj)
+    internal static unsafe UProperty* CastToIntProperty(UObject* obj)
     {
         return CastProperty(obj, PropertyKind.Int);
     }
 
-    internal static unsafe UProperty* eis(UObject* obj)
+    internal static unsafe UProperty* CastToFloatProperty(UObject* obj)
     {
         return CastProperty(obj, PropertyKind.Float);
     }
 
-    internal static unsafe UProperty* eiu(UObject* obj)
+    internal static unsafe UProperty* CastToStrProperty(UObject* obj)
     {
         return CastProperty(obj, PropertyKind.String);
     }
 
-    internal static unsafe UProperty* eit(UObject* obj)
+    internal static unsafe UProperty* CastToNameProperty(UObject* obj)
     {
         return CastProperty(obj, PropertyKind.Name);
     }
 
-    internal static unsafe UProperty* eip(UObject* obj)
+    internal static unsafe UProperty* CastToObjectProperty(UObject* obj)
     {
         return CastProperty(obj, PropertyKind.Object);
     }
 
     // The property classes of the same kinds.
-    internal static unsafe UClass* eiy()
+    internal static unsafe UClass* UBoolProperty_StaticClass()
     {
         return Engine.PropertyClass(PropertyKind.Bool);
     }
 
-    internal static unsafe UClass* eix()
+    internal static unsafe UClass* UIntProperty_StaticClass()
     {
         return Engine.PropertyClass(PropertyKind.Int);
     }
 
-    internal static unsafe UClass* eiz()
+    internal static unsafe UClass* UFloatProperty_StaticClass()
     {
         return Engine.PropertyClass(PropertyKind.Float);
     }
 
-    internal static unsafe UClass* ejc()
+    internal static unsafe UClass* UStrProperty_StaticClass()
     {
         return Engine.PropertyClass(PropertyKind.String);
     }
 
-    internal static unsafe UClass* ejb()
+    internal static unsafe UClass* UNameProperty_StaticClass()
     {
         return Engine.PropertyClass(PropertyKind.Name);
     }
 
-    internal static unsafe UClass* eja()
+    internal static unsafe UClass* UObjectProperty_StaticClass()
     {
         return Engine.PropertyClass(PropertyKind.Object);
     }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Drawing;
 
 /// <summary>gcroot of NSwarm.FSwarmInterfaceManagedImpl.</summary>
-internal unsafe struct nd
+internal unsafe struct SwarmInterfaceManagedImplRoot
 {
     public void* _handle;
 }
@@ -73,7 +73,7 @@ namespace NSwarm
 
     internal struct FSwarmInterfaceImpl
     {
-        public nd ManagedSwarmInterface;
+        public SwarmInterfaceManagedImplRoot ManagedSwarmInterface;
     }
 
     /// <summary>The agent end of a connection.</summary>

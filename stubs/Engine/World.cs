@@ -262,7 +262,7 @@ unsafe internal partial class Module1
         UProperty* property;
         for (int i = 0; (property = Engine.GetProperty(Engine.GetClass(obj), i)) != null; i++)
         {
-            if (Engine.IsA((UObject*)property, eja()))
+            if (Engine.IsA((UObject*)property, UObjectProperty_StaticClass()))
             {
                 UObject* target = *(UObject**)((byte*)obj + Engine.GetPropertyOffset(property));
                 if (target != null)

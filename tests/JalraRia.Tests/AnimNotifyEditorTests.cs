@@ -112,7 +112,7 @@ namespace JalraRia.Tests
             Assert.DoesNotContain(footstep, m_sequence.AnimNotifies);
 
             m_control.TransactionStack.Undo();
-            Assert.Equal(new object[] { 0.5f, "left" }, new object[] { NativeEvent(footstep)->Time, Module1.cjb(&NativeEvent(footstep)->Comment) });
+            Assert.Equal(new object[] { 0.5f, "left" }, new object[] { NativeEvent(footstep)->Time, Module1.FStringToString(&NativeEvent(footstep)->Comment) });
             Assert.False(footstep.IsTransient);
             Assert.Equal(new[] { footstep }, m_control.Selected);
         }
@@ -268,7 +268,7 @@ namespace JalraRia.Tests
         {
             for (int i = 0; i < m_actualSequence->Notifies.Array.Num; i++)
             {
-                FAnimNotifyEvent* notifyEvent = Module1.ekf(&m_actualSequence->Notifies, i);
+                FAnimNotifyEvent* notifyEvent = Module1.GetArrayElement(&m_actualSequence->Notifies, i);
                 if (notifyEvent->Notify == Actual(notify))
                 {
                     return notifyEvent;
@@ -281,7 +281,7 @@ namespace JalraRia.Tests
         private List<string> NativeLayers()
         {
             return Enumerable.Range(0, m_actualSequence->LayerNames.Array.Num)
-                .Select(i => Module1.cjb(Module1.fcb(&m_actualSequence->LayerNames, i)) + ":" + *Module1.eju(&m_actualSequence->LayerIds, i))
+                .Select(i => Module1.FStringToString(Module1.GetArrayElement(&m_actualSequence->LayerNames, i)) + ":" + *Module1.GetArrayElement(&m_actualSequence->LayerIds, i))
                 .ToList();
         }
 

@@ -81,9 +81,9 @@ namespace JalraRia.Tests
                 for (int j = 0; j < node->Links.Num; j++)
                 {
                     INTGraphEditor_Node_Interface* target = Module1.NodeGetLink(node, j)->Target;
-                    targets.Add(Module1.cjb(&node->FriendlyName) + ">" + (target == null ? "" : Module1.cjb(&target->FriendlyName)));
+                    targets.Add(Module1.FStringToString(&node->FriendlyName) + ">" + (target == null ? "" : Module1.FStringToString(&target->FriendlyName)));
                 }
-                text.Add(targets.Count > 0 ? string.Join(",", targets) : Module1.cjb(&node->FriendlyName) + ">");
+                text.Add(targets.Count > 0 ? string.Join(",", targets) : Module1.FStringToString(&node->FriendlyName) + ">");
             }
             return string.Join(",", text);
         }
@@ -236,10 +236,10 @@ namespace JalraRia.Tests
             // The host's property window changed the link's object.
             graph.OnObjectChangedExternally(Module1.NodeGetLink(a, 0)->Object);
 
-            Assert.Equal("Bee", Module1.cjb(&b->FriendlyName));
-            Assert.Equal("G2", Module1.cjb(&b->GroupName));
+            Assert.Equal("Bee", Module1.FStringToString(&b->FriendlyName));
+            Assert.Equal("G2", Module1.FStringToString(&b->GroupName));
             Assert.Equal(new[] { 5f, 6f }, new[] { b->X, b->Y });
-            Assert.Equal("then", Module1.cjb(&Module1.NodeGetLink(a, 0)->FriendlyName));
+            Assert.Equal("then", Module1.FStringToString(&Module1.NodeGetLink(a, 0)->FriendlyName));
             Assert.True(native->RootNode == b);
             Assert.Equal(new[] { "name Bee", "x 5", "link then", "root Bee", "link then" }, heard);
         }
@@ -339,7 +339,7 @@ namespace JalraRia.Tests
             Assert.Equal(new[] { false, true, false }, new[] { "A", "B", "C" }.Select(x => View(Node(x)).IsRoot));
 
             executor.RenameNode(Node("B"), "Bee");
-            Assert.Equal("Bee", Module1.cjb(&b->FriendlyName));
+            Assert.Equal("Bee", Module1.FStringToString(&b->FriendlyName));
 
             executor.MoveNodes(new[] { View(Node("A")) }, new Vector(5, 6));
             Assert.Equal(new[] { 15f, 26f }, new[] { a->X, a->Y });
@@ -353,10 +353,10 @@ namespace JalraRia.Tests
 
             view.Select(new IInteractableObject[] { View(Node("A")), View(Node("C")) }, true);
             view.AddGroupFromSelectedCommand.Execute(null);
-            string group = Module1.cjb(&a->GroupName);
+            string group = Module1.FStringToString(&a->GroupName);
             Assert.EndsWith(".Group", group);
-            Assert.Equal(group, Module1.cjb(&c->GroupName));
-            Assert.Equal("", Module1.cjb(&b->GroupName));
+            Assert.Equal(group, Module1.FStringToString(&c->GroupName));
+            Assert.Equal("", Module1.FStringToString(&b->GroupName));
         }
 
         [Fact]
@@ -373,7 +373,7 @@ namespace JalraRia.Tests
             INTGraphEditor_Node_Interface* copy = Module1.GraphGetNode(native, 3);
             Assert.Equal(new[] { 30f, 40f, 5f }, new[] { copy->X, copy->Y, *(int*)copy->Object });
             Assert.True(Engine.GetOuter(copy->Object) == native->Object);
-            Assert.Equal("next", Module1.cjb(&Module1.NodeGetLink(copy, 0)->FriendlyName));
+            Assert.Equal("next", Module1.FStringToString(&Module1.NodeGetLink(copy, 0)->FriendlyName));
             Assert.Equal(new[] { "A - Copy", "B - Copy", "next" }, view.SelectedObjects.Select(x => x.GraphObjectModels.Single().FriendlyName));
 
             // Paste onto B: A's properties, undone.
@@ -382,7 +382,7 @@ namespace JalraRia.Tests
             Assert.Equal(5, *(int*)b->Object);
             screen.UndoCommand.Execute(null);
             Assert.Equal(1, *(int*)b->Object);
-            Assert.Equal("B", Module1.cjb(&b->FriendlyName));
+            Assert.Equal("B", Module1.FStringToString(&b->FriendlyName));
 
             // A group holds no model object to paste onto.
             view.AddGroupFromSelectedCommand.Execute(null);

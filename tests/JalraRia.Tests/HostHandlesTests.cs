@@ -12,7 +12,7 @@ namespace JalraRia.Tests
         [Fact]
         public void GcrootHoldsItsObjectUntilDestructed()
         {
-            var root = (lr*)Module1.@new((uint)sizeof(lr));
+            var root = (ConsolidateObjectsPanelRoot*)Module1.@new((uint)sizeof(ConsolidateObjectsPanelRoot));
             Module1.ConsolidateObjectsPanelRoot_Construct(root);
             Assert.Null(Module1.ConsolidateObjectsPanelRoot_Get(root));
             var panel = new MConsolidateObjectsPanel();
@@ -27,7 +27,7 @@ namespace JalraRia.Tests
         [Fact]
         public void AutoHandleDisposesWhatItLetsGoOnce()
         {
-            msclr.lv handle = default(msclr.lv);
+            msclr.LightingToolsWindowHandle handle = default(msclr.LightingToolsWindowHandle);
             Engine.ConstructRoot(&handle.m_handle._handle);
             var first = new MLightingToolsWindow();
             var second = new MLightingToolsWindow();
@@ -101,14 +101,14 @@ namespace JalraRia.Tests
             Module1.InitVectorTinyThreshold();
             Module1.InitVectorNegateXyz();
             Module1.InitSdkVersion2_3_1_32();
-            Module1.InitVersionConstant6();
+            Module1.InitVersion2_3_1_32();
             Assert.Equal(1e-5f, Module1.VectorSmallNumber.W);
-            Assert.Equal(1e-5f, Module1.bdu.X);
-            Assert.Equal(1e-8f, Module1.bdr.Y);
+            Assert.Equal(1e-5f, Module1.VectorKindaSmallNumber.X);
+            Assert.Equal(1e-8f, Module1.VectorTinySmallNumber.Y);
             Assert.Equal(1e-8f, Module1.VectorTinyThreshold.Z);
             Assert.Equal(new[] { -1f, -1f, -1f, 1f }, new[] { Module1.VectorNegateXyz.X, Module1.VectorNegateXyz.Y, Module1.VectorNegateXyz.Z, Module1.VectorNegateXyz.W });
             Assert.Equal(new Version(2, 3, 1, 32), Module1.SdkVersion2_3_1_32);
-            Assert.Equal(Module1.SdkVersion2_3_1_32, Module1.ayn);
+            Assert.Equal(Module1.SdkVersion2_3_1_32, Module1.Version2_3_1_32);
         }
     }
 }

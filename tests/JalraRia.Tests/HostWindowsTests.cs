@@ -16,13 +16,13 @@ namespace JalraRia.Tests
             Module1.LandscapeEditWindow_NotifyCurrentToolChanged(e, &tool);
 
             var window = new MLandscapeEditWindow();
-            Module1.LandscapeEditWindowHandle_Assign((msclr.lw*)&e->WindowControl, window);
+            Module1.LandscapeEditWindowHandle_Assign((msclr.LandscapeEditWindowHandle*)&e->WindowControl, window);
             Module1.LandscapeEditWindow_NotifyCurrentToolChanged(e, &tool);
             Module1.LandscapeEditWindow_NotifyMaskEnableChanged(e, 0xFFFFFFFFu);
             Module1.LandscapeEditWindow_NotifyMaskEnableChanged(e, 0u);
             Module1.LandscapeEditWindow_NotifyBrushSizeChanged(e, 64f);
             Module1.LandscapeEditWindow_NotifyBrushComponentSizeChanged(e, 2);
-            Module1.LandscapeEditWindowHandle_Reset((msclr.lw*)&e->WindowControl, null);
+            Module1.LandscapeEditWindowHandle_Reset((msclr.LandscapeEditWindowHandle*)&e->WindowControl, null);
             Module1.LandscapeEditWindow_NotifyBrushComponentSizeChanged(e, 3);
 
             Assert.Equal(new[]
@@ -42,7 +42,7 @@ namespace JalraRia.Tests
             Assert.Throws<NullReferenceException>(() => Module1.FoliageEditWindow_SaveWindowSettings(e));
 
             var window = new MFoliageEditWindow();
-            Module1.FoliageEditWindowHandle_Reset((msclr.na*)&e->WindowControl, window);
+            Module1.FoliageEditWindowHandle_Reset((msclr.FoliageEditWindowHandle*)&e->WindowControl, window);
             Module1.FoliageEditWindow_Send(e, ECallbackEventType.CALLBACK_NewCurrentLevel);
             Module1.FoliageEditWindow_Send(e, ECallbackEventType.CALLBACK_MapChange);
             Module1.FoliageEditWindow_Send(e, ECallbackEventType.CALLBACK_RefreshEditor);
@@ -61,11 +61,11 @@ namespace JalraRia.Tests
         public void WelcomeScreenIsMadeOnceShowsItsPanelAndLocksDuringModals()
         {
             Module1.ShowWelcomeScreen();
-            FWelcomeScreen* screen = Module1.arr;
+            FWelcomeScreen* screen = Module1.WelcomeScreen;
             Module1.ShowWelcomeScreen();
-            Assert.True(Module1.arr == screen);
+            Assert.True(Module1.WelcomeScreen == screen);
 
-            MHostFrame frame = Module1.cdj(&screen->HostFrame);
+            MHostFrame frame = Module1.HostFrameRoot_Get(&screen->HostFrame);
             WindowRecord window = Engine.GetWindow(frame.GetWindowHandle());
             Assert.True(window.Shown);
             Assert.NotNull(frame.Content);
@@ -83,11 +83,11 @@ namespace JalraRia.Tests
         public void DestroyingTheNewMapScreenFreesItOnce()
         {
             FNewMapScreen* screen = Engine.ShowNewMapScreen();
-            MHostFrame frame = Module1.cdj(&screen->HostFrame);
+            MHostFrame frame = Module1.HostFrameRoot_Get(&screen->HostFrame);
             Assert.IsType<MNewMapPanel>(frame.Content);
 
             Module1.DestroyNewMapScreen();
-            Assert.True(Module1.aro == null);
+            Assert.True(Module1.NewMapScreen == null);
             Assert.False(Engine.IsAllocated(screen));
             Assert.False(Engine.GetWindow(frame.GetWindowHandle()).Shown);
             Module1.DestroyNewMapScreen();

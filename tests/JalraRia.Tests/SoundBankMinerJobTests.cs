@@ -181,8 +181,8 @@ namespace JalraRia.Tests
             }, File.ReadAllLines(path));
             FStringArray* persistentBanks = &Module1.GetWorldInfo(Module1.GWorld->PersistentLevel)->AlwaysLoadedSoundBanks;
             FStringArray* streamingBanks = &Module1.FindStreamingLevel(Module1.GetArrayElement(&Module1.GWorld->Levels, 1))->AlwaysLoadedSoundBanks;
-            Assert.Equal(new[] { "Characters", "Creatures", "Effects" }, Enumerable.Range(0, Module1.GetArrayNum(persistentBanks)).Select(i => Module1.cjb(Module1.GetArrayElement(persistentBanks, i))));
-            Assert.Equal(new[] { "Creatures", "Effects" }, Enumerable.Range(0, Module1.GetArrayNum(streamingBanks)).Select(i => Module1.cjb(Module1.GetArrayElement(streamingBanks, i))));
+            Assert.Equal(new[] { "Characters", "Creatures", "Effects" }, Enumerable.Range(0, Module1.GetArrayNum(persistentBanks)).Select(i => Module1.FStringToString(Module1.GetArrayElement(persistentBanks, i))));
+            Assert.Equal(new[] { "Creatures", "Effects" }, Enumerable.Range(0, Module1.GetArrayNum(streamingBanks)).Select(i => Module1.FStringToString(Module1.GetArrayElement(streamingBanks, i))));
         }
     }
 }

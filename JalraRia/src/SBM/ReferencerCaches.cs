@@ -41,7 +41,7 @@ namespace SBM
                 for (Int32 j = 0; j < Module1.GetArrayNum(objects); ++j) {
                     UObject* referencer = Module1.GetArrayElement(objects, j);
                     foreach (IntPtr referenced in Module1.GetReferencedObjects(referencer)) {
-                        if (Module1.dnn((UObject*) referenced, referencedClass) != 0) {
+                        if (Module1.IsA((UObject*) referenced, referencedClass) != 0) {
                             List<IntPtr> referencers;
                             if (!index.TryGetValue(referenced, out referencers)) {
                                 referencers = new List<IntPtr>();
@@ -71,7 +71,7 @@ namespace SBM
             if (s_indexes.TryGetValue((IntPtr) cache, out index)) {
                 foreach (KeyValuePair<IntPtr, List<IntPtr>> entry in index) {
                     foreach (IntPtr referencer in entry.Value) {
-                        if (Module1.dpc((UObject*) referencer) == (UObject*) level) {
+                        if (Module1.GetOuter((UObject*) referencer) == (UObject*) level) {
                             if (!found.ContainsKey(entry.Key)) {
                                 found.Add(entry.Key, new List<IntPtr>());
                             }

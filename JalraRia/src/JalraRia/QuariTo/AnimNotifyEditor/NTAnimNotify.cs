@@ -35,7 +35,7 @@ internal partial class NTAnimNotify : IAnimNotify, IDisposable
             if (IsTransient)
             {
                 // Transient name is the string stored 12 bytes into the transient block.
-                return new string(Module1.drj((FString*)((byte*)this.m_transientData + 12)));
+                return new string(Module1.GetFStringChars((FString*)((byte*)this.m_transientData + 12)));
             }
             return this.ObjectProperties["Name"].StringValue;
         }
@@ -89,7 +89,7 @@ internal partial class NTAnimNotify : IAnimNotify, IDisposable
             if (IsTransient)
             {
                 // Transient comment is the string 32 bytes into the transient block.
-                return new string(Module1.drj((FString*)((byte*)this.m_transientData + 32)));
+                return new string(Module1.GetFStringChars((FString*)((byte*)this.m_transientData + 32)));
             }
             return this.ObjectProperties["Comment"].StringValue;
         }
@@ -188,28 +188,28 @@ internal partial class NTAnimNotify : IAnimNotify, IDisposable
     /// </summary>
     protected unsafe BaseObjectProperty CreateObjectProperty(UProperty* actualProp)
     {
-        if (Module1.eiq((UObject*)actualProp) != null)
+        if (Module1.CastToBoolProperty((UObject*)actualProp) != null)
         {
             UAnimNotify* owner = m_actualNotify;
             return new NTObjectProperty_Bool(actualProp, (UObject*)owner, this);
         }
-        if (Module1.eis((UObject*)actualProp) != null)
+        if (Module1.CastToFloatProperty((UObject*)actualProp) != null)
         {
             UAnimNotify* owner2 = m_actualNotify;
             return new NTObjectProperty_Float(actualProp, (UObject*)owner2, this);
         }
-        if (Module1.eir((UObject*)actualProp) != null)
+        if (Module1.CastToIntProperty((UObject*)actualProp) != null)
         {
             UAnimNotify* owner3 = m_actualNotify;
             return new NTObjectProperty_Int(actualProp, (UObject*)owner3, this);
         }
-        if (Module1.eip((UObject*)actualProp) != null)
+        if (Module1.CastToObjectProperty((UObject*)actualProp) != null)
         {
             UAnimNotify* owner4 = m_actualNotify;
             return new NTObjectProperty_UObject(actualProp, (UObject*)owner4, this);
         }
         // Both kinds checked here share the string wrapper.
-        if (Module1.eiu((UObject*)actualProp) != null || Module1.eit((UObject*)actualProp) != null)
+        if (Module1.CastToStrProperty((UObject*)actualProp) != null || Module1.CastToNameProperty((UObject*)actualProp) != null)
         {
             UAnimNotify* owner5 = m_actualNotify;
             return new NTObjectProperty_String(actualProp, (UObject*)owner5, this);

@@ -57,23 +57,23 @@ internal partial class NTAnimNotifyCondition : IAnimNotifyCondition
     /// </summary>
     private unsafe BaseObjectProperty CreateObjectProperty(UObject* owner, UProperty* actualProp)
     {
-        if (Module1.eiq((UObject*)actualProp) != null)
+        if (Module1.CastToBoolProperty((UObject*)actualProp) != null)
         {
             return new NTObjectProperty_Bool(actualProp, owner, m_parentNotify);
         }
-        if (Module1.eis((UObject*)actualProp) != null)
+        if (Module1.CastToFloatProperty((UObject*)actualProp) != null)
         {
             return new NTObjectProperty_Float(actualProp, owner, m_parentNotify);
         }
-        if (Module1.eir((UObject*)actualProp) != null)
+        if (Module1.CastToIntProperty((UObject*)actualProp) != null)
         {
             return new NTObjectProperty_Int(actualProp, owner, m_parentNotify);
         }
-        if (Module1.eip((UObject*)actualProp) != null)
+        if (Module1.CastToObjectProperty((UObject*)actualProp) != null)
         {
             return new NTObjectProperty_UObject(actualProp, owner, m_parentNotify);
         }
-        if (Module1.eiu((UObject*)actualProp) != null || Module1.eit((UObject*)actualProp) != null)
+        if (Module1.CastToStrProperty((UObject*)actualProp) != null || Module1.CastToNameProperty((UObject*)actualProp) != null)
         {
             return new NTObjectProperty_String(actualProp, owner, m_parentNotify);
         }

@@ -87,7 +87,7 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
                     foreach ( IntPtr notifyClass in Module1.GetObjectsOfClass( Module1.UClass_StaticClass() ) )
                     {
                         if ( Module1.UClass_IsChildOf( ( UClass* )notifyClass, Module1.UAnimNotify_StaticClass() ) != 0 &&
-                             ( UClass* )notifyClass != Module1.UAnimNotify_StaticClass() && ( UClass* )notifyClass != Module1.ejj() )
+                             ( UClass* )notifyClass != Module1.UAnimNotify_StaticClass() && ( UClass* )notifyClass != Module1.UNTAnimNotify_Conditional_StaticClass() )
                         {
                             m_notifyTypes.Add( Module1.GetObjectName( ( UObject* )notifyClass ) );
                         }
@@ -125,10 +125,10 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
         /// </summary>
         public virtual unsafe void UpdatePropertiesWindow( IEnumerable<IAnimNotify> notifies )
         {
-            nh actualNotifies = default( nh );
+            AnimNotifyArray actualNotifies = default( AnimNotifyArray );
             foreach ( NTAnimNotify notify in notifies )
             {
-                *Module1.ekr( &actualNotifies, TArray.Add( &actualNotifies.Array, 1, sizeof( UAnimNotify* ) ) ) = notify.GetActualNotify();
+                *Module1.GetArrayElement( &actualNotifies, TArray.Add( &actualNotifies.Array, 1, sizeof( UAnimNotify* ) ) ) = notify.GetActualNotify();
             }
             Module1.NTPropertyEditorFrame_SetObjects( m_propertyWindow, &actualNotifies );
         }

@@ -51,15 +51,15 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 				this.m_animNotifies = new CustomObservableCollection<IAnimNotify>();
 				int num = 0;
 				// The native notify event array sits 64 bytes into the sequence.
-				while (num < Module1.eke((ds*)((byte*)this.m_actualAnimSequence + 64)))
+				while (num < Module1.GetArrayNum((NotifyEventArray*)((byte*)this.m_actualAnimSequence + 64)))
 				{
-					FAnimNotifyEvent* ptr = Module1.ekf((ds*)((byte*)this.m_actualAnimSequence + 64), num);
+					FAnimNotifyEvent* ptr = Module1.GetArrayElement((NotifyEventArray*)((byte*)this.m_actualAnimSequence + 64), num);
 					// The notify object sits 4 bytes into each event; events with no notify are
 					// skipped, so indexes here need not match native indexes.
 					UAnimNotify* notify = *(UAnimNotify**)((byte*)ptr + 4);
 					if (notify != null)
 					{
-						if (Module1.dnn((UObject*)notify, Module1.ejj()) != 0)
+						if (Module1.IsA((UObject*)notify, Module1.UNTAnimNotify_Conditional_StaticClass()) != 0)
 						{
 							UNTAnimNotify_Conditional* ptr2 = (UNTAnimNotify_Conditional*)notify;
 							// Conditional notifies also pass the condition (m_Condition) and the
@@ -90,10 +90,10 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 				this.m_layerNames = new CustomObservableCollection<string>();
 				int num = 0;
 				// Layer names are read from the array 308 bytes into the sequence.
-				while (num < Module1.dqg((bp*)((byte*)this.m_actualAnimSequence + 308)))
+				while (num < Module1.GetArrayNum((FStringArray*)((byte*)this.m_actualAnimSequence + 308)))
 				{
-					FString* ptr = Module1.fcb((bp*)((byte*)this.m_actualAnimSequence + 308), num);
-					this.m_layerNames.Add(new string(Module1.drj(ptr)));
+					FString* ptr = Module1.GetArrayElement((FStringArray*)((byte*)this.m_actualAnimSequence + 308), num);
+					this.m_layerNames.Add(new string(Module1.GetFStringChars(ptr)));
 					num++;
 				}
 				// Subscribed after filling, so reading the names triggers no change handling.
@@ -206,11 +206,11 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 	{
 		int num = 0;
 		// Layer ids are held in the array at offset 320, parallel to the names at 308.
-		while (num < Module1.ehu((bv*)((byte*)this.m_actualAnimSequence + 320)))
+		while (num < Module1.GetArrayNum((IntArray*)((byte*)this.m_actualAnimSequence + 320)))
 		{
-			if (*Module1.eju((bv*)((byte*)this.m_actualAnimSequence + 320), num) == layerId)
+			if (*Module1.GetArrayElement((IntArray*)((byte*)this.m_actualAnimSequence + 320), num) == layerId)
 			{
-				return new string(Module1.drj(Module1.fcb((bp*)((byte*)this.m_actualAnimSequence + 308), num)));
+				return new string(Module1.GetFStringChars(Module1.GetArrayElement((FStringArray*)((byte*)this.m_actualAnimSequence + 308), num)));
 			}
 			num++;
 		}
@@ -221,12 +221,12 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 	public virtual unsafe int GetLayerId(string layerName)
 	{
 		int num = 0;
-		while (num < Module1.dqg((bp*)((byte*)this.m_actualAnimSequence + 308)))
+		while (num < Module1.GetArrayNum((FStringArray*)((byte*)this.m_actualAnimSequence + 308)))
 		{
 			// Names match ignoring case under the current culture; an unknown name gives 0.
-			if (string.Equals(new string(Module1.drj(Module1.fcb((bp*)((byte*)this.m_actualAnimSequence + 308), num))), layerName, StringComparison.CurrentCultureIgnoreCase))
+			if (string.Equals(new string(Module1.GetFStringChars(Module1.GetArrayElement((FStringArray*)((byte*)this.m_actualAnimSequence + 308), num))), layerName, StringComparison.CurrentCultureIgnoreCase))
 			{
-				return *Module1.eju((bv*)((byte*)this.m_actualAnimSequence + 320), num);
+				return *Module1.GetArrayElement((IntArray*)((byte*)this.m_actualAnimSequence + 320), num);
 			}
 			num++;
 		}
@@ -248,7 +248,7 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 	public virtual unsafe LayerColor GetLayerColor(int layerId)
 	{
 		int index = GetLayerIndex(GetLayerName(layerId));
-		return new LayerColor { Argb = index < 0 ? 0u : (uint)*Module1.eju(&this.m_actualAnimSequence->LayerColors, index) };
+		return new LayerColor { Argb = index < 0 ? 0u : (uint)*Module1.GetArrayElement(&this.m_actualAnimSequence->LayerColors, index) };
 	}
 
 	public virtual unsafe void SetLayerColor(int layerId, LayerColor color)
@@ -256,7 +256,7 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 		int index = GetLayerIndex(GetLayerName(layerId));
 		if (index >= 0)
 		{
-			*Module1.eju(&this.m_actualAnimSequence->LayerColors, index) = (int)color.Argb;
+			*Module1.GetArrayElement(&this.m_actualAnimSequence->LayerColors, index) = (int)color.Argb;
 			NTUtils.NotifyGameDataChanged((UObject*)this.m_actualAnimSequence);
 		}
 	}
@@ -281,7 +281,7 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 	/// </summary>
 	public virtual unsafe IAnimNotifyConditional CreateConditionalNotify(string childType, float time, int layerId)
 	{
-		UAnimNotify* actualNotify = (UAnimNotify*)Module1.StaticConstructObject(Module1.ejj(), (UObject*)this.m_actualAnimSequence);
+		UAnimNotify* actualNotify = (UAnimNotify*)Module1.StaticConstructObject(Module1.UNTAnimNotify_Conditional_StaticClass(), (UObject*)this.m_actualAnimSequence);
 		AddActualNotify(actualNotify);
 		NTAnimNotifyConditional notify = new NTAnimNotifyConditional(actualNotify,
 			(UNTAnimNotify_Condition*)Module1.StaticConstructObject(Module1.UNTAnimNotify_Condition_StaticClass(), (UObject*)actualNotify),
@@ -394,8 +394,8 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 	/// </summary>
 	private unsafe FAnimNotifyEvent* AddActualNotify(UAnimNotify* actualNotify)
 	{
-		ds* events = (ds*)((byte*)this.m_actualAnimSequence + 64);
-		FAnimNotifyEvent* notifyEvent = Module1.ekf(events, TArray.Add(&events->Array, 1, sizeof(FAnimNotifyEvent)));
+		NotifyEventArray* events = (NotifyEventArray*)((byte*)this.m_actualAnimSequence + 64);
+		FAnimNotifyEvent* notifyEvent = Module1.GetArrayElement(events, TArray.Add(&events->Array, 1, sizeof(FAnimNotifyEvent)));
 		*(UAnimNotify**)((byte*)notifyEvent + 4) = actualNotify;
 		return notifyEvent;
 	}
@@ -408,14 +408,14 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 		}
 	}
 
-	private unsafe void RemoveActualNotifies(nh* toRemove)
+	private unsafe void RemoveActualNotifies(AnimNotifyArray* toRemove)
 	{
-		if (Module1.ekq(toRemove) != 0)
+		if (Module1.GetArrayNum(toRemove) != 0)
 		{
 			int num = 0;
-			while (num < Module1.ekq(toRemove))
+			while (num < Module1.GetArrayNum(toRemove))
 			{
-				UAnimNotify** ptr = Module1.ekr(toRemove, num);
+				UAnimNotify** ptr = Module1.GetArrayElement(toRemove, num);
 				RemoveActualNotify(*ptr);
 				num++;
 			}
@@ -425,13 +425,13 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 	private unsafe void RemoveActualNotify(UAnimNotify* toRemove)
 	{
 		int num = 0;
-		while (num < Module1.eke((ds*)((byte*)this.m_actualAnimSequence + 64)))
+		while (num < Module1.GetArrayNum((NotifyEventArray*)((byte*)this.m_actualAnimSequence + 64)))
 		{
-			if (*(UAnimNotify**)((byte*)Module1.ekf((ds*)((byte*)this.m_actualAnimSequence + 64), num) + 4) == toRemove)
+			if (*(UAnimNotify**)((byte*)Module1.GetArrayElement((NotifyEventArray*)((byte*)this.m_actualAnimSequence + 64), num) + 4) == toRemove)
 			{
 				// Removes only the first matching event and flags the change; if nothing matches,
 				// nothing is flagged.
-				Module1.ekg((ds*)((byte*)this.m_actualAnimSequence + 64), num, 1);
+				Module1.RemoveArrayElements((NotifyEventArray*)((byte*)this.m_actualAnimSequence + 64), num, 1);
 				NTUtils.NotifyGameDataChanged((UObject*)this.m_actualAnimSequence);
 				return;
 			}
@@ -470,8 +470,8 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 			{
 				layerId = GetUnnamedNotifyLayerId();
 			}
-			FString.Assign(Module1.fcb(&this.m_actualAnimSequence->LayerNames, TArray.Add(&this.m_actualAnimSequence->LayerNames.Array, 1, sizeof(FString))), name);
-			*Module1.eju(&this.m_actualAnimSequence->LayerIds, TArray.Add(&this.m_actualAnimSequence->LayerIds.Array, 1, sizeof(int))) = layerId;
+			FString.Assign(Module1.GetArrayElement(&this.m_actualAnimSequence->LayerNames, TArray.Add(&this.m_actualAnimSequence->LayerNames.Array, 1, sizeof(FString))), name);
+			*Module1.GetArrayElement(&this.m_actualAnimSequence->LayerIds, TArray.Add(&this.m_actualAnimSequence->LayerIds.Array, 1, sizeof(int))) = layerId;
 			TArray.Add(&this.m_actualAnimSequence->LayerColors.Array, 1, sizeof(int));
 		}
 		NTUtils.NotifyGameDataChanged((UObject*)this.m_actualAnimSequence);
@@ -482,7 +482,7 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 		foreach (string name in removedNames)
 		{
 			int index = GetLayerIndex(name);
-			this.m_removedLayerIds[name] = *Module1.eju(&this.m_actualAnimSequence->LayerIds, index);
+			this.m_removedLayerIds[name] = *Module1.GetArrayElement(&this.m_actualAnimSequence->LayerIds, index);
 			TArray.Remove(&this.m_actualAnimSequence->LayerNames.Array, index, 1);
 			TArray.Remove(&this.m_actualAnimSequence->LayerIds.Array, index, 1);
 			TArray.Remove(&this.m_actualAnimSequence->LayerColors.Array, index, 1);
@@ -497,7 +497,7 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 	{
 		for (int i = 0; i < oldNames.Count; i++)
 		{
-			FString.Assign(Module1.fcb(&this.m_actualAnimSequence->LayerNames, GetLayerIndex((string)oldNames[i])), (string)newNames[i]);
+			FString.Assign(Module1.GetArrayElement(&this.m_actualAnimSequence->LayerNames, GetLayerIndex((string)oldNames[i])), (string)newNames[i]);
 		}
 		NTUtils.NotifyGameDataChanged((UObject*)this.m_actualAnimSequence);
 	}
@@ -508,9 +508,9 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 	/// </summary>
 	private unsafe int GetLayerIndex(string layerName)
 	{
-		for (int i = 0; i < Module1.dqg(&this.m_actualAnimSequence->LayerNames); i++)
+		for (int i = 0; i < Module1.GetArrayNum(&this.m_actualAnimSequence->LayerNames); i++)
 		{
-			if (string.Equals(new string(Module1.drj(Module1.fcb(&this.m_actualAnimSequence->LayerNames, i))), layerName, StringComparison.CurrentCultureIgnoreCase))
+			if (string.Equals(new string(Module1.GetFStringChars(Module1.GetArrayElement(&this.m_actualAnimSequence->LayerNames, i))), layerName, StringComparison.CurrentCultureIgnoreCase))
 			{
 				return i;
 			}
@@ -542,9 +542,9 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 	{
 		int num = 0;
 		int num2 = 0;
-		while (num2 < Module1.ehu((bv*)((byte*)this.m_actualAnimSequence + 320)))
+		while (num2 < Module1.GetArrayNum((IntArray*)((byte*)this.m_actualAnimSequence + 320)))
 		{
-			int num4 = *Module1.eju((bv*)((byte*)this.m_actualAnimSequence + 320), num2);
+			int num4 = *Module1.GetArrayElement((IntArray*)((byte*)this.m_actualAnimSequence + 320), num2);
 			if (num4 > num)
 			{
 				num = num4;

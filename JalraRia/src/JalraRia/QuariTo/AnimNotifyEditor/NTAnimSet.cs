@@ -75,7 +75,7 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
         /// </summary>
         public virtual unsafe string MeshName
         {
-            get { return Module1.cjb( &m_actualAnimSet->PreviewSkelMeshName ); }
+            get { return Module1.FStringToString( &m_actualAnimSet->PreviewSkelMeshName ); }
         }
 
         /// <summary>

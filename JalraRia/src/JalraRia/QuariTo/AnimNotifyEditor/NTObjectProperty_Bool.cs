@@ -19,7 +19,7 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
 			: base(prop, owner, parentNotify)
 		{
 			// Rejects any property that is not a bool property.
-			if (Module1.dnn((UObject*)m_property, Module1.eiy()) == 0)
+			if (Module1.IsA((UObject*)m_property, Module1.UBoolProperty_StaticClass()) == 0)
 			{
 				throw new ArgumentException("NTObjectProperty_Bool only supports UBOOL properties");
 			}

@@ -84,7 +84,7 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
 				case MemberVar.Duration:
 					return notifyEvent->Duration.ToString();
 				default:
-					return Module1.cjb(&notifyEvent->Comment);
+					return Module1.FStringToString(&notifyEvent->Comment);
 				}
 			}
 			set
@@ -134,13 +134,13 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
 		/// </summary>
 		private unsafe FAnimNotifyEvent* GetNotifyEvent()
 		{
-			ck* pntr = (ck*)((byte*)m_parentSequence + 64);
-			int num = Module1.eke((ds*)pntr);
+			NotifyEventArray* events = (NotifyEventArray*)((byte*)m_parentSequence + 64);
+			int num = Module1.GetArrayNum(events);
 			checked
 			{
 				for (int i = 0; i < num; i++)
 				{
-					FAnimNotifyEvent* ptr = Module1.ekf((ds*)pntr, i);
+					FAnimNotifyEvent* ptr = Module1.GetArrayElement(events, i);
 					if (*(UAnimNotify**)((byte*)ptr + 4) == m_notify)
 					{
 						return ptr;

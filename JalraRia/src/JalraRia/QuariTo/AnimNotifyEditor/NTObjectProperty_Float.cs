@@ -19,7 +19,7 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
 			: base(prop, owner, parentAnimNotify)
 		{
 			// Rejects any property that is not a float property.
-			if (Module1.dnn((UObject*)m_property, Module1.eiz()) == 0)
+			if (Module1.IsA((UObject*)m_property, Module1.UFloatProperty_StaticClass()) == 0)
 			{
 				throw new ArgumentException("NTObjectProperty_Float only supports FLOAT properties");
 			}

@@ -19,7 +19,7 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
 			: base(prop, owner, parentAnimNotify)
 		{
 			// Rejects any property that is not an int property.
-			if (Module1.dnn((UObject*)m_property, Module1.eix()) == 0)
+			if (Module1.IsA((UObject*)m_property, Module1.UIntProperty_StaticClass()) == 0)
 			{
 				throw new ArgumentException("NTObjectProperty_Int only supports INT properties");
 			}

@@ -11,7 +11,7 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
 			: base(prop, owner, parentAnimNotify)
 		{
 			// Accepts either of two property kinds and rejects all others.
-			if (Module1.dnn((UObject*)m_property, Module1.ejc()) == 0 && Module1.dnn((UObject*)m_property, Module1.ejb()) == 0)
+			if (Module1.IsA((UObject*)m_property, Module1.UStrProperty_StaticClass()) == 0 && Module1.IsA((UObject*)m_property, Module1.UNameProperty_StaticClass()) == 0)
 			{
 				throw new ArgumentException("NTObjectProperty_String only supports FString and FName properties");
 			}

@@ -42,7 +42,7 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
 			: base(prop, owner, parentAnimNotify)
 		{
 			// Rejects any property that is not an object property.
-			if (Module1.dnn((UObject*)m_property, Module1.eja()) == 0)
+			if (Module1.IsA((UObject*)m_property, Module1.UObjectProperty_StaticClass()) == 0)
 			{
 				throw new ArgumentException("NTObjectProperty_UObject only supports UObject properties");
 			}

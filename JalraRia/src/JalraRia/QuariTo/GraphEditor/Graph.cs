@@ -136,7 +136,7 @@ namespace JalraRia.QuariTo.GraphEditor
 		{
 			FString reason;
 			Module1.GraphCanAddExistingNode( m_actualGraphInterface, Module1.GraphGetNodeClass( m_actualGraphInterface, nodeType.Id ), &reason );
-			return Module1.cjb( &reason );
+			return Module1.FStringToString( &reason );
 		}
 
 		public virtual unsafe ILink AddLink( INode source, INode target )
@@ -200,7 +200,7 @@ namespace JalraRia.QuariTo.GraphEditor
 		{
 			FString text;
 			bool isSafe = Module1.GraphCanSafelyRemoveNode( m_actualGraphInterface, ( node as Node ).ActualNodeInterface, &text ) != 0;
-			reason = Module1.cjb( &text );
+			reason = Module1.FStringToString( &text );
 			return isSafe;
 		}
 

@@ -248,7 +248,7 @@ namespace JalraRia.QuariTo.GraphEditor {
                 firstNodeObject = ((firstNode as Node).ActualNodeObject);
             }
             
-            return Module1.dpc(firstNodeObject);
+            return Module1.GetOuter(firstNodeObject);
         }
     }
 }

@@ -42,7 +42,7 @@ namespace JalraRia.QuariTo.GraphEditor {
         public virtual unsafe String FriendlyName
         {
             get {
-                return Module1.cjb(Module1.LinkGetFriendlyName(m_actualLinkInterface));
+                return Module1.FStringToString(Module1.LinkGetFriendlyName(m_actualLinkInterface));
             }
             set {
                 FString friendlyName;

@@ -40,7 +40,7 @@ namespace JalraRia.QuariTo.GraphEditor {
         public virtual unsafe String FriendlyName
         {
             get {
-                return (m_actualNodeInterface != null) ? Module1.cjb(Module1.NodeGetFriendlyName(m_actualNodeInterface)) : String.Empty;
+                return (m_actualNodeInterface != null) ? Module1.FStringToString(Module1.NodeGetFriendlyName(m_actualNodeInterface)) : String.Empty;
             }
             set {
                 if (m_actualNodeInterface != null) {
@@ -55,7 +55,7 @@ namespace JalraRia.QuariTo.GraphEditor {
         public virtual unsafe String GroupName
         {
             get {
-                return (m_actualNodeInterface != null) ? Module1.cjb(Module1.NodeGetGroupName(m_actualNodeInterface)) : String.Empty;
+                return (m_actualNodeInterface != null) ? Module1.FStringToString(Module1.NodeGetGroupName(m_actualNodeInterface)) : String.Empty;
             }
             set {
                 if (m_actualNodeInterface != null) {

@@ -46,7 +46,7 @@ namespace JalraRia.QuariTo.MassiveLods
             get {
                 if (m_cachedFullyQualifiedName == null) {
                     String name = Name;
-                    for (UObject* outer = Module1.dpc((UObject*) m_component); outer != null; outer = Module1.dpc(outer)) {
+                    for (UObject* outer = Module1.GetOuter((UObject*) m_component); outer != null; outer = Module1.GetOuter(outer)) {
                         name = Module1.GetObjectName(outer) + "." + name;
                     }
                     m_cachedFullyQualifiedName = name;
@@ -62,9 +62,9 @@ namespace JalraRia.QuariTo.MassiveLods
         public virtual unsafe String Level
         {
             get {
-                UObject* level = Module1.dpc((UObject*) m_component);
-                while (level != null && Module1.dpc(level) != null) {
-                    level = Module1.dpc(level);
+                UObject* level = Module1.GetOuter((UObject*) m_component);
+                while (level != null && Module1.GetOuter(level) != null) {
+                    level = Module1.GetOuter(level);
                 }
 
                 return (level == null ? String.Empty : Module1.GetObjectName(level));

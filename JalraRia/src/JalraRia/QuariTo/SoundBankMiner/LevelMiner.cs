@@ -94,7 +94,7 @@ namespace JalraRia.QuariTo.SoundBankMiner
             UClass* objectClass = Module1.FindClass(className);
             for (Int32 i = 0; i < Module1.GetArrayNum(&level->Actors); ++i) {
                 UObject* levelObject = Module1.GetArrayElement(&level->Actors, i);
-                if (Module1.dnn(levelObject, objectClass) != 0) {
+                if (Module1.IsA(levelObject, objectClass) != 0) {
                     AddEventToResults(result, Module1.GetPropertyValue(levelObject, SoundEventProperty), String.Empty, levelObject);
                 }
             }
@@ -118,7 +118,7 @@ namespace JalraRia.QuariTo.SoundBankMiner
         static unsafe String GetPathName(UObject* obj)
         {
             String name = Module1.GetObjectName(obj);
-            for (UObject* outer = Module1.dpc(obj); outer != null; outer = Module1.dpc(outer)) {
+            for (UObject* outer = Module1.GetOuter(obj); outer != null; outer = Module1.GetOuter(outer)) {
                 name = Module1.GetObjectName(outer) + "." + name;
             }
             return name;
