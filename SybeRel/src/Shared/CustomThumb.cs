@@ -25,7 +25,7 @@ namespace JalraRia.SybeRel.Shared
 				if(IsSelected == value)
 					return;
 
-				SetValue(IsSelectedProperty, (Boolean)value);
+				SetValue(IsSelectedProperty, value);
 				// SelectionChanged fires before Selected or Unselected. SetValue has already run,
 				// so handlers of both see the new state.
 				RaiseEvent(new RoutedEventArgs(SelectionChangedEvent));
@@ -56,7 +56,7 @@ namespace JalraRia.SybeRel.Shared
 				if(IsHighlighted == value)
 					return;
 
-				SetValue(IsHighlightedProperty, (Boolean)value);
+				SetValue(IsHighlightedProperty, value);
 				// Same order as selection: HighlightChanged first, then Highlighted or
 				// Unhighlighted, with the new state already stored.
 				RaiseEvent(new RoutedEventArgs(HighlightChangedEvent));
@@ -82,7 +82,7 @@ namespace JalraRia.SybeRel.Shared
 		/// AffectsParentArrange makes the hosting panel re-arrange whenever Value changes, which is
 		/// how the marker moves on screen.
 		/// </summary>
-		public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(Double), typeof(CustomThumb), new FrameworkPropertyMetadata((Double)0.0, FrameworkPropertyMetadataOptions.AffectsParentArrange));
+		public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(Double), typeof(CustomThumb), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.AffectsParentArrange));
 		public Double Value
 		{
 			get { return (Double)GetValue(ValueProperty); }
