@@ -17,8 +17,7 @@ namespace JalraRia.SybeRel.SoundBankMiner.ViewModel.TreeViewItems
 				string bankPath = BankFileFinder.FindFile( Name );
 
 				// -1 marks a missing bank file and is what the level total checks for.
-				var size = !string.IsNullOrEmpty( bankPath ) ? FsProxy.GetFileSize( bankPath ) : -1;
-				return size;
+				return !string.IsNullOrEmpty( bankPath ) ? FsProxy.GetFileSize( bankPath ) : -1;
 			}
 		}
 
