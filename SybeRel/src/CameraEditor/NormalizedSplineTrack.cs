@@ -77,8 +77,8 @@ namespace JalraRia.SybeRel.CameraEditor
 
             // OrderBy is stable and puts false before true, so the selected point comes last and
             // is drawn on top. The other points keep their list order.
-            var selectFirst = ControlPoints.OrderBy(x => x.IsSelected);
-            return selectFirst.ElementAt(ctrlPointIndex);
+            var selectedLast = ControlPoints.OrderBy(x => x.IsSelected);
+            return selectedLast.ElementAt(ctrlPointIndex);
         }
 
         protected override Size ArrangeOverride(Size arrangeSize)
