@@ -312,16 +312,16 @@ internal partial class Module1
     /// </summary>
     internal static int IndexOfNode(List<Node> list, Node searchItem)
     {
-        int num = 0;
+        int index = 0;
         using (List<Node>.Enumerator enumerator = list.GetEnumerator())
         {
             while (enumerator.MoveNext())
             {
                 if (ReferenceEquals(enumerator.Current, searchItem))
                 {
-                    return num;
+                    return index;
                 }
-                num += 1;
+                index += 1;
             }
         }
         return -1;
@@ -370,18 +370,18 @@ internal partial class Module1
 
     internal static unsafe void StubGraphGetNodes(StubActualGraph* e, StubNodeList* nodesOut)
     {
-        int num = 0;
-        StubActualGraph* nodesIn = (StubActualGraph*) ((byte*) e + 8);
+        int index = 0;
+        StubNodeList* nodesIn = (StubNodeList*) ((byte*) e + 8);
         // The loop body is guarded, so an empty source adds nothing. Nodes are appended, so
         // anything already in nodesOut is kept. The count is read again on every pass.
-        if (0 < StubNodeListCount(((StubNodeList*) nodesIn)))
+        if (0 < StubNodeListCount(nodesIn))
         {
             do
             {
-                StubNodeListAdd(nodesOut, (StubNodeListGet(((StubNodeList*) nodesIn), num)));
-                num += 1;
+                StubNodeListAdd(nodesOut, StubNodeListGet(nodesIn, index));
+                index += 1;
             }
-            while (num < StubNodeListCount(((StubNodeList*) nodesIn)));
+            while (index < StubNodeListCount(nodesIn));
         }
     }
 
@@ -403,18 +403,18 @@ internal partial class Module1
 
     internal static unsafe void StubNodeGetLinks(StubActualNode* e, StubLinkList* linksOut)
     {
-        int num = 0;
-        StubActualNode* linksIn = (StubActualNode*) ((byte*) e + 8);
+        int index = 0;
+        StubLinkList* linksIn = (StubLinkList*) ((byte*) e + 8);
         // Same rule as for graph nodes: an empty link list adds nothing, and existing entries in
         // linksOut stay.
-        if (0 < StubLinkListCount(((StubLinkList*) linksIn)))
+        if (0 < StubLinkListCount(linksIn))
         {
             do
             {
-                StubLinkListAdd(linksOut, (StubLinkListGet(((StubLinkList*) linksIn), num)));
-                num += 1;
+                StubLinkListAdd(linksOut, StubLinkListGet(linksIn, index));
+                index += 1;
             }
-            while (num < StubLinkListCount(((StubLinkList*) linksIn)));
+            while (index < StubLinkListCount(linksIn));
         }
     }
 
@@ -781,10 +781,9 @@ internal partial class Module1
 
     internal static unsafe void ShowMassiveLodsPage(NTMassiveLodsPage* e, uint bShow)
     {
-        bool flag = bShow != 0;
         // These are Win32 ShowWindow codes: 5 shows the window and 0 hides it. Any nonzero bShow
         // counts as show, so 2 behaves like 1.
-        int nCmdShow = flag ? 5 : 0;
+        int nCmdShow = bShow != 0 ? 5 : 0;
         ShowWindow(GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).GetWindowHandle(), nCmdShow);
     }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 /// <summary>
@@ -14,9 +13,8 @@ internal class NativeHandle
 		NativePointer = null;
 	}
 
-	[SpecialName]
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe bool op_Implicit()
+	public unsafe bool IsValid()
 	{
 		if ((nint)NativePointer == 0)
 		{

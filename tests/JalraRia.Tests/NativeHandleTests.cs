@@ -18,11 +18,11 @@ namespace JalraRia.Tests
             NativeObject* first = (NativeObject*)Module1.@new(16u);
             NativeObject* second = (NativeObject*)Module1.@new(16u);
             var handle = new OwnedNativeHandle();
-            Assert.False(handle.op_Implicit());
+            Assert.False(handle.IsValid());
             handle.Reset(first);
             handle.Reset(first);
             Assert.True(Engine.IsAllocated(first));
-            Assert.True(handle.op_Implicit());
+            Assert.True(handle.IsValid());
 
             handle.Reset(second);
             Assert.False(Engine.IsAllocated(first));

@@ -48,12 +48,11 @@ internal partial class NTAnimNotify : IAnimNotify, IDisposable
             if (this.IsTransient)
             {
                 // Transient time is the float 24 bytes into the transient block.
-                return *(float*)((void*)((IntPtr)((void*)this.m_transientData) + 24));
+                return *(float*)((byte*)this.m_transientData + 24);
             }
             // float.Parse uses the current culture, matching the string.Format("{0}") used by the
             // setter.
-            float value2 = float.Parse(this.ObjectProperties["Time"].StringValue);
-            return value2;
+            return float.Parse(this.ObjectProperties["Time"].StringValue);
         }
         set
         {
@@ -71,10 +70,9 @@ internal partial class NTAnimNotify : IAnimNotify, IDisposable
             {
                 // Transient duration is the float 28 bytes into the transient block, right after
                 // the time.
-                return *(float*)((void*)((IntPtr)((void*)this.m_transientData) + 28));
+                return *(float*)((byte*)this.m_transientData + 28);
             }
-            float value2 = float.Parse(this.ObjectProperties["Duration"].StringValue);
-            return value2;
+            return float.Parse(this.ObjectProperties["Duration"].StringValue);
         }
         set
         {

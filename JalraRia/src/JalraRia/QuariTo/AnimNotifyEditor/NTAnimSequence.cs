@@ -49,29 +49,29 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 			if (this.m_animNotifies == null)
 			{
 				this.m_animNotifies = new CustomObservableCollection<IAnimNotify>();
-				int num = 0;
+				int index = 0;
 				// The native notify event array sits 64 bytes into the sequence.
-				while (num < Module1.GetArrayNum((NotifyEventArray*)((byte*)this.m_actualAnimSequence + 64)))
+				while (index < Module1.GetArrayNum((NotifyEventArray*)((byte*)this.m_actualAnimSequence + 64)))
 				{
-					FAnimNotifyEvent* ptr = Module1.GetArrayElement((NotifyEventArray*)((byte*)this.m_actualAnimSequence + 64), num);
+					FAnimNotifyEvent* notifyEvent = Module1.GetArrayElement((NotifyEventArray*)((byte*)this.m_actualAnimSequence + 64), index);
 					// The notify object sits 4 bytes into each event; events with no notify are
 					// skipped, so indexes here need not match native indexes.
-					UAnimNotify* notify = *(UAnimNotify**)((byte*)ptr + 4);
+					UAnimNotify* notify = *(UAnimNotify**)((byte*)notifyEvent + 4);
 					if (notify != null)
 					{
 						if (Module1.IsA((UObject*)notify, Module1.UNTAnimNotify_Conditional_StaticClass()) != 0)
 						{
-							UNTAnimNotify_Conditional* ptr2 = (UNTAnimNotify_Conditional*)notify;
+							UNTAnimNotify_Conditional* conditional = (UNTAnimNotify_Conditional*)notify;
 							// Conditional notifies also pass the condition (m_Condition) and the
 							// child notify at offset 80.
-							this.m_animNotifies.Add(new NTAnimNotifyConditional((UAnimNotify*)ptr2, ptr2->m_Condition, *(UAnimNotify**)((byte*)ptr2 + 80), this.m_actualAnimSequence, this));
+							this.m_animNotifies.Add(new NTAnimNotifyConditional(notify, conditional->m_Condition, *(UAnimNotify**)((byte*)conditional + 80), this.m_actualAnimSequence, this));
 						}
 						else
 						{
 							this.m_animNotifies.Add(new NTAnimNotify(notify, this.m_actualAnimSequence, this));
 						}
 					}
-					num++;
+					index++;
 				}
 				// Subscribed only after the initial fill, so loading existing notifies does not
 				// write them back into the sequence.
@@ -88,13 +88,13 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 			if (this.m_layerNames == null)
 			{
 				this.m_layerNames = new CustomObservableCollection<string>();
-				int num = 0;
+				int index = 0;
 				// Layer names are read from the array 308 bytes into the sequence.
-				while (num < Module1.GetArrayNum((FStringArray*)((byte*)this.m_actualAnimSequence + 308)))
+				while (index < Module1.GetArrayNum((FStringArray*)((byte*)this.m_actualAnimSequence + 308)))
 				{
-					FString* ptr = Module1.GetArrayElement((FStringArray*)((byte*)this.m_actualAnimSequence + 308), num);
-					this.m_layerNames.Add(new string(Module1.GetFStringChars(ptr)));
-					num++;
+					FString* layerName = Module1.GetArrayElement((FStringArray*)((byte*)this.m_actualAnimSequence + 308), index);
+					this.m_layerNames.Add(new string(Module1.GetFStringChars(layerName)));
+					index++;
 				}
 				// Subscribed after filling, so reading the names triggers no change handling.
 				this.m_layerNames.CollectionChanged += LayerNames_CollectionChanged;
@@ -140,23 +140,22 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 
 	private void ReleaseNotifies()
 	{
-		CustomObservableCollection<IAnimNotify> customObservableCollection = this.m_animNotifies;
-		if (customObservableCollection != null)
+		if (this.m_animNotifies != null)
 		{
 			// Casts each entry to NTAnimNotify, so only that type may be in these lists.
-			foreach (NTAnimNotify nTAnimNotify in customObservableCollection)
+			foreach (NTAnimNotify notify in this.m_animNotifies)
 			{
-				if (nTAnimNotify != null)
+				if (notify != null)
 				{
-					((IDisposable)nTAnimNotify).Dispose();
+					notify.Dispose();
 				}
 			}
 		}
-		foreach (NTAnimNotify nTAnimNotify2 in this.m_transientAnimNotifies)
+		foreach (NTAnimNotify notify in this.m_transientAnimNotifies)
 		{
-			if (nTAnimNotify2 != null)
+			if (notify != null)
 			{
-				((IDisposable)nTAnimNotify2).Dispose();
+				notify.Dispose();
 			}
 		}
 	}
@@ -167,22 +166,19 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 	/// </summary>
 	public virtual IEnumerable<IAnimNotify> AddNotifies(IEnumerable<string> types, IEnumerable<float> times, IEnumerable<int> layerIds)
 	{
-		using (IEnumerator<string> enumerator = types.GetEnumerator())
+		using (IEnumerator<string> typeEnumerator = types.GetEnumerator())
 		{
-			using (IEnumerator<float> enumerator2 = times.GetEnumerator())
+			using (IEnumerator<float> timeEnumerator = times.GetEnumerator())
 			{
-				using (IEnumerator<int> enumerator3 = layerIds.GetEnumerator())
+				using (IEnumerator<int> layerIdEnumerator = layerIds.GetEnumerator())
 				{
-					List<IAnimNotify> list = new List<IAnimNotify>();
-					if (enumerator.MoveNext())
+					List<IAnimNotify> notifies = new List<IAnimNotify>();
+					if (typeEnumerator.MoveNext())
 					{
-						while (enumerator2.MoveNext() && enumerator3.MoveNext())
+						while (timeEnumerator.MoveNext() && layerIdEnumerator.MoveNext())
 						{
-							string current = enumerator.Current;
-							float current2 = enumerator2.Current;
-							int current3 = enumerator3.Current;
-							list.Add(CreateNotify(current, current2, current3));
-							if (!enumerator.MoveNext())
+							notifies.Add(CreateNotify(typeEnumerator.Current, timeEnumerator.Current, layerIdEnumerator.Current));
+							if (!typeEnumerator.MoveNext())
 							{
 								break;
 							}
@@ -190,8 +186,8 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 					}
 					// Adding the whole range at once raises the add handler, which writes the new
 					// notifies into the sequence.
-					this.AnimNotifies.AddRange(list);
-					return list;
+					this.AnimNotifies.AddRange(notifies);
+					return notifies;
 				}
 			}
 		}
@@ -204,15 +200,15 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 
 	public virtual unsafe string GetLayerName(int layerId)
 	{
-		int num = 0;
+		int index = 0;
 		// Layer ids are held in the array at offset 320, parallel to the names at 308.
-		while (num < Module1.GetArrayNum((IntArray*)((byte*)this.m_actualAnimSequence + 320)))
+		while (index < Module1.GetArrayNum((IntArray*)((byte*)this.m_actualAnimSequence + 320)))
 		{
-			if (*Module1.GetArrayElement((IntArray*)((byte*)this.m_actualAnimSequence + 320), num) == layerId)
+			if (*Module1.GetArrayElement((IntArray*)((byte*)this.m_actualAnimSequence + 320), index) == layerId)
 			{
-				return new string(Module1.GetFStringChars(Module1.GetArrayElement((FStringArray*)((byte*)this.m_actualAnimSequence + 308), num)));
+				return new string(Module1.GetFStringChars(Module1.GetArrayElement((FStringArray*)((byte*)this.m_actualAnimSequence + 308), index)));
 			}
-			num++;
+			index++;
 		}
 		// An unknown id gives an empty name.
 		return string.Empty;
@@ -220,15 +216,15 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 
 	public virtual unsafe int GetLayerId(string layerName)
 	{
-		int num = 0;
-		while (num < Module1.GetArrayNum((FStringArray*)((byte*)this.m_actualAnimSequence + 308)))
+		int index = 0;
+		while (index < Module1.GetArrayNum((FStringArray*)((byte*)this.m_actualAnimSequence + 308)))
 		{
 			// Names match ignoring case under the current culture; an unknown name gives 0.
-			if (string.Equals(new string(Module1.GetFStringChars(Module1.GetArrayElement((FStringArray*)((byte*)this.m_actualAnimSequence + 308), num))), layerName, StringComparison.CurrentCultureIgnoreCase))
+			if (string.Equals(new string(Module1.GetFStringChars(Module1.GetArrayElement((FStringArray*)((byte*)this.m_actualAnimSequence + 308), index))), layerName, StringComparison.CurrentCultureIgnoreCase))
 			{
-				return *Module1.GetArrayElement((IntArray*)((byte*)this.m_actualAnimSequence + 320), num);
+				return *Module1.GetArrayElement((IntArray*)((byte*)this.m_actualAnimSequence + 320), index);
 			}
-			num++;
+			index++;
 		}
 		return 0;
 	}
@@ -307,12 +303,12 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 	}
 
 	[SpecialName]
-	protected virtual void raise_PropertyChanged(object value0, PropertyChangedEventArgs value1)
+	protected virtual void raise_PropertyChanged(object sender, PropertyChangedEventArgs args)
 	{
-		PropertyChangedEventHandler propertyChangedEventHandler = this.m_propertyChanged;
-		if (propertyChangedEventHandler != null)
+		PropertyChangedEventHandler handler = this.m_propertyChanged;
+		if (handler != null)
 		{
-			propertyChangedEventHandler(value0, value1);
+			handler(sender, args);
 		}
 	}
 
@@ -358,8 +354,7 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 				while (enumerator.MoveNext())
 				{
 					// Every added item must be an NTAnimNotify, or the cast throws.
-					NTAnimNotify nTAnimNotify = (NTAnimNotify)enumerator.Current;
-					AddNotifyToAnimSequence(nTAnimNotify);
+					AddNotifyToAnimSequence((NTAnimNotify)enumerator.Current);
 				}
 			}
 			finally
@@ -412,30 +407,29 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 	{
 		if (Module1.GetArrayNum(toRemove) != 0)
 		{
-			int num = 0;
-			while (num < Module1.GetArrayNum(toRemove))
+			int index = 0;
+			while (index < Module1.GetArrayNum(toRemove))
 			{
-				UAnimNotify** ptr = Module1.GetArrayElement(toRemove, num);
-				RemoveActualNotify(*ptr);
-				num++;
+				RemoveActualNotify(*Module1.GetArrayElement(toRemove, index));
+				index++;
 			}
 		}
 	}
 
 	private unsafe void RemoveActualNotify(UAnimNotify* toRemove)
 	{
-		int num = 0;
-		while (num < Module1.GetArrayNum((NotifyEventArray*)((byte*)this.m_actualAnimSequence + 64)))
+		int index = 0;
+		while (index < Module1.GetArrayNum((NotifyEventArray*)((byte*)this.m_actualAnimSequence + 64)))
 		{
-			if (*(UAnimNotify**)((byte*)Module1.GetArrayElement((NotifyEventArray*)((byte*)this.m_actualAnimSequence + 64), num) + 4) == toRemove)
+			if (*(UAnimNotify**)((byte*)Module1.GetArrayElement((NotifyEventArray*)((byte*)this.m_actualAnimSequence + 64), index) + 4) == toRemove)
 			{
 				// Removes only the first matching event and flags the change; if nothing matches,
 				// nothing is flagged.
-				Module1.RemoveArrayElements((NotifyEventArray*)((byte*)this.m_actualAnimSequence + 64), num, 1);
+				Module1.RemoveArrayElements((NotifyEventArray*)((byte*)this.m_actualAnimSequence + 64), index, 1);
 				NTUtils.NotifyGameDataChanged((UObject*)this.m_actualAnimSequence);
 				return;
 			}
-			num++;
+			index++;
 		}
 	}
 
@@ -540,18 +534,18 @@ internal partial class NTAnimSequence : IAnimSequence, IDisposable
 	/// </summary>
 	private unsafe int GetUnusedLayerId()
 	{
-		int num = 0;
-		int num2 = 0;
-		while (num2 < Module1.GetArrayNum((IntArray*)((byte*)this.m_actualAnimSequence + 320)))
+		int highestId = 0;
+		int index = 0;
+		while (index < Module1.GetArrayNum((IntArray*)((byte*)this.m_actualAnimSequence + 320)))
 		{
-			int num4 = *Module1.GetArrayElement((IntArray*)((byte*)this.m_actualAnimSequence + 320), num2);
-			if (num4 > num)
+			int layerId = *Module1.GetArrayElement((IntArray*)((byte*)this.m_actualAnimSequence + 320), index);
+			if (layerId > highestId)
 			{
-				num = num4;
+				highestId = layerId;
 			}
-			num2++;
+			index++;
 		}
-		return num + 1;
+		return highestId + 1;
 	}
 
 	[HandleProcessCorruptedStateExceptions]

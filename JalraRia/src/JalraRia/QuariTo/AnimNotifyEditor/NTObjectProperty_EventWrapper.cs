@@ -135,15 +135,15 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
 		private unsafe FAnimNotifyEvent* GetNotifyEvent()
 		{
 			NotifyEventArray* events = (NotifyEventArray*)((byte*)m_parentSequence + 64);
-			int num = Module1.GetArrayNum(events);
+			int count = Module1.GetArrayNum(events);
 			checked
 			{
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < count; i++)
 				{
-					FAnimNotifyEvent* ptr = Module1.GetArrayElement(events, i);
-					if (*(UAnimNotify**)((byte*)ptr + 4) == m_notify)
+					FAnimNotifyEvent* notifyEvent = Module1.GetArrayElement(events, i);
+					if (*(UAnimNotify**)((byte*)notifyEvent + 4) == m_notify)
 					{
-						return ptr;
+						return notifyEvent;
 					}
 				}
 				return null;

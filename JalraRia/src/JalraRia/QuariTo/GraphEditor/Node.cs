@@ -167,24 +167,24 @@ namespace JalraRia.QuariTo.GraphEditor {
         public virtual event Action<Double> XChanged;
 
         [System.Runtime.CompilerServices.SpecialName]
-        protected virtual void raise_XChanged(Double value0)
+        protected virtual void raise_XChanged(Double x)
         {
             // Same local copy as in raise_FriendlyNameChanged, so a concurrent unsubscribe cannot
             // null the delegate after the check.
             Action<Double> handler = this.XChanged;
             if (handler != null) {
-                handler(value0);
+                handler(x);
             }
         }
 
         public virtual event Action<Double> YChanged;
 
         [System.Runtime.CompilerServices.SpecialName]
-        protected virtual void raise_YChanged(Double value0)
+        protected virtual void raise_YChanged(Double y)
         {
             Action<Double> handler = this.YChanged;
             if (handler != null) {
-                handler(value0);
+                handler(y);
             }
         }
 

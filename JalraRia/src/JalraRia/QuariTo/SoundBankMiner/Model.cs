@@ -186,11 +186,11 @@ namespace JalraRia.QuariTo.SoundBankMiner
         public virtual event System.Action<String> ProgressChanged;
 
         [System.Runtime.CompilerServices.SpecialName]
-        protected virtual void raise_ProgressChanged(String value0)
+        protected virtual void raise_ProgressChanged(String progress)
         {
             System.Action<String> handler = this.ProgressChanged;
             if (handler != null) {
-                handler(value0);
+                handler(progress);
             }
         }
 
