@@ -71,7 +71,7 @@ class MNTMassiveLodsPage : MWPFWindowWrapper
         System.IntPtr WindowHandle = InteropWindow.get().Handle;
         // SWP_NOMOVE | SWP_NOZORDER keeps the position and z order, so only Width and Height take
         // effect. x and y are ignored.
-        Module1.SetWindowPos((HWND__*) WindowHandle.ToPointer(), null, 0, 0, Width, Height, 0x2 | 0x4);
+        Module1.SetWindowPos((HWND__*) WindowHandle.ToPointer(), null, 0, 0, Width, Height, WindowsFunctions.SWP_NOMOVE | WindowsFunctions.SWP_NOZORDER);
     }
 
     [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]

@@ -198,9 +198,9 @@ unsafe internal partial class Module1
     /// one is disposed before the handle is retargeted. Passing the same instance does nothing, so
     /// an object is never disposed while it remains assigned.
     /// </summary>
-    internal static unsafe void LightingToolsWindowHandle_Reset(msclr.LightingToolsWindowHandle* autoHandle, MLightingToolsWindow _new_ptr)
+    internal static unsafe void LightingToolsWindowHandle_Reset(msclr.LightingToolsWindowHandle* autoHandle, MLightingToolsWindow window)
     {
-        if (!object.ReferenceEquals(LightingToolsWindowRoot_Get(&autoHandle->m_handle), _new_ptr))
+        if (!object.ReferenceEquals(LightingToolsWindowRoot_Get(&autoHandle->m_handle), window))
         {
             if (LightingToolsWindowRoot_Get(&autoHandle->m_handle) != null)
             {
@@ -214,13 +214,13 @@ unsafe internal partial class Module1
             }
             // Assignment happens after disposal, so the handle never points at a new window while
             // the old one is still live in it; passing null disposes and clears.
-            LightingToolsWindowRoot_Assign(&autoHandle->m_handle, _new_ptr);
+            LightingToolsWindowRoot_Assign(&autoHandle->m_handle, window);
         }
     }
 
-    internal static unsafe void LandscapeEditWindowHandle_Reset(msclr.LandscapeEditWindowHandle* autoHandle, MLandscapeEditWindow _new_ptr)
+    internal static unsafe void LandscapeEditWindowHandle_Reset(msclr.LandscapeEditWindowHandle* autoHandle, MLandscapeEditWindow window)
     {
-        if (!object.ReferenceEquals(LandscapeEditWindowRoot_Get(&autoHandle->m_handle), _new_ptr))
+        if (!object.ReferenceEquals(LandscapeEditWindowRoot_Get(&autoHandle->m_handle), window))
         {
             if (LandscapeEditWindowRoot_Get(&autoHandle->m_handle) != null)
             {
@@ -230,7 +230,7 @@ unsafe internal partial class Module1
                     disposable.Dispose();
                 }
             }
-            LandscapeEditWindowRoot_Assign(&autoHandle->m_handle, _new_ptr);
+            LandscapeEditWindowRoot_Assign(&autoHandle->m_handle, window);
         }
     }
 
@@ -238,9 +238,9 @@ unsafe internal partial class Module1
     /// Same rule as Reset, but returns the auto-handle so assignments can be chained as in a C++
     /// operator=.
     /// </summary>
-    internal static unsafe msclr.LightingToolsWindowHandle* LightingToolsWindowHandle_Assign(msclr.LightingToolsWindowHandle* autoHandle, MLightingToolsWindow _right)
+    internal static unsafe msclr.LightingToolsWindowHandle* LightingToolsWindowHandle_Assign(msclr.LightingToolsWindowHandle* autoHandle, MLightingToolsWindow window)
     {
-        if (!object.ReferenceEquals(LightingToolsWindowRoot_Get(&autoHandle->m_handle), _right))
+        if (!object.ReferenceEquals(LightingToolsWindowRoot_Get(&autoHandle->m_handle), window))
         {
             if (LightingToolsWindowRoot_Get(&autoHandle->m_handle) != null)
             {
@@ -250,7 +250,7 @@ unsafe internal partial class Module1
                     disposable.Dispose();
                 }
             }
-            LightingToolsWindowRoot_Assign(&autoHandle->m_handle, _right);
+            LightingToolsWindowRoot_Assign(&autoHandle->m_handle, window);
         }
         return autoHandle;
     }
@@ -280,9 +280,9 @@ unsafe internal partial class Module1
         return (MLightingToolsWindow)handle.Target;
     }
 
-    internal static unsafe msclr.LandscapeEditWindowHandle* LandscapeEditWindowHandle_Assign(msclr.LandscapeEditWindowHandle* autoHandle, MLandscapeEditWindow _right)
+    internal static unsafe msclr.LandscapeEditWindowHandle* LandscapeEditWindowHandle_Assign(msclr.LandscapeEditWindowHandle* autoHandle, MLandscapeEditWindow window)
     {
-        if (!object.ReferenceEquals(LandscapeEditWindowRoot_Get(&autoHandle->m_handle), _right))
+        if (!object.ReferenceEquals(LandscapeEditWindowRoot_Get(&autoHandle->m_handle), window))
         {
             if (LandscapeEditWindowRoot_Get(&autoHandle->m_handle) != null)
             {
@@ -292,7 +292,7 @@ unsafe internal partial class Module1
                     disposable.Dispose();
                 }
             }
-            LandscapeEditWindowRoot_Assign(&autoHandle->m_handle, _right);
+            LandscapeEditWindowRoot_Assign(&autoHandle->m_handle, window);
         }
         return autoHandle;
     }
@@ -534,9 +534,9 @@ unsafe internal partial class Module1
         FoliageEditWindowRoot_Get(&e->WindowControl).FoliageMeshesValue.NotifyChanged();
     }
 
-    internal static unsafe void FoliageEditWindowHandle_Reset(msclr.FoliageEditWindowHandle* autoHandle, MFoliageEditWindow _new_ptr)
+    internal static unsafe void FoliageEditWindowHandle_Reset(msclr.FoliageEditWindowHandle* autoHandle, MFoliageEditWindow window)
     {
-        if (!object.ReferenceEquals(FoliageEditWindowRoot_Get(&autoHandle->m_handle), _new_ptr))
+        if (!object.ReferenceEquals(FoliageEditWindowRoot_Get(&autoHandle->m_handle), window))
         {
             if (FoliageEditWindowRoot_Get(&autoHandle->m_handle) != null)
             {
@@ -546,13 +546,13 @@ unsafe internal partial class Module1
                     disposable.Dispose();
                 }
             }
-            FoliageEditWindowRoot_Assign(&autoHandle->m_handle, _new_ptr);
+            FoliageEditWindowRoot_Assign(&autoHandle->m_handle, window);
         }
     }
 
-    internal static unsafe msclr.FoliageEditWindowHandle* FoliageEditWindowHandle_Assign(msclr.FoliageEditWindowHandle* autoHandle, MFoliageEditWindow _right)
+    internal static unsafe msclr.FoliageEditWindowHandle* FoliageEditWindowHandle_Assign(msclr.FoliageEditWindowHandle* autoHandle, MFoliageEditWindow window)
     {
-        if (!object.ReferenceEquals(FoliageEditWindowRoot_Get(&autoHandle->m_handle), _right))
+        if (!object.ReferenceEquals(FoliageEditWindowRoot_Get(&autoHandle->m_handle), window))
         {
             if (FoliageEditWindowRoot_Get(&autoHandle->m_handle) != null)
             {
@@ -562,7 +562,7 @@ unsafe internal partial class Module1
                     disposable.Dispose();
                 }
             }
-            FoliageEditWindowRoot_Assign(&autoHandle->m_handle, _right);
+            FoliageEditWindowRoot_Assign(&autoHandle->m_handle, window);
         }
         return autoHandle;
     }

@@ -910,19 +910,19 @@ internal partial class Module1
         DestroyReleasableResource((ReleasableResourceBase*) e);
     }
 
-    internal static unsafe msclr.MassiveLodsPageRoot* InitMassiveLodsPageRoot(msclr.MassiveLodsPageRoot* e, MNTMassiveLodsPage _ptr)
+    internal static unsafe msclr.MassiveLodsPageRoot* InitMassiveLodsPageRoot(msclr.MassiveLodsPageRoot* e, MNTMassiveLodsPage page)
     {
         // The GCHandle keeps the managed page alive while native memory holds it, because the
         // collector cannot see native pointers. Its IntPtr is written into the first pointer-sized
         // slot of e. The handle stays allocated until someone frees it explicitly.
-        GCHandle handle = GCHandle.Alloc(_ptr);
+        GCHandle handle = GCHandle.Alloc(page);
         *(void**) e = GCHandle.ToIntPtr(handle).ToPointer();
         return e;
     }
 
-    internal static unsafe msclr.MassiveLodsPageRoot* AssignMassiveLodsPageRoot(msclr.MassiveLodsPageRoot* e, MNTMassiveLodsPage _right)
+    internal static unsafe msclr.MassiveLodsPageRoot* AssignMassiveLodsPageRoot(msclr.MassiveLodsPageRoot* e, MNTMassiveLodsPage page)
     {
-        return SetMassiveLodsPageRoot(e, _right);
+        return SetMassiveLodsPageRoot(e, page);
     }
 
     internal static unsafe MNTMassiveLodsPage MassiveLodsPageRootArrow(msclr.MassiveLodsPageRoot* e)

@@ -23,7 +23,7 @@ namespace JalraRia.Tests
             var enumerator = new CountingEnumerator();
             using (var handle = new StringEnumeratorHandle(enumerator))
             {
-                Assert.Same(enumerator, handle.op_MemberSelection());
+                Assert.Same(enumerator, handle.Get());
                 Assert.Equal(0, enumerator.Disposals);
             }
             Assert.Equal(1, enumerator.Disposals);

@@ -188,29 +188,24 @@ internal partial class NTAnimNotify : IAnimNotify, IDisposable
     {
         if (Module1.CastToBoolProperty((UObject*)actualProp) != null)
         {
-            UAnimNotify* owner = m_actualNotify;
-            return new NTObjectProperty_Bool(actualProp, (UObject*)owner, this);
+            return new NTObjectProperty_Bool(actualProp, (UObject*)m_actualNotify, this);
         }
         if (Module1.CastToFloatProperty((UObject*)actualProp) != null)
         {
-            UAnimNotify* owner2 = m_actualNotify;
-            return new NTObjectProperty_Float(actualProp, (UObject*)owner2, this);
+            return new NTObjectProperty_Float(actualProp, (UObject*)m_actualNotify, this);
         }
         if (Module1.CastToIntProperty((UObject*)actualProp) != null)
         {
-            UAnimNotify* owner3 = m_actualNotify;
-            return new NTObjectProperty_Int(actualProp, (UObject*)owner3, this);
+            return new NTObjectProperty_Int(actualProp, (UObject*)m_actualNotify, this);
         }
         if (Module1.CastToObjectProperty((UObject*)actualProp) != null)
         {
-            UAnimNotify* owner4 = m_actualNotify;
-            return new NTObjectProperty_UObject(actualProp, (UObject*)owner4, this);
+            return new NTObjectProperty_UObject(actualProp, (UObject*)m_actualNotify, this);
         }
         // Both kinds checked here share the string wrapper.
         if (Module1.CastToStrProperty((UObject*)actualProp) != null || Module1.CastToNameProperty((UObject*)actualProp) != null)
         {
-            UAnimNotify* owner5 = m_actualNotify;
-            return new NTObjectProperty_String(actualProp, (UObject*)owner5, this);
+            return new NTObjectProperty_String(actualProp, (UObject*)m_actualNotify, this);
         }
         return null;
     }

@@ -13,15 +13,15 @@ namespace msclr
     {
         private IEnumerator<string> m_handle;
 
-        public StringEnumeratorHandle( IEnumerator<string> _ptr )
+        public StringEnumeratorHandle( IEnumerator<string> enumerator )
         {
-            m_handle = _ptr;
+            m_handle = enumerator;
         }
 
         /// <summary>
         /// Gives direct access to the wrapped enumerator. The handle keeps ownership of it.
         /// </summary>
-        public IEnumerator<string> op_MemberSelection()
+        public IEnumerator<string> Get()
         {
             return m_handle;
         }
@@ -66,12 +66,12 @@ namespace msclr
     {
         private IEnumerator<float> m_handle;
 
-        public FloatEnumeratorHandle( IEnumerator<float> _ptr )
+        public FloatEnumeratorHandle( IEnumerator<float> enumerator )
         {
-            m_handle = _ptr;
+            m_handle = enumerator;
         }
 
-        public IEnumerator<float> op_MemberSelection()
+        public IEnumerator<float> Get()
         {
             return m_handle;
         }
@@ -112,12 +112,12 @@ namespace msclr
     {
         private IEnumerator<int> m_handle;
 
-        public IntEnumeratorHandle( IEnumerator<int> _ptr )
+        public IntEnumeratorHandle( IEnumerator<int> enumerator )
         {
-            m_handle = _ptr;
+            m_handle = enumerator;
         }
 
-        public IEnumerator<int> op_MemberSelection()
+        public IEnumerator<int> Get()
         {
             return m_handle;
         }
