@@ -166,7 +166,7 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
 
             foreach (var pastedLink in pastedGraphObjects.OfType<ILink>())
             {
-                pastedGraphObjectsInView.Add(this.GraphViewModel.Edges.First(x => ((IInteractableObject)x).GraphObjectModels.Contains(pastedLink)));
+                pastedGraphObjectsInView.Add(this.GraphViewModel.Edges.First(x => x.GraphObjectModels.Contains(pastedLink)));
             }
 
             // When nothing was pasted the current selection is left as it is.

@@ -606,12 +606,12 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
 
         private void RegisterLinkHandlers(ILinkViewModel newLink)
         {
-            ((IInteractableObject)newLink).SelectionChanged += Interactable_SelectionChanged;
+            newLink.SelectionChanged += Interactable_SelectionChanged;
         }
 
         private void UnregisterLinkHandlers(ILinkViewModel link)
         {
-            ((IInteractableObject)link).SelectionChanged -= Interactable_SelectionChanged;
+            link.SelectionChanged -= Interactable_SelectionChanged;
         }
 
         /// <summary>
@@ -1077,7 +1077,7 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
         {
             ClearSelection();
 
-            var graphObjectsToRemove = linkViewModels.SelectMany(linkViewModel => ((IInteractableObject)linkViewModel).GraphObjectModels);
+            var graphObjectsToRemove = linkViewModels.SelectMany(linkViewModel => linkViewModel.GraphObjectModels);
             TransactionExecutor.RemoveGraphObjects(GraphModel, graphObjectsToRemove);
         }
 
