@@ -570,10 +570,10 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
         {
             // we check if there is already an visual link representing the data link
             // if so we add the new link model to the existing visual link models
-            ILinkViewModel linkModel = Edges.FirstOrDefault(x => x.LinksBetweenSameNodes(link) && !x.LinkModels.Contains(link));
-            if (linkModel != null)
+            ILinkViewModel linkViewModel = Edges.FirstOrDefault(x => x.LinksBetweenSameNodes(link) && !x.LinkModels.Contains(link));
+            if (linkViewModel != null)
             {
-                linkModel.LinkModels.Add(link);
+                linkViewModel.LinkModels.Add(link);
                 return;
             }
 
