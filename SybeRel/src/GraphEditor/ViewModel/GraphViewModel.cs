@@ -884,16 +884,15 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
         /// <summary>
         /// Notify graph selection changed 
         /// </summary>
-        private void SignalSelectionChanged(IEnumerable<IInteractableObject> SelectedObjects)
+        private void SignalSelectionChanged(IEnumerable<IInteractableObject> selectedObjects)
         {
             if (SelectionChanged != null)
             {
-                this.SelectionChanged(SelectedObjects);
+                this.SelectionChanged(selectedObjects);
             }
 
             // NodeMenuItemsVisibility depends on the selection, so it is re-raised with every
-            // selection signal. The parameter hides the property, so handlers receive the list
-            // that was passed in.
+            // selection signal.
             OnPropertyChanged("NodeMenuItemsVisibility");
         }
 
