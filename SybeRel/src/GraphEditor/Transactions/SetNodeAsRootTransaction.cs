@@ -25,7 +25,7 @@ namespace JalraRia.SybeRel.GraphEditor.Transactions
 			NewRoot		= newRoot;
 			// Captured here, not in Do, so the previous root may be null if the graph had none,
 			// and undo then sets the root back to null.
-			CurrentRoot	= graphModel.RootNode;
+			OldRoot		= graphModel.RootNode;
 		}
 
 
@@ -64,7 +64,7 @@ namespace JalraRia.SybeRel.GraphEditor.Transactions
 				throw new InvalidOperationException();
 			}
 
-			GraphModel.RootNode	= CurrentRoot;
+			GraphModel.RootNode	= OldRoot;
 		}
 		#endregion
 		#region Members
@@ -81,7 +81,7 @@ namespace JalraRia.SybeRel.GraphEditor.Transactions
 		/// <summary>
 		/// The old root node to remove
 		/// </summary>
-		private INode	CurrentRoot	{ get; set; }
+		private INode	OldRoot		{ get; set; }
 
 		/// <summary>
 		/// Has the transaction been done?
