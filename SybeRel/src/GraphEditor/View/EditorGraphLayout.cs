@@ -195,11 +195,11 @@ namespace JalraRia.SybeRel.GraphEditor.View
 
                 // Non-nodes are treated as links; anything that is neither yields a null control
                 // and is skipped.
-                var panel = ((element is INodeViewModel) ?
+                var control = ((element is INodeViewModel) ?
                     (System.Windows.Controls.Control)GetVertexControl(element as INodeViewModel) : (System.Windows.Controls.Control)GetEdgeControl(element as ILinkViewModel));
-                if (panel != null)
+                if (control != null)
                 {
-                    System.Windows.Controls.Panel.SetZIndex(panel, zIndex);
+                    System.Windows.Controls.Panel.SetZIndex(control, zIndex);
                 }
             }
         }
