@@ -570,10 +570,10 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
         {
             // we check if there is already an visual link representing the data link
             // if so we add the new link model to the existing visual link models
-            ILinkViewModel linkModel = Edges.FirstOrDefault(x => x.LinksBetweenSameNodes(link) && !x.LinkModels.Contains(link));
-            if (linkModel != null)
+            ILinkViewModel linkViewModel = Edges.FirstOrDefault(x => x.LinksBetweenSameNodes(link) && !x.LinkModels.Contains(link));
+            if (linkViewModel != null)
             {
-                linkModel.LinkModels.Add(link);
+                linkViewModel.LinkModels.Add(link);
                 return;
             }
 
@@ -606,12 +606,12 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
 
         private void RegisterLinkHandlers(ILinkViewModel newLink)
         {
-            ((IInteractableObject)newLink).SelectionChanged += Interactable_SelectionChanged;
+            newLink.SelectionChanged += Interactable_SelectionChanged;
         }
 
         private void UnregisterLinkHandlers(ILinkViewModel link)
         {
-            ((IInteractableObject)link).SelectionChanged -= Interactable_SelectionChanged;
+            link.SelectionChanged -= Interactable_SelectionChanged;
         }
 
         /// <summary>
@@ -884,16 +884,15 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
         /// <summary>
         /// Notify graph selection changed 
         /// </summary>
-        private void SignalSelectionChanged(IEnumerable<IInteractableObject> SelectedObjects)
+        private void SignalSelectionChanged(IEnumerable<IInteractableObject> selectedObjects)
         {
             if (SelectionChanged != null)
             {
-                this.SelectionChanged(SelectedObjects);
+                this.SelectionChanged(selectedObjects);
             }
 
             // NodeMenuItemsVisibility depends on the selection, so it is re-raised with every
-            // selection signal. The parameter hides the property, so handlers receive the list
-            // that was passed in.
+            // selection signal.
             OnPropertyChanged("NodeMenuItemsVisibility");
         }
 
@@ -1077,7 +1076,7 @@ namespace JalraRia.SybeRel.GraphEditor.ViewModel
         {
             ClearSelection();
 
-            var graphObjectsToRemove = linkViewModels.SelectMany(linkViewModel => ((IInteractableObject)linkViewModel).GraphObjectModels);
+            var graphObjectsToRemove = linkViewModels.SelectMany(linkViewModel => linkViewModel.GraphObjectModels);
             TransactionExecutor.RemoveGraphObjects(GraphModel, graphObjectsToRemove);
         }
 
