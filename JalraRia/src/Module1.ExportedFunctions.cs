@@ -15,13 +15,13 @@ unsafe internal partial class Module1
     /// Forwards editor callbacks to the managed landscape window; if no managed window is attached
     /// to the handle, the event is dropped.
     /// </summary>
-    internal static unsafe void LandscapeEditWindow_Send(FLandscapeEditWindow* e, ECallbackEventType Event)
+    internal static unsafe void LandscapeEditWindow_Send(FLandscapeEditWindow* self, ECallbackEventType Event)
     {
-        if (LandscapeEditWindowRoot_Get(&e->WindowControl) != null)
+        if (LandscapeEditWindowRoot_Get(&self->WindowControl) != null)
         {
             // rootVisual is fetched before the switch even though only the modal cases use it; the
             // cast throws if the root visual is not a FrameworkElement.
-            FrameworkElement rootVisual = (FrameworkElement)LandscapeEditWindowRoot_Get(&e->WindowControl).GetRootVisual();
+            FrameworkElement rootVisual = (FrameworkElement)LandscapeEditWindowRoot_Get(&self->WindowControl).GetRootVisual();
             switch (Event)
             {
                 // Map, world and property changes all rebuild the landscape list so it never shows
@@ -29,7 +29,7 @@ unsafe internal partial class Module1
                 case ECallbackEventType.CALLBACK_MapChange:
                 case ECallbackEventType.CALLBACK_WorldChange:
                 case ECallbackEventType.CALLBACK_ObjectPropertyChanged:
-                    LandscapeEditWindowRoot_Get(&e->WindowControl).UpdateLandscapeList();
+                    LandscapeEditWindowRoot_Get(&self->WindowControl).UpdateLandscapeList();
                     break;
                 // Pre-modal and post-modal are expected in pairs: the panel stays disabled from
                 // the first until the second arrives.
@@ -47,38 +47,38 @@ unsafe internal partial class Module1
     /// Each Notify wrapper below checks the handle first, so notifications arriving before a
     /// managed window is assigned, or after it is cleared, are silently ignored.
     /// </summary>
-    internal static unsafe void LandscapeEditWindow_NotifyCurrentToolChanged(FLandscapeEditWindow* e, FString* ToolSetName)
+    internal static unsafe void LandscapeEditWindow_NotifyCurrentToolChanged(FLandscapeEditWindow* self, FString* ToolSetName)
     {
-        if (LandscapeEditWindowRoot_Get(&e->WindowControl) != null)
+        if (LandscapeEditWindowRoot_Get(&self->WindowControl) != null)
         {
             // The native FString is converted by FStringToString before crossing into managed code.
-            LandscapeEditWindowRoot_Get(&e->WindowControl).NotifyCurrentToolChanged(FStringToString(ToolSetName));
+            LandscapeEditWindowRoot_Get(&self->WindowControl).NotifyCurrentToolChanged(FStringToString(ToolSetName));
         }
     }
 
-    internal static unsafe void LandscapeEditWindow_NotifyMaskEnableChanged(FLandscapeEditWindow* e, uint bEnabled)
+    internal static unsafe void LandscapeEditWindow_NotifyMaskEnableChanged(FLandscapeEditWindow* self, uint bEnabled)
     {
-        if (LandscapeEditWindowRoot_Get(&e->WindowControl) != null)
+        if (LandscapeEditWindowRoot_Get(&self->WindowControl) != null)
         {
             // Any nonzero native value counts as enabled, so 1 and 0xFFFFFFFF both give true.
             bool enabled = bEnabled != 0u;
-            LandscapeEditWindowRoot_Get(&e->WindowControl).NotifyMaskEnableChanged(enabled);
+            LandscapeEditWindowRoot_Get(&self->WindowControl).NotifyMaskEnableChanged(enabled);
         }
     }
 
-    internal static unsafe void LandscapeEditWindow_NotifyBrushSizeChanged(FLandscapeEditWindow* e, float Radius)
+    internal static unsafe void LandscapeEditWindow_NotifyBrushSizeChanged(FLandscapeEditWindow* self, float Radius)
     {
-        if (LandscapeEditWindowRoot_Get(&e->WindowControl) != null)
+        if (LandscapeEditWindowRoot_Get(&self->WindowControl) != null)
         {
-            LandscapeEditWindowRoot_Get(&e->WindowControl).NotifyBrushSizeChanged(Radius);
+            LandscapeEditWindowRoot_Get(&self->WindowControl).NotifyBrushSizeChanged(Radius);
         }
     }
 
-    internal static unsafe void LandscapeEditWindow_NotifyBrushComponentSizeChanged(FLandscapeEditWindow* e, int Size)
+    internal static unsafe void LandscapeEditWindow_NotifyBrushComponentSizeChanged(FLandscapeEditWindow* self, int Size)
     {
-        if (LandscapeEditWindowRoot_Get(&e->WindowControl) != null)
+        if (LandscapeEditWindowRoot_Get(&self->WindowControl) != null)
         {
-            LandscapeEditWindowRoot_Get(&e->WindowControl).NotifyBrushComponentSizeChanged(Size);
+            LandscapeEditWindowRoot_Get(&self->WindowControl).NotifyBrushComponentSizeChanged(Size);
         }
     }
 
@@ -376,18 +376,18 @@ unsafe internal partial class Module1
     /// Disables the host window while the editor shows a modal dialog and re-enables it afterwards;
     /// every other event is ignored.
     /// </summary>
-    internal static unsafe void WelcomeScreen_Send(FWelcomeScreen* e, ECallbackEventType Event)
+    internal static unsafe void WelcomeScreen_Send(FWelcomeScreen* self, ECallbackEventType Event)
     {
         if (Event != ECallbackEventType.CALLBACK_EditorPreModal)
         {
             if (Event == ECallbackEventType.CALLBACK_EditorPostModal)
             {
-                EnableWindow(HostFrameRoot_Get(&e->HostFrame).GetWindowHandle(), 1);
+                EnableWindow(HostFrameRoot_Get(&self->HostFrame).GetWindowHandle(), 1);
             }
         }
         else
         {
-            EnableWindow(HostFrameRoot_Get(&e->HostFrame).GetWindowHandle(), 0);
+            EnableWindow(HostFrameRoot_Get(&self->HostFrame).GetWindowHandle(), 0);
         }
     }
 
@@ -502,36 +502,36 @@ unsafe internal partial class Module1
     /// Unlike the landscape wrappers, the foliage wrappers do not check for a null managed window,
     /// so calling them before one is assigned throws NullReferenceException.
     /// </summary>
-    internal static unsafe void FoliageEditWindow_SaveWindowSettings(FFoliageEditWindow* e)
+    internal static unsafe void FoliageEditWindow_SaveWindowSettings(FFoliageEditWindow* self)
     {
-        FoliageEditWindowRoot_Get(&e->WindowControl).SaveWindowSettings();
+        FoliageEditWindowRoot_Get(&self->WindowControl).SaveWindowSettings();
     }
 
     /// <summary>
     /// A new current level needs both a level notification and a mesh list rebuild, in that order,
     /// so the list reflects the new level; a plain editor refresh only rebuilds the list.
     /// </summary>
-    internal static unsafe void FoliageEditWindow_Send(FFoliageEditWindow* e, ECallbackEventType Event)
+    internal static unsafe void FoliageEditWindow_Send(FFoliageEditWindow* self, ECallbackEventType Event)
     {
         if (Event != ECallbackEventType.CALLBACK_NewCurrentLevel)
         {
             if (Event == ECallbackEventType.CALLBACK_RefreshEditor)
             {
-                FoliageEditWindowRoot_Get(&e->WindowControl).RefreshMeshList();
+                FoliageEditWindowRoot_Get(&self->WindowControl).RefreshMeshList();
             }
         }
         else
         {
-            FoliageEditWindowRoot_Get(&e->WindowControl).NotifyNewCurrentLevel();
-            FoliageEditWindowRoot_Get(&e->WindowControl).RefreshMeshList();
+            FoliageEditWindowRoot_Get(&self->WindowControl).NotifyNewCurrentLevel();
+            FoliageEditWindowRoot_Get(&self->WindowControl).RefreshMeshList();
         }
     }
 
-    internal static unsafe void FoliageEditWindow_NotifyFoliageMeshesChanged(FFoliageEditWindow* e)
+    internal static unsafe void FoliageEditWindow_NotifyFoliageMeshesChanged(FFoliageEditWindow* self)
     {
         // Raises change notification on the bound mesh collection value rather than rebuilding the
         // list directly.
-        FoliageEditWindowRoot_Get(&e->WindowControl).FoliageMeshesValue.NotifyChanged();
+        FoliageEditWindowRoot_Get(&self->WindowControl).FoliageMeshesValue.NotifyChanged();
     }
 
     internal static unsafe void FoliageEditWindowHandle_Reset(msclr.FoliageEditWindowHandle* autoHandle, MFoliageEditWindow window)
@@ -653,21 +653,21 @@ unsafe internal partial class Module1
         return response;
     }
 
-    internal static unsafe int SwarmInterfaceImpl_CloseConnection(NSwarm.FSwarmInterfaceImpl* e)
+    internal static unsafe int SwarmInterfaceImpl_CloseConnection(NSwarm.FSwarmInterfaceImpl* self)
     {
-        return SwarmInterfaceManagedImplRoot_Get(&e->ManagedSwarmInterface).CloseConnection();
+        return SwarmInterfaceManagedImplRoot_Get(&self->ManagedSwarmInterface).CloseConnection();
     }
 
-    internal static unsafe int SwarmInterfaceImpl_SendMessage(NSwarm.FSwarmInterfaceImpl* e, NSwarm.FMessage* Message)
+    internal static unsafe int SwarmInterfaceImpl_SendMessage(NSwarm.FSwarmInterfaceImpl* self, NSwarm.FMessage* Message)
     {
-        return SwarmInterfaceManagedImplRoot_Get(&e->ManagedSwarmInterface).SendMessage(Message);
+        return SwarmInterfaceManagedImplRoot_Get(&self->ManagedSwarmInterface).SendMessage(Message);
     }
 
     /// <summary>
     /// A null text pointer returns the agent's null-pointer error code instead of throwing on
     /// string construction.
     /// </summary>
-    internal static unsafe int SwarmInterfaceImpl_Log(NSwarm.FSwarmInterfaceImpl* e, NSwarm.TVerbosityLevel Verbosity, uint TextColour, char* Message)
+    internal static unsafe int SwarmInterfaceImpl_Log(NSwarm.FSwarmInterfaceImpl* self, NSwarm.TVerbosityLevel Verbosity, uint TextColour, char* Message)
     {
         if (Message == null)
         {
@@ -679,7 +679,7 @@ unsafe internal partial class Module1
         // 0xFFFF0000 gives opaque red. The cast to int keeps the bit pattern even when alpha is
         // above 0x7F.
         System.Drawing.Color colour = System.Drawing.Color.FromArgb((int)TextColour);
-        return SwarmInterfaceManagedImplRoot_Get(&e->ManagedSwarmInterface).Log(Verbosity, colour, text);
+        return SwarmInterfaceManagedImplRoot_Get(&self->ManagedSwarmInterface).Log(Verbosity, colour, text);
     }
 
     [System.Security.SecuritySafeCritical]

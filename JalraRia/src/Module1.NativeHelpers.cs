@@ -9,28 +9,28 @@ using JalraRia.SybeRel.SoundBankMiner;
 internal partial class Module1
 {
     // Methods
-    internal static unsafe wxWindow* GetAnimNotifyMainWindow(WxNTAnimNotifyHostWindow* e)
+    internal static unsafe wxWindow* GetAnimNotifyMainWindow(WxNTAnimNotifyHostWindow* self)
     {
         // The AnimNotify host window keeps three pointers side by side: main window at 0x1b0, host
         // panel at 0x1b4 and side window at 0x1b8. They sit 4 bytes apart, so this layout assumes
         // 4-byte pointers.
-        return *((wxWindow**) ((byte*) e + 0x1b0));
+        return *((wxWindow**) ((byte*) self + 0x1b0));
     }
 
-    internal static unsafe WxNTHostPanel* GetAnimNotifyHostPanel(WxNTAnimNotifyHostWindow* e)
+    internal static unsafe WxNTHostPanel* GetAnimNotifyHostPanel(WxNTAnimNotifyHostWindow* self)
     {
-        return *((WxNTHostPanel**) ((byte*) e + 0x1b4));
+        return *((WxNTHostPanel**) ((byte*) self + 0x1b4));
     }
 
-    internal static unsafe wxWindow* GetAnimNotifySideWindow(WxNTAnimNotifyHostWindow* e)
+    internal static unsafe wxWindow* GetAnimNotifySideWindow(WxNTAnimNotifyHostWindow* self)
     {
         // 440 is 0x1b8, the slot right after the host panel pointer.
-        return *((wxWindow**) ((byte*) e + 440));
+        return *((wxWindow**) ((byte*) self + 440));
     }
 
-    internal static unsafe void DestroyExportObjectInnerContext(FExportObjectInnerContext* e)
+    internal static unsafe void DestroyExportObjectInnerContext(FExportObjectInnerContext* self)
     {
-        DestroyExportObjectState(((ExportObjectState*) e));
+        DestroyExportObjectState(((ExportObjectState*) self));
     }
 
     internal static void CreateCameraEditor()
@@ -86,7 +86,7 @@ internal partial class Module1
     /// <summary>
     /// Unlike the graph editor, any event reaches the camera editor, whatever its type or object.
     /// </summary>
-    internal static unsafe void OnCameraEditorCallback(CameraEditorCallbackHandler* e, ECallbackEventType editorEvent, UObject* inObject)
+    internal static unsafe void OnCameraEditorCallback(CameraEditorCallbackHandler* self, ECallbackEventType editorEvent, UObject* inObject)
     {
         NTCameraEditor instance = NTCameraEditorFactory.Instance;
         if (instance != null)
@@ -95,30 +95,30 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe wxWindow* GetCameraEditorWindow(WxNTCameraEditorHostWindow* e)
+    internal static unsafe wxWindow* GetCameraEditorWindow(WxNTCameraEditorHostWindow* self)
     {
         // The camera editor host window is itself the wxWindow, so the pointer is returned as is
         // with no field read.
-        return (wxWindow*) e;
+        return (wxWindow*) self;
     }
 
-    internal static unsafe WxNTHostPanel* GetCameraEditorHostPanel(WxNTCameraEditorHostWindow* e)
+    internal static unsafe WxNTHostPanel* GetCameraEditorHostPanel(WxNTCameraEditorHostWindow* self)
     {
         // The camera host stores its panel pointer at 0x1ac, which is 4 bytes past the host window
         // id that GetHostWindowId reads at 0x1a8.
-        return *((WxNTHostPanel**) ((byte*) e + 0x1ac));
+        return *((WxNTHostPanel**) ((byte*) self + 0x1ac));
     }
 
-    internal static unsafe int GetCallbackHandlerEditorId(NTExternalCallbackHandler* e)
+    internal static unsafe int GetCallbackHandlerEditorId(NTExternalCallbackHandler* self)
     {
         // The editor id sits at offset 4 of every external callback handler. OnGraphEditorCallback
         // reads the same slot, so keep the two in step.
-        return *((int*) ((byte*) e + 4));
+        return *((int*) ((byte*) self + 4));
     }
 
-    internal static unsafe int GetHostWindowId(WxNTHostWindow* e)
+    internal static unsafe int GetHostWindowId(WxNTHostWindow* self)
     {
-        return *((int*) ((byte*) e + 0x1a8));
+        return *((int*) ((byte*) self + 0x1a8));
     }
 
     internal static unsafe void SetPropertyWindowObjectArray(WxPropertyWindowHost* propertyWindow, ObjectSelection* actualObjectSelection)
@@ -126,14 +126,14 @@ internal partial class Module1
         SetPropertyWindowObjects(propertyWindow, actualObjectSelection, 1u);
     }
 
-    internal static unsafe void OnGraphEditorCallback(NTGraphEditorCallbackHandler* e, ECallbackEventType editorEvent, UObject* inObject)
+    internal static unsafe void OnGraphEditorCallback(NTGraphEditorCallbackHandler* self, ECallbackEventType editorEvent, UObject* inObject)
     {
         // Only property changes are forwarded to graph editors. Every other event type is ignored.
         if (editorEvent == ECallbackEventType.CALLBACK_ObjectPropertyChanged)
         {
             // Offset 4 holds the editor id, which is used to find which graph editor instance the
             // event belongs to. If that editor has already been destroyed, the event is dropped.
-            Editor editor = EditorFactory.FindInstance(*((int*) ((byte*) e + 4)));
+            Editor editor = EditorFactory.FindInstance(*((int*) ((byte*) self + 4)));
             if (editor != null)
             {
                 editor.OnDataChangedExternally(inObject);
@@ -141,11 +141,11 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void DestroyObjectDuplicationParameters(FObjectDuplicationParameters* e)
+    internal static unsafe void DestroyObjectDuplicationParameters(FObjectDuplicationParameters* self)
     {
         // The duplication state begins 40 bytes into the parameters block. Only that part is torn
         // down here.
-        DestroyDuplicationState(((DuplicationState*) ((byte*) e + 40)));
+        DestroyDuplicationState(((DuplicationState*) ((byte*) self + 40)));
     }
 
     internal static void OnHostWindowDestroyedCallbackGraphEditor(int editorId)
@@ -155,32 +155,32 @@ internal partial class Module1
         EditorFactory.DestroyInstance(editorId);
     }
 
-    internal static unsafe void* DeleteSelectionElement(ObjectSelectionSet.FElement* e, uint r)
+    internal static unsafe void* DeleteSelectionElement(ObjectSelectionSet.FElement* self, uint flags)
     {
-        DestroyObjectSelection((ObjectSelection*) ((byte*) e + 4));
-        // The low bit of r asks for the storage to be freed as well. When it is clear, the object
-        // is only torn down in place and its memory belongs to the caller. e is returned either
-        // way.
-        if ((r & 1) != 0)
+        DestroyObjectSelection((ObjectSelection*) ((byte*) self + 4));
+        // The low bit of flags asks for the storage to be freed as well. When it is clear, the
+        // object is only torn down in place and its memory belongs to the caller. self is returned
+        // either way.
+        if ((flags & 1) != 0)
         {
-            delete(e);
+            delete(self);
         }
-        return e;
+        return self;
     }
 
     [SpecialName]
-    internal static unsafe FNTLeaderboardResult* AssignLeaderboardResult(FNTLeaderboardResult* e, FNTLeaderboardResult* r)
+    internal static unsafe FNTLeaderboardResult* AssignLeaderboardResult(FNTLeaderboardResult* self, FNTLeaderboardResult* source)
     {
-        *((int*) e) = (*((int*) r));
-        *((byte*) e + 4) = (*((byte*) r + 4));
-        *((int*) ((byte*) e + 8)) = (*((int*) ((byte*) r + 8)));
-        *((int*) ((byte*) e + 12)) = (*((int*) ((byte*) r + 12)));
-        *((int*) ((byte*) e + 0x10)) = (*((int*) ((byte*) r + 0x10)));
+        *((int*) self) = (*((int*) source));
+        *((byte*) self + 4) = (*((byte*) source + 4));
+        *((int*) ((byte*) self + 8)) = (*((int*) ((byte*) source + 8)));
+        *((int*) ((byte*) self + 12)) = (*((int*) ((byte*) source + 12)));
+        *((int*) ((byte*) self + 0x10)) = (*((int*) ((byte*) source + 0x10)));
         // Entries at offset 20 go through CopyLeaderboardEntries instead of a raw copy, so that
-        // the entry list is copied by its own helper rather than duplicated byte by byte. e is
+        // the entry list is copied by its own helper rather than duplicated byte by byte. self is
         // returned to allow chained assignment.
-        CopyLeaderboardEntries((LeaderboardEntries*) ((byte*) e + 20), (LeaderboardEntries*) ((byte*) r + 20));
-        return e;
+        CopyLeaderboardEntries((LeaderboardEntries*) ((byte*) self + 20), (LeaderboardEntries*) ((byte*) source + 20));
+        return self;
     }
 
     internal static VectorRegister VectorZero, VectorOne, Vector0001, VectorTinyThreshold, VectorHundredth, VectorNegateW,
@@ -327,51 +327,51 @@ internal partial class Module1
         return -1;
     }
 
-    internal static unsafe wxWindow* GetGraphEditorMainWindow(WxNTGraphEditorHostWindow* e)
+    internal static unsafe wxWindow* GetGraphEditorMainWindow(WxNTGraphEditorHostWindow* self)
     {
         // The graph editor host orders its slots differently from the AnimNotify host: host panel
         // at 0x1b0, main window at 0x1b4 and property window at 0x1b8. Do not copy offsets between
         // the two.
-        return *((wxWindow**) ((byte*) e + 0x1b4));
+        return *((wxWindow**) ((byte*) self + 0x1b4));
     }
 
-    internal static unsafe WxNTHostPanel* GetGraphEditorHostPanel(WxNTGraphEditorHostWindow* e)
+    internal static unsafe WxNTHostPanel* GetGraphEditorHostPanel(WxNTGraphEditorHostWindow* self)
     {
-        return *((WxNTHostPanel**) ((byte*) e + 0x1b0));
+        return *((WxNTHostPanel**) ((byte*) self + 0x1b0));
     }
 
-    internal static unsafe WxPropertyWindowHost* GetGraphEditorPropertyWindow(WxNTGraphEditorHostWindow* e)
+    internal static unsafe WxPropertyWindowHost* GetGraphEditorPropertyWindow(WxNTGraphEditorHostWindow* self)
     {
-        return *((WxPropertyWindowHost**) ((byte*) e + 440));
+        return *((WxPropertyWindowHost**) ((byte*) self + 440));
     }
 
-    internal static unsafe void SerializeGraphEditorHostWindow(WxNTGraphEditorHostWindow* e, FArchive* ar)
+    internal static unsafe void SerializeGraphEditorHostWindow(WxNTGraphEditorHostWindow* self, FArchive* ar)
     {
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool GetTestResultsFlag(UnitTest.TestResults* e)
+    internal static unsafe bool GetTestResultsFlag(UnitTest.TestResults* self)
     {
         // The result flag is the single byte at 0x10, and any nonzero value counts as true.
-        return *((byte*) e + 0x10) != 0;
+        return *((byte*) self + 0x10) != 0;
     }
 
-    internal static unsafe INTGraphEditor_Node_Interface* StubGraphGetRootNode(StubActualGraph* e)
+    internal static unsafe INTGraphEditor_Node_Interface* StubGraphGetRootNode(StubActualGraph* self)
     {
         // The root node pointer sits at offset 20 of the stub graph, and the setter below writes
         // that same slot.
-        return *((INTGraphEditor_Node_Interface**) ((byte*) e + 20));
+        return *((INTGraphEditor_Node_Interface**) ((byte*) self + 20));
     }
 
-    internal static unsafe void StubGraphSetRootNode(StubActualGraph* e, INTGraphEditor_Node_Interface* node)
+    internal static unsafe void StubGraphSetRootNode(StubActualGraph* self, INTGraphEditor_Node_Interface* node)
     {
-        *((INTGraphEditor_Node_Interface**) ((byte*) e + 20)) = node;
+        *((INTGraphEditor_Node_Interface**) ((byte*) self + 20)) = node;
     }
 
-    internal static unsafe void StubGraphGetNodes(StubActualGraph* e, StubNodeList* nodesOut)
+    internal static unsafe void StubGraphGetNodes(StubActualGraph* self, StubNodeList* nodesOut)
     {
         int index = 0;
-        StubNodeList* nodesIn = (StubNodeList*) ((byte*) e + 8);
+        StubNodeList* nodesIn = (StubNodeList*) ((byte*) self + 8);
         // The loop body is guarded, so an empty source adds nothing. Nodes are appended, so
         // anything already in nodesOut is kept. The count is read again on every pass.
         if (0 < StubNodeListCount(nodesIn))
@@ -385,26 +385,26 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void StubGraphClearNodes(StubActualGraph* e)
+    internal static unsafe void StubGraphClearNodes(StubActualGraph* self)
     {
-        StubNodeListEmpty(((StubNodeList*) ((byte*) e + 8)), 0);
+        StubNodeListEmpty(((StubNodeList*) ((byte*) self + 8)), 0);
     }
 
-    internal static unsafe UObject* StubGraphGetObject(StubActualGraph* e)
+    internal static unsafe UObject* StubGraphGetObject(StubActualGraph* self)
     {
         // Graph, node and link stubs all keep their backing UObject at offset 4.
-        return *((UObject**) ((byte*) e + 4));
+        return *((UObject**) ((byte*) self + 4));
     }
 
-    internal static unsafe UClass* StubNodeGetClass(StubActualNode* e)
+    internal static unsafe UClass* StubNodeGetClass(StubActualNode* self)
     {
         return null;
     }
 
-    internal static unsafe void StubNodeGetLinks(StubActualNode* e, StubLinkList* linksOut)
+    internal static unsafe void StubNodeGetLinks(StubActualNode* self, StubLinkList* linksOut)
     {
         int index = 0;
-        StubLinkList* linksIn = (StubLinkList*) ((byte*) e + 8);
+        StubLinkList* linksIn = (StubLinkList*) ((byte*) self + 8);
         // Same rule as for graph nodes: an empty link list adds nothing, and existing entries in
         // linksOut stay.
         if (0 < StubLinkListCount(linksIn))
@@ -418,70 +418,70 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void StubNodeClearLinks(StubActualNode* e)
+    internal static unsafe void StubNodeClearLinks(StubActualNode* self)
     {
-        StubLinkListEmpty(((StubLinkList*) ((byte*) e + 8)), 0);
+        StubLinkListEmpty(((StubLinkList*) ((byte*) self + 8)), 0);
     }
 
-    internal static unsafe float StubNodeGetX(StubActualNode* e)
+    internal static unsafe float StubNodeGetX(StubActualNode* self)
     {
         // X is the float at offset 20 and Y is the float at offset 24. The getters and setters
         // must use the same offsets.
-        return *((float*) ((byte*) e + 20));
+        return *((float*) ((byte*) self + 20));
     }
 
-    internal static unsafe float StubNodeGetY(StubActualNode* e)
+    internal static unsafe float StubNodeGetY(StubActualNode* self)
     {
-        return *((float*) ((byte*) e + 0x18));
+        return *((float*) ((byte*) self + 0x18));
     }
 
-    internal static unsafe void StubNodeSetX(StubActualNode* e, float x)
+    internal static unsafe void StubNodeSetX(StubActualNode* self, float x)
     {
-        *((float*) ((byte*) e + 20)) = x;
+        *((float*) ((byte*) self + 20)) = x;
     }
 
-    internal static unsafe void StubNodeSetY(StubActualNode* e, float y)
+    internal static unsafe void StubNodeSetY(StubActualNode* self, float y)
     {
-        *((float*) ((byte*) e + 0x18)) = y;
+        *((float*) ((byte*) self + 0x18)) = y;
     }
 
-    internal static unsafe void StubNodeSetFriendlyName(StubActualNode* e, FString* friendlyName)
+    internal static unsafe void StubNodeSetFriendlyName(StubActualNode* self, FString* friendlyName)
     {
         // The name is assigned through AssignString into the FString at 0x1c, not by copying the
         // pointer.
-        AssignString(((FString*) ((byte*) e + 0x1c)), friendlyName);
+        AssignString(((FString*) ((byte*) self + 0x1c)), friendlyName);
     }
 
-    internal static unsafe void StubNodeSetGroupName(StubActualNode* e, FString* groupName)
+    internal static unsafe void StubNodeSetGroupName(StubActualNode* self, FString* groupName)
     {
         // The group name is the FString at offset 40, which lies after the friendly name at 0x1c.
-        AssignString(((FString*) ((byte*) e + 40)), groupName);
+        AssignString(((FString*) ((byte*) self + 40)), groupName);
     }
 
-    internal static unsafe UObject* StubNodeGetObject(StubActualNode* e)
+    internal static unsafe UObject* StubNodeGetObject(StubActualNode* self)
     {
-        return *((UObject**) ((byte*) e + 4));
+        return *((UObject**) ((byte*) self + 4));
     }
 
-    internal static unsafe INTGraphEditor_Node_Interface* StubLinkGetTarget(StubActualLink* e)
+    internal static unsafe INTGraphEditor_Node_Interface* StubLinkGetTarget(StubActualLink* self)
     {
         // The link target is at offset 8 of the link stub, the same place the setter writes.
-        return *((INTGraphEditor_Node_Interface**) ((byte*) e + 8));
+        return *((INTGraphEditor_Node_Interface**) ((byte*) self + 8));
     }
 
-    internal static unsafe void StubLinkSetTarget(StubActualLink* e, INTGraphEditor_Node_Interface* target)
+    internal static unsafe void StubLinkSetTarget(StubActualLink* self, INTGraphEditor_Node_Interface* target)
     {
-        *((INTGraphEditor_Node_Interface**) ((byte*) e + 8)) = target;
+        *((INTGraphEditor_Node_Interface**) ((byte*) self + 8)) = target;
     }
 
-    internal static unsafe void StubLinkSetFriendlyName(StubActualLink* e, FString* friendlyName)
+    internal static unsafe void StubLinkSetFriendlyName(StubActualLink* self, FString* friendlyName)
     {
-        AssignString(((FString*) ((byte*) e + 0x18)), friendlyName);
+        AssignString(((FString*) ((byte*) self + 0x18)), friendlyName);
     }
 
-    internal static unsafe UObject* StubLinkGetObject(StubActualLink* e)
+    internal static unsafe UObject* StubLinkGetObject(StubActualLink* self)
     {
-        return *((UObject**) ((byte*) e + 4));
+        return *((UObject**) ((byte*) self + 4));
     }
 
     internal static void _RegisterNativeUnitTest_NTGraphEditor_Editor_Tests()
@@ -492,196 +492,196 @@ internal partial class Module1
     /// Each test fixture pair is torn down separately. The test object goes through DestroyTest,
     /// and its helper goes through the fixture-specific destroyer.
     /// </summary>
-    internal static unsafe void DestroyDuplicateGraphObjectsTest(NTGraphEditor_Editor_Tests.TestNTGraphEditor_Editor_TestFixtureDuplicateGraphObjects* e)
+    internal static unsafe void DestroyDuplicateGraphObjectsTest(NTGraphEditor_Editor_Tests.TestNTGraphEditor_Editor_TestFixtureDuplicateGraphObjects* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyDuplicateGraphObjectsTestHelper(NTGraphEditor_Editor_Tests.NTGraphEditor_Editor_TestFixtureDuplicateGraphObjectsHelper* e)
+    internal static unsafe void DestroyDuplicateGraphObjectsTestHelper(NTGraphEditor_Editor_Tests.NTGraphEditor_Editor_TestFixtureDuplicateGraphObjectsHelper* self)
     {
-        DestroyEditorTestFixture((NTGraphEditor_Editor_TestFixture*) e);
+        DestroyEditorTestFixture((NTGraphEditor_Editor_TestFixture*) self);
     }
 
     internal static void _RegisterNativeUnitTest_NTGraphEditor_Graph_Tests()
     {
     }
 
-    internal static unsafe void DestroyGraphNameTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureName_MatchesActualGraphName* e)
+    internal static unsafe void DestroyGraphNameTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureName_MatchesActualGraphName* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyGraphNameTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureName_MatchesActualGraphNameHelper* e)
+    internal static unsafe void DestroyGraphNameTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureName_MatchesActualGraphNameHelper* self)
     {
-        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyGraphActualInterfaceTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureActualGraphInterface_MatchesArgumentPassedToConstructor* e)
+    internal static unsafe void DestroyGraphActualInterfaceTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureActualGraphInterface_MatchesArgumentPassedToConstructor* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyGraphActualInterfaceTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureActualGraphInterface_MatchesArgumentPassedToConstructorHelper* e)
+    internal static unsafe void DestroyGraphActualInterfaceTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureActualGraphInterface_MatchesArgumentPassedToConstructorHelper* self)
     {
-        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyGraphActualObjectTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureActualGraphObject_MatchesArgumentPassedToConstructor* e)
+    internal static unsafe void DestroyGraphActualObjectTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureActualGraphObject_MatchesArgumentPassedToConstructor* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyGraphActualObjectTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureActualGraphObject_MatchesArgumentPassedToConstructorHelper* e)
+    internal static unsafe void DestroyGraphActualObjectTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureActualGraphObject_MatchesArgumentPassedToConstructorHelper* self)
     {
-        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyGraphNodesPopulatedTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureNodes_PopulatedFromActualGraphInterfacesNodesCollection* e)
+    internal static unsafe void DestroyGraphNodesPopulatedTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureNodes_PopulatedFromActualGraphInterfacesNodesCollection* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyGraphNodesPopulatedTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureNodes_PopulatedFromActualGraphInterfacesNodesCollectionHelper* e)
+    internal static unsafe void DestroyGraphNodesPopulatedTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureNodes_PopulatedFromActualGraphInterfacesNodesCollectionHelper* self)
     {
-        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyGraphDuplicateNodeTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureNodes_DuplicateNodeInSourceList_OnlyContainsDuplicatedNodeOnce* e)
+    internal static unsafe void DestroyGraphDuplicateNodeTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureNodes_DuplicateNodeInSourceList_OnlyContainsDuplicatedNodeOnce* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyGraphDuplicateNodeTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureNodes_DuplicateNodeInSourceList_OnlyContainsDuplicatedNodeOnceHelper* e)
+    internal static unsafe void DestroyGraphDuplicateNodeTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureNodes_DuplicateNodeInSourceList_OnlyContainsDuplicatedNodeOnceHelper* self)
     {
-        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyGraphConvertTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureConvert* e)
+    internal static unsafe void DestroyGraphConvertTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureConvert* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyGraphConvertTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureConvertHelper* e)
+    internal static unsafe void DestroyGraphConvertTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureConvertHelper* self)
     {
-        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyGraphRootNodeGetTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureRootNodeGet* e)
+    internal static unsafe void DestroyGraphRootNodeGetTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureRootNodeGet* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyGraphRootNodeGetTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureRootNodeGetHelper* e)
+    internal static unsafe void DestroyGraphRootNodeGetTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureRootNodeGetHelper* self)
     {
-        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyGraphRootNodeSetTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureRootNodeSet* e)
+    internal static unsafe void DestroyGraphRootNodeSetTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureRootNodeSet* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyGraphRootNodeSetTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureRootNodeSetHelper* e)
+    internal static unsafe void DestroyGraphRootNodeSetTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureRootNodeSetHelper* self)
     {
-        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyGraphAddLinkToListTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureAddLink_AddsLinkToLinksList* e)
+    internal static unsafe void DestroyGraphAddLinkToListTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureAddLink_AddsLinkToLinksList* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyGraphAddLinkToListTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureAddLink_AddsLinkToLinksListHelper* e)
+    internal static unsafe void DestroyGraphAddLinkToListTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureAddLink_AddsLinkToLinksListHelper* self)
     {
-        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyGraphAddLinkToSourceNodeTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureAddLink_AddsLinkToSourceNodesLinksList* e)
+    internal static unsafe void DestroyGraphAddLinkToSourceNodeTest(NTGraphEditor_Graph_Tests.TestNTGraphEditor_Graph_TestFixtureAddLink_AddsLinkToSourceNodesLinksList* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyGraphAddLinkToSourceNodeTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureAddLink_AddsLinkToSourceNodesLinksListHelper* e)
+    internal static unsafe void DestroyGraphAddLinkToSourceNodeTestHelper(NTGraphEditor_Graph_Tests.NTGraphEditor_Graph_TestFixtureAddLink_AddsLinkToSourceNodesLinksListHelper* self)
     {
-        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) e);
+        DestroyGraphTestFixture((NTGraphEditor_Graph_TestFixture*) self);
     }
 
     internal static void _RegisterNativeUnitTest_NTGraphEditor_Link_Tests()
     {
     }
 
-    internal static unsafe void DestroyLinkSourceTest(NTGraphEditor_Link_Tests.TestNTGraphEditor_Link_TestFixtureSource_MatchesArgumentGivenInConstructor* e)
+    internal static unsafe void DestroyLinkSourceTest(NTGraphEditor_Link_Tests.TestNTGraphEditor_Link_TestFixtureSource_MatchesArgumentGivenInConstructor* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyLinkSourceTestHelper(NTGraphEditor_Link_Tests.NTGraphEditor_Link_TestFixtureSource_MatchesArgumentGivenInConstructorHelper* e)
+    internal static unsafe void DestroyLinkSourceTestHelper(NTGraphEditor_Link_Tests.NTGraphEditor_Link_TestFixtureSource_MatchesArgumentGivenInConstructorHelper* self)
     {
-        DestroyLinkTestFixture((NTGraphEditor_Link_TestFixture*) e);
+        DestroyLinkTestFixture((NTGraphEditor_Link_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyLinkTargetTest(NTGraphEditor_Link_Tests.TestNTGraphEditor_Link_TestFixtureTarget_MatchesArgumentGivenInConstructor* e)
+    internal static unsafe void DestroyLinkTargetTest(NTGraphEditor_Link_Tests.TestNTGraphEditor_Link_TestFixtureTarget_MatchesArgumentGivenInConstructor* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyLinkTargetTestHelper(NTGraphEditor_Link_Tests.NTGraphEditor_Link_TestFixtureTarget_MatchesArgumentGivenInConstructorHelper* e)
+    internal static unsafe void DestroyLinkTargetTestHelper(NTGraphEditor_Link_Tests.NTGraphEditor_Link_TestFixtureTarget_MatchesArgumentGivenInConstructorHelper* self)
     {
-        DestroyLinkTestFixture((NTGraphEditor_Link_TestFixture*) e);
+        DestroyLinkTestFixture((NTGraphEditor_Link_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyLinkActualInterfaceTest(NTGraphEditor_Link_Tests.TestNTGraphEditor_Link_TestFixtureActualLinkInterface_MatchesArgumentGivenInConstructor* e)
+    internal static unsafe void DestroyLinkActualInterfaceTest(NTGraphEditor_Link_Tests.TestNTGraphEditor_Link_TestFixtureActualLinkInterface_MatchesArgumentGivenInConstructor* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyLinkActualInterfaceTestHelper(NTGraphEditor_Link_Tests.NTGraphEditor_Link_TestFixtureActualLinkInterface_MatchesArgumentGivenInConstructorHelper* e)
+    internal static unsafe void DestroyLinkActualInterfaceTestHelper(NTGraphEditor_Link_Tests.NTGraphEditor_Link_TestFixtureActualLinkInterface_MatchesArgumentGivenInConstructorHelper* self)
     {
-        DestroyLinkTestFixture((NTGraphEditor_Link_TestFixture*) e);
+        DestroyLinkTestFixture((NTGraphEditor_Link_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyLinkActualObjectTest(NTGraphEditor_Link_Tests.TestNTGraphEditor_Link_TestFixtureActualLinkObject_MatchesArgumentGivenInConstructor* e)
+    internal static unsafe void DestroyLinkActualObjectTest(NTGraphEditor_Link_Tests.TestNTGraphEditor_Link_TestFixtureActualLinkObject_MatchesArgumentGivenInConstructor* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyLinkActualObjectTestHelper(NTGraphEditor_Link_Tests.NTGraphEditor_Link_TestFixtureActualLinkObject_MatchesArgumentGivenInConstructorHelper* e)
+    internal static unsafe void DestroyLinkActualObjectTestHelper(NTGraphEditor_Link_Tests.NTGraphEditor_Link_TestFixtureActualLinkObject_MatchesArgumentGivenInConstructorHelper* self)
     {
-        DestroyLinkTestFixture((NTGraphEditor_Link_TestFixture*) e);
+        DestroyLinkTestFixture((NTGraphEditor_Link_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyLinkEqualsTest(NTGraphEditor_Link_Tests.TestNTGraphEditor_Link_TestFixtureEquals* e)
+    internal static unsafe void DestroyLinkEqualsTest(NTGraphEditor_Link_Tests.TestNTGraphEditor_Link_TestFixtureEquals* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyLinkEqualsTestHelper(NTGraphEditor_Link_Tests.NTGraphEditor_Link_TestFixtureEqualsHelper* e)
+    internal static unsafe void DestroyLinkEqualsTestHelper(NTGraphEditor_Link_Tests.NTGraphEditor_Link_TestFixtureEqualsHelper* self)
     {
-        DestroyLinkTestFixture((NTGraphEditor_Link_TestFixture*) e);
+        DestroyLinkTestFixture((NTGraphEditor_Link_TestFixture*) self);
     }
 
     internal static void _RegisterNativeUnitTest_NTGraphEditor_Node_Tests()
     {
     }
 
-    internal static unsafe void DestroyNodeFriendlyNameGetterTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureFriendlyName_GetterReturnsActualObjectFriendlyName* e)
+    internal static unsafe void DestroyNodeFriendlyNameGetterTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureFriendlyName_GetterReturnsActualObjectFriendlyName* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyNodeFriendlyNameGetterTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureFriendlyName_GetterReturnsActualObjectFriendlyNameHelper* e)
+    internal static unsafe void DestroyNodeFriendlyNameGetterTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureFriendlyName_GetterReturnsActualObjectFriendlyNameHelper* self)
     {
-        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyNodeFriendlyNameSetterTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureFriendlyName_SetterSetsActualObjectFriendlyName* e)
+    internal static unsafe void DestroyNodeFriendlyNameSetterTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureFriendlyName_SetterSetsActualObjectFriendlyName* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyNodeFriendlyNameSetterTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureFriendlyName_SetterSetsActualObjectFriendlyNameHelper* e)
+    internal static unsafe void DestroyNodeFriendlyNameSetterTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureFriendlyName_SetterSetsActualObjectFriendlyNameHelper* self)
     {
-        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) self);
     }
 
     internal static void InitNodeTestsFlag()
@@ -689,134 +689,134 @@ internal partial class Module1
         NodeTestsFlag = true;
     }
 
-    internal static unsafe void DestroyNodeFriendlyNameChangedTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureFriendlyName_SetterFiresFriendlyNameChangedAction* e)
+    internal static unsafe void DestroyNodeFriendlyNameChangedTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureFriendlyName_SetterFiresFriendlyNameChangedAction* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyNodeFriendlyNameChangedTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureFriendlyName_SetterFiresFriendlyNameChangedActionHelper* e)
+    internal static unsafe void DestroyNodeFriendlyNameChangedTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureFriendlyName_SetterFiresFriendlyNameChangedActionHelper* self)
     {
-        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyNodeGroupNameGetterTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureGroupName_GetterReturnsActualObjectGroupName* e)
+    internal static unsafe void DestroyNodeGroupNameGetterTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureGroupName_GetterReturnsActualObjectGroupName* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyNodeGroupNameGetterTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureGroupName_GetterReturnsActualObjectGroupNameHelper* e)
+    internal static unsafe void DestroyNodeGroupNameGetterTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureGroupName_GetterReturnsActualObjectGroupNameHelper* self)
     {
-        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyNodeGroupNameSetterTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureGroupName_SetterSetsActualObjectGroupName* e)
+    internal static unsafe void DestroyNodeGroupNameSetterTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureGroupName_SetterSetsActualObjectGroupName* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyNodeGroupNameSetterTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureGroupName_SetterSetsActualObjectGroupNameHelper* e)
+    internal static unsafe void DestroyNodeGroupNameSetterTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureGroupName_SetterSetsActualObjectGroupNameHelper* self)
     {
-        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyNodeEqualsTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureEquals* e)
+    internal static unsafe void DestroyNodeEqualsTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureEquals* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyNodeEqualsTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureEqualsHelper* e)
+    internal static unsafe void DestroyNodeEqualsTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureEqualsHelper* self)
     {
-        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyNodeLinksTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureLinks* e)
+    internal static unsafe void DestroyNodeLinksTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureLinks* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyNodeLinksTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureLinksHelper* e)
+    internal static unsafe void DestroyNodeLinksTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureLinksHelper* self)
     {
-        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyNodeFindDescendantsTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureFindDescendants* e)
+    internal static unsafe void DestroyNodeFindDescendantsTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureFindDescendants* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyNodeFindDescendantsTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureFindDescendantsHelper* e)
+    internal static unsafe void DestroyNodeFindDescendantsTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureFindDescendantsHelper* self)
     {
-        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyNodeXTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureX_GetsAndSetsAcualNodeX* e)
+    internal static unsafe void DestroyNodeXTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureX_GetsAndSetsAcualNodeX* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyNodeXTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureX_GetsAndSetsAcualNodeXHelper* e)
+    internal static unsafe void DestroyNodeXTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureX_GetsAndSetsAcualNodeXHelper* self)
     {
-        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) self);
     }
 
-    internal static unsafe void DestroyNodeYTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureY_GetsAndSetsAcualNodeX* e)
+    internal static unsafe void DestroyNodeYTest(NTGraphEditor_Node_Tests.TestNTGraphEditor_Node_TestFixtureY_GetsAndSetsAcualNodeX* self)
     {
-        DestroyTest((UnitTest.Test*) e);
+        DestroyTest((UnitTest.Test*) self);
     }
 
-    internal static unsafe void DestroyNodeYTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureY_GetsAndSetsAcualNodeXHelper* e)
+    internal static unsafe void DestroyNodeYTestHelper(NTGraphEditor_Node_Tests.NTGraphEditor_Node_TestFixtureY_GetsAndSetsAcualNodeXHelper* self)
     {
-        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) e);
+        DestroyNodeTestFixture((NTGraphEditor_Node_TestFixture*) self);
     }
 
-    internal static unsafe uint InitMassiveLodsPage(NTMassiveLodsPage* e, WxNTMassiveLodsPageHost* InParentHost, HWND__* InParentWindowHandle)
+    internal static unsafe uint InitMassiveLodsPage(NTMassiveLodsPage* self, WxNTMassiveLodsPageHost* InParentHost, HWND__* InParentWindowHandle)
     {
-        msclr.MassiveLodsPageRoot* massiveLodsPagePtr = (msclr.MassiveLodsPageRoot*) ((byte*) e + 4);
+        msclr.MassiveLodsPageRoot* massiveLodsPagePtr = (msclr.MassiveLodsPageRoot*) ((byte*) self + 4);
         // The managed page wrapper has to be stored in the root at offset 4 before
         // GetMassiveLodsPage can resolve it. The value returned is whatever the page's own init
         // returns.
-        SetMassiveLodsPageRoot(massiveLodsPagePtr, new MNTMassiveLodsPage(e));
+        SetMassiveLodsPageRoot(massiveLodsPagePtr, new MNTMassiveLodsPage(self));
         return GetMassiveLodsPage((MassiveLodsPageHandle*) massiveLodsPagePtr).InitMassiveLodsPage(InParentHost, InParentWindowHandle);
     }
 
-    internal static unsafe void ShowMassiveLodsPage(NTMassiveLodsPage* e, uint bShow)
+    internal static unsafe void ShowMassiveLodsPage(NTMassiveLodsPage* self, uint bShow)
     {
         // These are Win32 ShowWindow codes: 5 shows the window and 0 hides it. Any nonzero bShow
         // counts as show, so 2 behaves like 1.
         int nCmdShow = bShow != 0 ? 5 : 0;
-        ShowWindow(GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).GetWindowHandle(), nCmdShow);
+        ShowWindow(GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) self + 4)).GetWindowHandle(), nCmdShow);
     }
 
-    internal static unsafe void RefreshMassiveLodsPage(NTMassiveLodsPage* e)
+    internal static unsafe void RefreshMassiveLodsPage(NTMassiveLodsPage* self)
     {
-        GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).Refresh();
+        GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) self + 4)).Refresh();
     }
 
-    internal static unsafe void RefreshAllMassiveLodsPage(NTMassiveLodsPage* e)
+    internal static unsafe void RefreshAllMassiveLodsPage(NTMassiveLodsPage* self)
     {
-        GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).RefreshAll();
+        GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) self + 4)).RefreshAll();
     }
 
-    internal static unsafe void ResizeMassiveLodsPage(NTMassiveLodsPage* e, HWND__* hWndParent, int x, int y, int Width, int Height)
+    internal static unsafe void ResizeMassiveLodsPage(NTMassiveLodsPage* self, HWND__* hWndParent, int x, int y, int Width, int Height)
     {
-        GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).Resize(hWndParent, x, y, Width, Height);
+        GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) self + 4)).Resize(hWndParent, x, y, Width, Height);
     }
 
-    internal static unsafe void FocusMassiveLodsPage(NTMassiveLodsPage* e)
+    internal static unsafe void FocusMassiveLodsPage(NTMassiveLodsPage* self)
     {
-        if (GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)) != null)
+        if (GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) self + 4)) != null)
         {
-            GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).SetFocus();
+            GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) self + 4)).SetFocus();
             // The page is refreshed after focus is set, so the focused page shows current data.
-            GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).Refresh();
+            GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) self + 4)).Refresh();
         }
     }
 
-    internal static unsafe void OnMassiveLodsPageCallback(NTMassiveLodsPage* e, ECallbackEventType Event)
+    internal static unsafe void OnMassiveLodsPageCallback(NTMassiveLodsPage* self, ECallbackEventType Event)
     {
-        if (GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)) != null)
+        if (GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) self + 4)) != null)
         {
-            FrameworkElement rootVisual = (FrameworkElement)GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).GetRootVisual();
+            FrameworkElement rootVisual = (FrameworkElement)GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) self + 4)).GetRootVisual();
             // Before a map loads, the whole WPF tree is disabled so the user cannot edit the page
             // while its data is being replaced. Returning here leaves it disabled until the
             // post-load event arrives.
@@ -830,7 +830,7 @@ internal partial class Module1
             if (Event == ECallbackEventType.CALLBACK_PostLoadMap)
             {
                 rootVisual.IsEnabled = true;
-                GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) e + 4)).RefreshAll();
+                GetMassiveLodsPage((MassiveLodsPageHandle*) ((byte*) self + 4)).RefreshAll();
             }
         }
     }
@@ -856,84 +856,84 @@ internal partial class Module1
         MainWindowBootstrap.Shutdown();
     }
 
-    internal static unsafe void* DeleteExportHandle(ExportHandle* e, uint r)
+    internal static unsafe void* DeleteExportHandle(ExportHandle* self, uint flags)
     {
         // This follows the same rule as DeleteSelectionElement: the releasable part is always
-        // destroyed, and the memory is freed only when bit 0 of r is set.
-        DestroyReleasable(((ReleasableBase*) e));
-        if ((r & 1) != 0)
+        // destroyed, and the memory is freed only when bit 0 of flags is set.
+        DestroyReleasable(((ReleasableBase*) self));
+        if ((flags & 1) != 0)
         {
-            delete(e);
+            delete(self);
         }
-        return e;
+        return self;
     }
 
-    internal static unsafe void DestroyExportHandle(ExportHandle* e)
+    internal static unsafe void DestroyExportHandle(ExportHandle* self)
     {
-        DestroyReleasable((ReleasableBase*) e);
+        DestroyReleasable((ReleasableBase*) self);
     }
 
-    internal static unsafe void DestroyReleasableHandle(ReleasableHandle* e)
+    internal static unsafe void DestroyReleasableHandle(ReleasableHandle* self)
     {
-        DestroyReleasable((ReleasableBase*) e);
+        DestroyReleasable((ReleasableBase*) self);
     }
 
-    internal static unsafe void DestroyReleasableReference(ReleasableReference* e)
+    internal static unsafe void DestroyReleasableReference(ReleasableReference* self)
     {
-        DestroyReleasable((ReleasableBase*) e);
+        DestroyReleasable((ReleasableBase*) self);
     }
 
-    internal static unsafe void* DeleteResourceHandle(ResourceHandle* e, uint r)
+    internal static unsafe void* DeleteResourceHandle(ResourceHandle* self, uint flags)
     {
-        // The resource base is destroyed first, and the block is freed only when bit 0 of r is
+        // The resource base is destroyed first, and the block is freed only when bit 0 of flags is
         // set. Freeing before destroying would run teardown on released memory.
-        DestroyReleasableResource(((ReleasableResourceBase*) e));
-        if ((r & 1) != 0)
+        DestroyReleasableResource(((ReleasableResourceBase*) self));
+        if ((flags & 1) != 0)
         {
-            delete(e);
+            delete(self);
         }
-        return e;
+        return self;
     }
 
-    internal static unsafe void DestroyResourceHandle(ResourceHandle* e)
+    internal static unsafe void DestroyResourceHandle(ResourceHandle* self)
     {
-        DestroyReleasableResource((ReleasableResourceBase*) e);
+        DestroyReleasableResource((ReleasableResourceBase*) self);
     }
 
-    internal static unsafe void DestroyResourceReference(ResourceReference* e)
+    internal static unsafe void DestroyResourceReference(ResourceReference* self)
     {
-        DestroyReleasableResource((ReleasableResourceBase*) e);
+        DestroyReleasableResource((ReleasableResourceBase*) self);
     }
 
-    internal static unsafe void DestroyResourcePointer(ResourcePointer* e)
+    internal static unsafe void DestroyResourcePointer(ResourcePointer* self)
     {
-        DestroyReleasableResource((ReleasableResourceBase*) e);
+        DestroyReleasableResource((ReleasableResourceBase*) self);
     }
 
-    internal static unsafe msclr.MassiveLodsPageRoot* InitMassiveLodsPageRoot(msclr.MassiveLodsPageRoot* e, MNTMassiveLodsPage page)
+    internal static unsafe msclr.MassiveLodsPageRoot* InitMassiveLodsPageRoot(msclr.MassiveLodsPageRoot* self, MNTMassiveLodsPage page)
     {
         // The GCHandle keeps the managed page alive while native memory holds it, because the
         // collector cannot see native pointers. Its IntPtr is written into the first pointer-sized
-        // slot of e. The handle stays allocated until someone frees it explicitly.
+        // slot of self. The handle stays allocated until someone frees it explicitly.
         GCHandle handle = GCHandle.Alloc(page);
-        *(void**) e = GCHandle.ToIntPtr(handle).ToPointer();
-        return e;
+        *(void**) self = GCHandle.ToIntPtr(handle).ToPointer();
+        return self;
     }
 
-    internal static unsafe msclr.MassiveLodsPageRoot* AssignMassiveLodsPageRoot(msclr.MassiveLodsPageRoot* e, MNTMassiveLodsPage page)
+    internal static unsafe msclr.MassiveLodsPageRoot* AssignMassiveLodsPageRoot(msclr.MassiveLodsPageRoot* self, MNTMassiveLodsPage page)
     {
-        return SetMassiveLodsPageRoot(e, page);
+        return SetMassiveLodsPageRoot(self, page);
     }
 
-    internal static unsafe MNTMassiveLodsPage MassiveLodsPageRootArrow(msclr.MassiveLodsPageRoot* e)
+    internal static unsafe MNTMassiveLodsPage MassiveLodsPageRootArrow(msclr.MassiveLodsPageRoot* self)
     {
         // The arrow and value accessors both resolve through the same handle, so they return the
         // same page.
-        return GetMassiveLodsPage((MassiveLodsPageHandle*) e);
+        return GetMassiveLodsPage((MassiveLodsPageHandle*) self);
     }
 
-    internal static unsafe MNTMassiveLodsPage MassiveLodsPageRootValue(msclr.MassiveLodsPageRoot* e)
+    internal static unsafe MNTMassiveLodsPage MassiveLodsPageRootValue(msclr.MassiveLodsPageRoot* self)
     {
-        return GetMassiveLodsPage((MassiveLodsPageHandle*) e);
+        return GetMassiveLodsPage((MassiveLodsPageHandle*) self);
     }
 }

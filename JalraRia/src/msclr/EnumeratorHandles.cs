@@ -44,9 +44,9 @@ namespace msclr
         /// The enumerator is released only on explicit disposal. The finalizer path touches no
         /// managed objects.
         /// </summary>
-        protected virtual void Dispose( [MarshalAs( UnmanagedType.U1 )] bool e )
+        protected virtual void Dispose( [MarshalAs( UnmanagedType.U1 )] bool disposing )
         {
-            if ( e )
+            if ( disposing )
             {
                 ReleaseHandle();
             }
@@ -90,9 +90,9 @@ namespace msclr
             return m_handle != null;
         }
 
-        protected virtual void Dispose( [MarshalAs( UnmanagedType.U1 )] bool e )
+        protected virtual void Dispose( [MarshalAs( UnmanagedType.U1 )] bool disposing )
         {
-            if ( e )
+            if ( disposing )
             {
                 ReleaseHandle();
             }
@@ -136,9 +136,9 @@ namespace msclr
             return m_handle != null;
         }
 
-        protected virtual void Dispose( [MarshalAs( UnmanagedType.U1 )] bool e )
+        protected virtual void Dispose( [MarshalAs( UnmanagedType.U1 )] bool disposing )
         {
-            if ( e )
+            if ( disposing )
             {
                 ReleaseHandle();
             }

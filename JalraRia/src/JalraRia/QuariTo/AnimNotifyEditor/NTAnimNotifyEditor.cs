@@ -218,9 +218,9 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
         /// Explicit disposal destroys the editor, while the finalizer path only finalizes it.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose( [MarshalAs( UnmanagedType.U1 )] bool e )
+        protected virtual void Dispose( [MarshalAs( UnmanagedType.U1 )] bool disposing )
         {
-            if ( e )
+            if ( disposing )
             {
                 DestroyEditor();
             }

@@ -193,7 +193,7 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose( [MarshalAs( UnmanagedType.U1 )] bool e )
+        protected virtual void Dispose( [MarshalAs( UnmanagedType.U1 )] bool disposing )
         {
             ReleaseResources();
         }

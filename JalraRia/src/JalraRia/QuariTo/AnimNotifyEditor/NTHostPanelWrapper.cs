@@ -98,9 +98,9 @@ namespace JalraRia.QuariTo.AnimNotifyEditor
 
         private delegate void ResizeCallbackManaged( int x, int y, int width, int height, int editorId );
 
-        protected virtual void Dispose( [MarshalAs( UnmanagedType.U1 )] bool e )
+        protected virtual void Dispose( [MarshalAs( UnmanagedType.U1 )] bool disposing )
         {
-            if ( e ) 
+            if ( disposing ) 
             {
                 DisposeResources();
             }
