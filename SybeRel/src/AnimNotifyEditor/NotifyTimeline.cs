@@ -13,7 +13,6 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
     using System.Collections;
     using System.ComponentModel;
     using System.Linq;
-    using System.Collections.ObjectModel;
 
     using System.Windows;
     using System.Windows.Controls;
@@ -325,9 +324,9 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             // applies it once per delta.
             if (TimelineEvents.Contains(sender as TimelineEvent))
             {
-                foreach (NotifyTimeline x in ParentLayeredTimeline.ChildTimelines.Where(x => x != this))
+                foreach (NotifyTimeline sibling in ParentLayeredTimeline.ChildTimelines.Where(x => x != this))
                 {
-                    x.HandleDragDelta(change, false);
+                    sibling.HandleDragDelta(change, false);
                 }
             }
         }
@@ -461,7 +460,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             LastIndicatedLocation = (e.GetPosition(this).X / ActualWidth) * (Maximum - Minimum);
         }
 
-        private void Timeline_TimelineEventsDragging(IEnumerable<TimelineEvent> obj)
+        private void Timeline_TimelineEventsDragging(IEnumerable<TimelineEvent> draggedEvents)
         {
             if (DragStartTimes == null)
             {
