@@ -16,7 +16,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
 
         static Timeline()
         {
-            DropTargetContextMenuProperty = DependencyProperty.Register("DropTargetContextMenu", typeof(ContextMenu), typeof(Timeline), new PropertyMetadata((PropertyChangedCallback)null));
+            DropTargetContextMenuProperty = DependencyProperty.Register("DropTargetContextMenu", typeof(ContextMenu), typeof(Timeline), new PropertyMetadata(null));
             // Registered without a default, so TickFrequency reads 0 until the first size or range
             // update.
             TickFrequencyProperty = DependencyProperty.Register("TickFrequency", typeof(double), typeof(Timeline));
@@ -42,7 +42,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
 
             this.MouseLeftButtonDown += new MouseButtonEventHandler(Timeline_MouseLeftButtonDown);
             this.MouseLeftButtonUp += new MouseButtonEventHandler(Timeline_MouseLeftButtonUp);
-            this.MouseMove += new MouseEventHandler(Timeline_MouseMouseEvent);
+            this.MouseMove += new MouseEventHandler(Timeline_MouseMove);
         }
 
         public virtual void Dispose()
@@ -61,7 +61,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             this.Drop -= new DragEventHandler(Timeline_Drop);
             this.MouseLeftButtonDown -= new MouseButtonEventHandler(Timeline_MouseLeftButtonDown);
             this.MouseLeftButtonUp -= new MouseButtonEventHandler(Timeline_MouseLeftButtonUp);
-            this.MouseMove -= new MouseEventHandler(Timeline_MouseMouseEvent);
+            this.MouseMove -= new MouseEventHandler(Timeline_MouseMove);
         }
         #endregion
 
@@ -136,7 +136,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             // any pixels beyond a whole 100 are dropped. A width below 100 still gets one tick.
             int averageNumTicks = Math.Max(1, (int)actualWidth / averageTickSpace);
 
-            var tickOverflow = (maximum - minimum) / averageNumTicks;
+            var tickSpacing = (maximum - minimum) / averageNumTicks;
 
             // Round to nearest decimal based on number of decimal places in maximum
             int numberDecimalPlaces = 0;
@@ -151,8 +151,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
                 numberDecimalPlaces++;
             }
 
-            var freq = Math.Round(tickOverflow, numberDecimalPlaces);
-            return freq;
+            return Math.Round(tickSpacing, numberDecimalPlaces);
         }
 
         /// <summary>
@@ -511,7 +510,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
         /// the slider is selected, and the pointer is not over another event. UpdateLayout makes
         /// the slider visual move within this same mouse move.
         /// </summary>
-        private void Timeline_MouseMouseEvent(object sender, MouseEventArgs e)
+        private void Timeline_MouseMove(object sender, MouseEventArgs e)
         {
             if (Track == null)
             {
@@ -895,7 +894,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             var evt = this.eventSelectionChanged;
             if (evt != null)
             {
-                evt(sender as TimelineEvent);
+                evt(timelineEvent);
             }
         }
         #endregion
@@ -960,7 +959,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             var evt = this.eventHighlightChanged;
             if (evt != null)
             {
-                evt(sender as TimelineEvent);
+                evt(timelineEvent);
             }
         }
         #endregion
