@@ -506,20 +506,20 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             {
                 // Only notify events mirror into the table. Returning inside the using still
                 // releases the synchronizer.
-                var timelineEvent_ = timelineEvent as NotifyTimelineEvent;
-                if (timelineEvent_ == null)
+                var notifyEvent = timelineEvent as NotifyTimelineEvent;
+                if (notifyEvent == null)
                 {
                     return;
                 }
 
-                var notify_ = timelineEvent_.AnimNotify;
+                var notify = notifyEvent.AnimNotify;
                 if (timelineEvent.IsSelected)
                 {
-                    NotifyTable.ItemSelector.AddToSelection(notify_);
+                    NotifyTable.ItemSelector.AddToSelection(notify);
                 }
                 else
                 {
-                    NotifyTable.ItemSelector.RemoveFromSelection(notify_);
+                    NotifyTable.ItemSelector.RemoveFromSelection(notify);
                 }
                 UpdatePropertiesWindowIfOpen();
             }
@@ -534,16 +534,16 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
 
             using (HighlightChangedSynchronizer.Use())
             {
-                var timelineEvent_ = timelineEvent as NotifyTimelineEvent;
-                if (timelineEvent_ == null)
+                var notifyEvent = timelineEvent as NotifyTimelineEvent;
+                if (notifyEvent == null)
                 {
                     return;
                 }
 
-                IAnimNotify notify_ = timelineEvent_.AnimNotify;
+                IAnimNotify notify = notifyEvent.AnimNotify;
                 if (timelineEvent.IsHighlighted)
                 {
-                    NotifyTable.ItemHighlighter.Highlighted = notify_;
+                    NotifyTable.ItemHighlighter.Highlighted = notify;
                 }
                 else
                 {
