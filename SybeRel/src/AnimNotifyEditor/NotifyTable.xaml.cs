@@ -512,13 +512,13 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
 
 			foreach (IAnimNotifyDecorator decorator in notifyListView.SelectedItems.OfType<IAnimNotifyDecorator>())
 			{
-				BaseObjectProperty downCasted = decorator.ObjectProperties[property.Name];
+				BaseObjectProperty selectedProperty = decorator.ObjectProperties[property.Name];
 				// The edited property is already first in the list, so it is skipped when its own
 				// row is selected.
-				if (downCasted != property)
+				if (selectedProperty != property)
 				{
-					targetProperties.Add(downCasted);
-					oldValues.Add(downCasted.StringValue);
+					targetProperties.Add(selectedProperty);
+					oldValues.Add(selectedProperty.StringValue);
 				}
 			}
 
@@ -541,9 +541,9 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
 			// Visibility is collected by ShortName with duplicates skipped, because the same name
 			// can be listed under several types. The result is saved at once, and then the grid is
 			// rebuilt.
-			foreach (IPropertyVisibilityItem visTreeTypeNodes in PropertyVisibilityItems)
+			foreach (IPropertyVisibilityItem visTreeTypeNode in PropertyVisibilityItems)
 			{
-				foreach (IPropertyVisibilityItem visTreeProperty in (visTreeTypeNodes as PropertyVisibilityItem_Type).Children)
+				foreach (IPropertyVisibilityItem visTreeProperty in (visTreeTypeNode as PropertyVisibilityItem_Type).Children)
 				{
 					if (visTreeProperty.IsVisible && !Settings.Default.DesiredPropertyNames.Contains(visTreeProperty.ShortName))
 					{
@@ -829,8 +829,8 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
 				}
 			}
 
-			IEnumerable<IAnimNotify> decoratedNotifies = notifyListView.SelectedItems.OfType<IAnimNotifyDecorator>().Select(x => x.ActualNotify);
-			DeleteNotifiesTransaction transaction = new DeleteNotifiesTransaction(ParentControl, AnimSequence, decoratedNotifies);
+			IEnumerable<IAnimNotify> selectedNotifies = notifyListView.SelectedItems.OfType<IAnimNotifyDecorator>().Select(x => x.ActualNotify);
+			DeleteNotifiesTransaction transaction = new DeleteNotifiesTransaction(ParentControl, AnimSequence, selectedNotifies);
 			ParentControl.TransactionStack.Do(transaction);
 		}
 
@@ -907,8 +907,8 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
 					return;
 				}
 
-				bool shiftDown2 = anchor < targetIndex;
-				if (shiftDown2)
+				bool selectingDown = anchor < targetIndex;
+				if (selectingDown)
 				{
 					for (int index = anchor; index <= targetIndex; ++index)
 					{
