@@ -90,17 +90,17 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
                     SerializedAnimNotify serialNotify = null;
                     if( notify is IAnimNotifyConditional )
                     {
-                        IAnimNotifyConditional pCond = ( IAnimNotifyConditional )notify;
+                        IAnimNotifyConditional conditionalNotify = ( IAnimNotifyConditional )notify;
                         if( DoFullSerialisation )
                         {
-                            string notifyToken = context.PropertySerializer.Serialize( pCond );
-                            string childToken = context.PropertySerializer.Serialize( pCond.Child );
-                            string conditionalToken = context.PropertySerializer.Serialize( pCond.Condition );
-                            serialNotify = new SerializedAnimNotifyConditional( pCond, notifyToken, childToken, conditionalToken );
+                            string notifyToken = context.PropertySerializer.Serialize( conditionalNotify );
+                            string childToken = context.PropertySerializer.Serialize( conditionalNotify.Child );
+                            string conditionalToken = context.PropertySerializer.Serialize( conditionalNotify.Condition );
+                            serialNotify = new SerializedAnimNotifyConditional( conditionalNotify, notifyToken, childToken, conditionalToken );
                         }
                         else
                         {
-                            serialNotify = new SerializedAnimNotifyConditional( pCond, String.Empty, String.Empty, String.Empty );
+                            serialNotify = new SerializedAnimNotifyConditional( conditionalNotify, String.Empty, String.Empty, String.Empty );
                         }
                     }
                     else
@@ -343,8 +343,8 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             {
                 return null;
             }
-            StringReader builder = new StringReader( data );
-            XmlTextReader textReader = new XmlTextReader( builder );
+            StringReader reader = new StringReader( data );
+            XmlTextReader textReader = new XmlTextReader( reader );
             // With no resolver, reading pasted text never fetches external resources referenced by
             // the XML.
             textReader.XmlResolver = null;
@@ -381,8 +381,8 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             {
                 return null;
             }
-            StringReader builder = new StringReader( data );
-            XmlTextReader textReader = new XmlTextReader( builder );
+            StringReader reader = new StringReader( data );
+            XmlTextReader textReader = new XmlTextReader( reader );
             textReader.XmlResolver = null;
 
             DataContractSerializer dataContractSerializer
