@@ -143,10 +143,8 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             // Reads from the parameter because AnimSequence is not assigned yet. Nothing is
             // subscribed yet, so the FriendlyName notification reaches no one.
             LayerName = animSequence.GetLayerName(id);
-            // LayerNames must really be an ObservableCollection<string>, or the cast on the next
-            // line throws.
             AnimSequence = animSequence;
-            ((ObservableCollection<string>)AnimSequence.LayerNames).CollectionChanged += AnimSequenceLayerNames_CollectionChanged;
+            AnimSequence.LayerNames.CollectionChanged += AnimSequenceLayerNames_CollectionChanged;
 
             TransactionStack = transactionStack;
             RegisterCommands();
@@ -158,7 +156,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
         /// </summary>
         public void Dispose()
         {
-            ((ObservableCollection<string>)AnimSequence.LayerNames).CollectionChanged -= AnimSequenceLayerNames_CollectionChanged;
+            AnimSequence.LayerNames.CollectionChanged -= AnimSequenceLayerNames_CollectionChanged;
 
             if (ParentTimeline != null)
             {
