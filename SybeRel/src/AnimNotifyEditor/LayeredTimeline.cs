@@ -196,10 +196,10 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
 			// This merges ids from layer names with ids used by notifies, so a layer holding
 			// notifies still shows without a name. For example, names {0,2} and notifies {2,5}
 			// give {0,2,5}.
-			IEnumerable<int> layers = AnimSequence.LayerNames.Select(x => AnimSequence.GetLayerId(x));
+			IEnumerable<int> namedLayerIds = AnimSequence.LayerNames.Select(x => AnimSequence.GetLayerId(x));
             IEnumerable<int> notifyLayerIds = AnimSequence.AnimNotifies.Select(x => x.LayerId);
 
-            int[] allLayerIds = layers
+            int[] allLayerIds = namedLayerIds
                 .Concat(notifyLayerIds)
                 .Distinct()
                 .OrderBy(x => x).ToArray();
@@ -342,10 +342,10 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
         {
             // The selection is copied before the dialog and transaction, since removing layers
             // changes SelectedItems.
-            List<AnimLayer> layerToRemove = new List<AnimLayer>(trackEditor.SelectedItems.Cast<AnimLayer>());
+            List<AnimLayer> layersToRemove = new List<AnimLayer>(trackEditor.SelectedItems.Cast<AnimLayer>());
 
             // check whether any of the layers have notifies on them
-            if (layerToRemove.Any(x => x.HasAnyNotifies))
+            if (layersToRemove.Any(x => x.HasAnyNotifies))
             {
                 string message = String.Format("Are you sure you want to remove the selected layers?{0}Any notifies on them will be removed as well.", Environment.NewLine);
                 var result = MessageBox.Show(
@@ -360,7 +360,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             // Layers are removed by name through the sequence, and the LayerNames handler then
             // drops the matching rows.
             RemoveLayersTransaction transaction = new RemoveLayersTransaction(
-                layerToRemove.Select(x => x.LayerName),
+                layersToRemove.Select(x => x.LayerName),
                 AnimSequence);
             ParentControl.TransactionStack.Do(transaction);
         }
