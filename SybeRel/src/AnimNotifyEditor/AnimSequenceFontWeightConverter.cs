@@ -13,14 +13,14 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            IAnimSequence temp = value as IAnimSequence;
-            if (null == temp)
+            IAnimSequence sequence = value as IAnimSequence;
+            if (null == sequence)
             {
                 return System.Windows.FontWeights.Normal;
             }
             // Bold only when the animation has one or more notifies; zero notifies gives normal
             // weight.
-            return (temp.AnimNotifies.Count > 0) ? System.Windows.FontWeights.Bold : System.Windows.FontWeights.Normal;
+            return (sequence.AnimNotifies.Count > 0) ? System.Windows.FontWeights.Bold : System.Windows.FontWeights.Normal;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
