@@ -166,23 +166,23 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             {
                 using (eventSynchronizer.Use())
                 {
-                    double tempVal = 0.0;
+                    double enteredValue = 0.0;
 
                     // Parsing uses the current culture. Unparsable text leaves Value unchanged and
                     // keeps what the user typed.
-                    if (!double.TryParse((sender as TextBox).Text, out tempVal))
+                    if (!double.TryParse((sender as TextBox).Text, out enteredValue))
                     {
                         return;
                     }
 
                     // Have to have a value between this range.
-                    if (tempVal < slider.Minimum || tempVal > slider.Maximum)
+                    if (enteredValue < slider.Minimum || enteredValue > slider.Maximum)
                     {
                         return;
                     }
 
                     // Everything OK.
-                    Value = tempVal;
+                    Value = enteredValue;
                     // Needed because the Value setter skips the controls while the synchronizer is
                     // held.
                     slider.Value = Value;
