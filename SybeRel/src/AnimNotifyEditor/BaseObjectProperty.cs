@@ -18,7 +18,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
         /// <summary>
         /// Event raised when the value of the property has changed.
         /// </summary>
-        public event PropertyChangedEventHandler PropertyChanged = delegate(object d, PropertyChangedEventArgs e) {}; 
+        public event PropertyChangedEventHandler PropertyChanged = delegate(object sender, PropertyChangedEventArgs e) {}; 
 
         /// <summary>
         /// Event raised when the value of the property has changed, a more
@@ -26,7 +26,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
         /// type being passed around - which is pretty much anywhere we work with
         /// this class.
         /// </summary>
-        public event StringValueChangedEventHandler StringValueChanged = delegate(BaseObjectProperty d, string e, string n) {};
+        public event StringValueChangedEventHandler StringValueChanged = delegate(BaseObjectProperty property, string oldValue, string newValue) {};
 
         /// <summary>
         /// The name of the property, for use in the UI: e.g. AnimNotifyShowOnBones.
