@@ -55,15 +55,15 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
             List<string> nonRecentTypes = new List<string>();
             // Types stored in the settings but absent from allTypes are dropped, and both lists
             // keep the order of allTypes.
-            foreach(string notify in allTypes)
+            foreach(string type in allTypes)
             {
-                if (recentTypesSettings.Contains(notify))
+                if (recentTypesSettings.Contains(type))
                 {
-                    recentTypes.Add(notify);
+                    recentTypes.Add(type);
                 }
                 else
                 {
-                    nonRecentTypes.Add(notify);
+                    nonRecentTypes.Add(type);
                 }
             }
 
@@ -140,9 +140,9 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
         public static List<string> ToList(this StringCollection collection)
         {
             List<string> result = new List<string>();
-            foreach (string o in collection)
+            foreach (string item in collection)
             {
-                result.Add(o);
+                result.Add(item);
             }
 
             return result;
