@@ -531,7 +531,7 @@ namespace JalraRia.SybeRel.AnimNotifyEditor
 			get
 			{
 				// Returns a snapshot, so later selection changes are not reflected in it.
-				return ItemSelector.Selection.OfType<IAnimNotifyDecorator>().Select(x => x.ActualNotify).ToList().AsReadOnly();
+				return ItemSelector.Selection.Select(x => x.ActualNotify).ToList().AsReadOnly();
 			}
 		}
 
